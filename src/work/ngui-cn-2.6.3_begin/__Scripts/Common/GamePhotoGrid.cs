@@ -1,0 +1,49 @@
+using UnityEngine;
+
+public class GamePhotoGrid : MonoBehaviour
+{
+	public UISprite mShadowLeft;
+	public UISprite mShadowRight;
+	public UISprite mShadowTop;
+	public UISprite mShadowBottom;
+
+	public UISprite mLineLeft;
+	public UISprite mLineRight;
+	public UISprite mLineTop;
+	public UISprite mLineBottom;
+
+	// Use this for initialization
+	void Start ()
+	{
+		var _uiRoot = NGUITools.FindInParents<UIRoot>(gameObject);
+
+		mShadowTop.width = Screen.width * _uiRoot.manualHeight / Screen.height;
+		mShadowBottom.width = Screen.width * _uiRoot.manualHeight / Screen.height;
+
+		mShadowLeft.height = Screen.height * _uiRoot.manualHeight / Screen.height;
+		mShadowRight.height = Screen.height * _uiRoot.manualHeight / Screen.height;
+
+		mLineTop.width = Screen.width * _uiRoot.manualHeight / Screen.height;
+		mLineBottom.width = Screen.width * _uiRoot.manualHeight / Screen.height;
+
+		mLineLeft.height = Screen.height * _uiRoot.manualHeight / Screen.height;
+		mLineRight.height = Screen.height * _uiRoot.manualHeight / Screen.height;
+
+		var _lineLeftPos = mLineLeft.transform.position;
+		_lineLeftPos.x = - (Screen.width * _uiRoot.manualHeight / Screen.height) / 6;
+
+		_lineLeftPos = mLineRight.transform.position;
+		_lineLeftPos.x = Screen.width * _uiRoot.manualHeight / Screen.height / 6;
+
+		_lineLeftPos = mLineTop.transform.position;
+		_lineLeftPos.y = - (Screen.height * _uiRoot.manualHeight / Screen.height) / 6;
+
+		_lineLeftPos = mLineBottom.transform.position;
+		_lineLeftPos.y = Screen.height * _uiRoot.manualHeight / Screen.height / 6;
+	}
+	
+	// Update is called once per frame
+	void Update ()
+	{
+	}
+}
