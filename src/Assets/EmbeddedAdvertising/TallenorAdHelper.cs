@@ -7,7 +7,7 @@ namespace RenreRia.EmbeddedAdvertising
     /// <summary>
     /// Helper functions for the ad system.
     /// </summary>
-    public class TallenorAdHelper
+    public partial class TallenorAdHelper
     {
         /// <summary>
         /// The platform key to access the platform specified data of the ad file.

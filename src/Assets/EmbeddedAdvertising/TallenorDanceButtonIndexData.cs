@@ -3,14 +3,14 @@ using UnityEngine;
 
 namespace RenreRia.EmbeddedAdvertising
 {
-    public class TallenorDanceButtonIndexData
+    public partial class TallenorDanceButtonIndexData
     {
         private const string mDataVersionKey = "version";
         private const string mButtonTypeKey = "showButtonData";
 
         public TallenorDanceButtonData[] AppDatas { get; private set; }
 
-        private TallenorDanceButtonIndexData()
+        public TallenorDanceButtonIndexData()
         { }
 
         public static TallenorDanceButtonIndexData PhaseData(JSONObject pJo)

@@ -5,6 +5,7 @@ using RenreRia;
 using RenreRia.GlobalCommon;
 using RenreRia.SceneManagement;
 using RenreRia.DressOrganization;
+using GlobalCommon = RenreRia.GlobalCommon;
 
 [AddComponentMenu("Game/Main Controller")]
 public class GameMainController : MonoBehaviour, ITallenorSceneManagerController {

@@ -3,10 +3,10 @@ using System;
 using System.IO;
 using System.Collections;
 using System.Collections.Generic;
-using RenreRia.I18N;
 using RenreRia.GlobalCommon;
 using RenreRia.DressOrganization;
 using RenreRia.SceneManagement;
+using TallenorGestureEventPhase = ContinuousGesturePhase;
 
 
 [AddComponentMenu("Game/Global/Scene Manager - Main")]

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
-using TallenorPlay;
 using RenreRia.GlobalCommon;
-using RenreRia.Plugin;
 using RenreRia.DressOrganization;
 
 /// <summary>

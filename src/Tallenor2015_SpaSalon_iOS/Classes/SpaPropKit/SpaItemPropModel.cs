@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using RenreRia.CC;
 using RenreRia.MakeupSalon;
 
 public class SpaItemPropModel {

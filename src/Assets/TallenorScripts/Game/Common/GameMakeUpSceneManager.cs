@@ -3,11 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
-using TallenorPlay;
 using RenreRia.DressOrganization;
 using RenreRia.SceneManagement;
 using RenreRia.GlobalCommon;
-using RenreRia.UIControls;
 using RenreRia.MakeupSalon;
 
 

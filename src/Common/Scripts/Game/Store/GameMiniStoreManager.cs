@@ -1,7 +1,7 @@
 using UnityEngine;
 
-using TallenorPlay;
 using RenreRia;
+using GlobalCommon = RenreRia.GlobalCommon;
 
 public class GameMiniStoreManager : GameStoreManagerBase
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using TallenorPlay;
 using RenreRia;
 
 public class GameNormalStoreManager : GameStoreManagerBase

@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 
-using TallenorPlay;
 using RenreRia;
 
 public class GameStoreController : MonoBehaviour

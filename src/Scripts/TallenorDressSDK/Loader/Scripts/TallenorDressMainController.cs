@@ -573,7 +573,7 @@ namespace RenreRia.DressOrganization
 			return atlasIsReady;
 		}
 		
-		public void UpdateStyleItems(bool pShowDressEffect, bool pUpdateAnimation, bool pAddBasicIfNeeded)
+		public void UpdateStyleItems(bool pShowDressEffect, bool pUpdateAnimation, bool pAddBasicIfNeeded = true)
 		{
 			CheckCompatibilityForWillAddedStyleItems(pAddBasicIfNeeded);
 			

@@ -45,7 +45,7 @@ namespace RenreRia.DressOrganization
     /// </summary>
     internal class DressCharacterData
     {
-        public TallenorDressStyleCategoryItemData willSwitchedSkinItemData;
+        public TallenorDressSkinCategoryItemData willSwitchedSkinItemData;
 
         /// <summary>
         /// Get the renderers map of the style items have been dressed.

@@ -274,7 +274,7 @@ public abstract class GameStoreManagerBase : MonoBehaviour
     {
         if(mCurProductItemData != null)
         {
-            mEventState = mCurProductItemData.IsContentsObtained ? GameStoreController.EventState.Unlocked : GameStoreController.EventState.Purchased;
+            mEventState = mCurProductItemData.IsContentsObtained ? GameStoreController.EventState.BuySuccessful : GameStoreController.EventState.BuyFailed;
         }
         else if(mPlayStatus == PlayStatus.StoreRestore)
         {

@@ -1,0 +1,17 @@
+namespace RenreRia.GlobalCommon
+{
+	public enum TallenorPlatform
+	{
+		iOS,
+		GooglePlay,
+		Amazon,
+	}
+
+	public enum TallenorLanguage
+	{
+		ChineseSimplified,
+		ChineseTraditional,
+		Japanese,
+		Korean,
+	}
+}

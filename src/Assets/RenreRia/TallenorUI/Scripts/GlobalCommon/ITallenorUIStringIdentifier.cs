@@ -1,0 +1,7 @@
+namespace RenreRia.GlobalCommon
+{
+	public interface ITallenorUIStringIdentifier
+	{
+		string StringIdentifier { get; set; }
+	}
+}
