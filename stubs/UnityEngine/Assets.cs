@@ -192,23 +192,40 @@ namespace UnityEngine
 			return null;
 		}
 
+		static readonly Dictionary<string, Type> sTypes = new Dictionary<string, Type>();
+		static bool sAppLoaded;
+
+		// Full name, or simple name when unique outside the framework's own assemblies
 		internal static Type FindType(string name)
 		{
-			Type found = null;
+			if (sTypes.TryGetValue(name, out Type found)) return found;
+			if (!sAppLoaded)
+			{
+				// the game's assemblies may not be loaded yet when an asset names their types
+				sAppLoaded = true;
+				foreach (string f in Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
+					try { Assembly.Load(new AssemblyName(Path.GetFileNameWithoutExtension(f))); } catch (Exception) { }
+			}
 			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
 			{
 				Type t = a.GetType(name);
-				if (t != null) return t;
+				if (t != null) return sTypes[name] = t;
+			}
+			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				string an = a.GetName().Name;
+				if (an.StartsWith("System") || an.StartsWith("Microsoft") || an == "netstandard" || an == "mscorlib" || an.StartsWith("xunit")) continue;
 				Type[] types;
 				try { types = a.GetTypes(); } catch (ReflectionTypeLoadException e) { types = Array.FindAll(e.Types, x => x != null); }
 				foreach (Type x in types)
 					if ((x.Name == name || x.FullName.Replace('+', '.') == name) && !x.IsGenericTypeDefinition)
 					{
-						if (found != null && found != x && found.FullName.Replace('+', '.') != name) { Debug.LogError("Type name " + name + " is ambiguous"); return null; }
+						if (found != null && found != x) { Debug.LogError("Type name " + name + " is ambiguous"); return null; }
 						found = x;
 					}
 			}
 			if (found == null) Debug.LogError("Unknown type " + name);
+			else sTypes[name] = found;
 			return found;
 		}
 

@@ -46,6 +46,17 @@ namespace UnityEngine
 			}
 		}
 
+		// active up to the root; loaded prefabs count as active here, as Unity's assets do for component lookups
+		internal bool ActiveChain
+		{
+			get
+			{
+				for (Transform t = mTransform; t != null; t = t.mParent)
+					if (!t.gameObject.mActiveSelf) return false;
+				return !mDestroyed;
+			}
+		}
+
 		public void SetActive(bool value)
 		{
 			if (value == mActiveSelf) return;
@@ -144,7 +155,7 @@ namespace UnityEngine
 
 		void CollectInChildren(Type type, bool includeInactive, List<Component> found)
 		{
-			if (!includeInactive && !activeInHierarchy) return;
+			if (!includeInactive && !ActiveChain) return;
 			foreach (Component c in mComponents)
 				if (type.IsInstanceOfType(c)) found.Add(c);
 			foreach (Transform child in mTransform.mChildren)
@@ -161,7 +172,7 @@ namespace UnityEngine
 		{
 			var found = new List<Component>();
 			for (Transform t = mTransform; t != null; t = t.mParent)
-				if (includeInactive || t.gameObject.activeInHierarchy)
+				if (includeInactive || t.gameObject.ActiveChain)
 					found.AddRange(t.gameObject.GetComponents(type));
 			return found.ToArray();
 		}
