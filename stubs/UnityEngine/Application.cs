@@ -102,18 +102,27 @@ namespace UnityEngine
 		}
 	}
 
-	// Never on Android: every call is logged and answers the default
+	// Never on Android: every call is logged and answers the default (an object field or result: a stand-in object)
 	public class AndroidJavaObject : IDisposable
 	{
 		protected readonly string mClassName;
 		public AndroidJavaObject(string className, params object[] args) { mClassName = className; Debug.Log("AndroidJavaObject " + className); }
 		void Log(string what, string name) { Debug.Log("AndroidJava " + what + " " + mClassName + "." + name); }
-		public void Call(string methodName, params object[] args) { Log("Call", methodName); }
-		public T Call<T>(string methodName, params object[] args) { Log("Call", methodName); return default(T); }
+		public void Call(string methodName, params object[] args)
+		{
+			Log("Call", methodName);
+			// the game's activity answers a reward-ad request as a phone without ads: UnitySendMessage(object, "AdFinish", "false"), a frame later
+			GameObject tTarget = methodName == "rewardAd" && args.Length > 1 ? GameObject.Find(args[1] as string) : null;
+			if (tTarget != null && tTarget.GetComponent<MonoBehaviour>() != null)
+				tTarget.GetComponent<MonoBehaviour>().StartCoroutine(SendLater(tTarget, "AdFinish", "false"));
+		}
+		static System.Collections.IEnumerator SendLater(GameObject pTarget, string pMethod, string pValue) { yield return null; pTarget.SendMessage(pMethod, pValue); }
+		public T Call<T>(string methodName, params object[] args) { Log("Call", methodName); return Answer<T>(methodName); }
 		public void CallStatic(string methodName, params object[] args) { Log("CallStatic", methodName); }
-		public T CallStatic<T>(string methodName, params object[] args) { Log("CallStatic", methodName); return default(T); }
+		public T CallStatic<T>(string methodName, params object[] args) { Log("CallStatic", methodName); return Answer<T>(methodName); }
+		T Answer<T>(string name) { return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(mClassName + "." + name) : default(T); }
 		public T Get<T>(string fieldName) { Log("Get", fieldName); return default(T); }
-		public T GetStatic<T>(string fieldName) { Log("GetStatic", fieldName); return default(T); }
+		public T GetStatic<T>(string fieldName) { Log("GetStatic", fieldName); return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(mClassName + "." + fieldName) : default(T); }
 		public void Dispose() { }
 	}
 

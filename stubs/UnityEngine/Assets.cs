@@ -249,6 +249,8 @@ namespace UnityEngine
 				}
 				if (!typeof(Object).IsAssignableFrom(t)) { Debug.LogError("Asset " + name + ": " + t + " is not a UnityEngine.Object"); return null; }
 				var o = (Object)NewObject(t, fields, null);
+				// a texture asset may carry its pixels as a base64 PNG beside its fields
+				if (o is Texture2D tex && root.TryGetProperty("png", out JsonElement png)) tex.LoadImage(System.Convert.FromBase64String(png.GetString()));
 				FillNulls(o, 0);
 				if (string.IsNullOrEmpty(o.name)) o.name = assetName;
 				if (o is ScriptableObject so) so.Created();
@@ -295,9 +297,15 @@ namespace UnityEngine
 
 		static object NewObject(Type t, JsonElement fields, GameObject root)
 		{
-			object o = t == typeof(Texture2D) || t == typeof(Texture) ? new Texture2D(8, 8) : Activator.CreateInstance(t, true);
+			object o = t == typeof(Texture2D) || t == typeof(Texture) ? new Texture2D(8, 8) : Make(t);
 			if (fields.ValueKind == JsonValueKind.Object) SetFields(o, fields, root);
 			return o;
+		}
+
+		// as Unity's serializer, a class without a parameterless constructor is made without one
+		static object Make(Type t)
+		{
+			return t.IsValueType || t.GetConstructor(cAll, null, Type.EmptyTypes, null) != null ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
 		}
 
 		static void SetFields(object target, JsonElement fields, GameObject root)
@@ -424,7 +432,7 @@ namespace UnityEngine
 			if (depth > 7 || typeof(Object).IsAssignableFrom(t) || t.IsValueType) return null;
 			if (t == typeof(string)) return "";
 			if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
-			object o = Activator.CreateInstance(t, true);
+			object o = Make(t);
 			FillNulls(o, depth + 1);
 			return o;
 		}
@@ -456,7 +464,7 @@ namespace UnityEngine
 				return copy;
 			}
 			if (depth > 7) return null;
-			object c = Activator.CreateInstance(t, true);
+			object c = Make(t);
 			for (Type bt = t; bt != null && bt != typeof(object); bt = bt.BaseType)
 				foreach (FieldInfo f in bt.GetFields(cAll))
 					if (Serialized(f)) f.SetValue(c, CopyValue(f.GetValue(v), f.FieldType, map, depth + 1));

@@ -583,6 +583,8 @@ public class GameData
 					tAssetManager.AddUICategoryData(new TallenorUIDressStyleCategoryData(tName, tUIData, new string[] { tName }));
 			}
 		}
+		// hidden (no panel icon): the spa dresses the stooge's towel through it
+		tAssetManager.AddUICategoryData(new TallenorUIDressStyleCategoryData("towel", null, new string[] { "towel" }));
 
 		bool tDressesPurchased = mPurchasedProducts.Contains(GamePluginManager.ShareManager.StoreProductBundleIdentifier(GameStoreProductId.Dresses))
 			|| mPurchasedProducts.Contains(GamePluginManager.ShareManager.StoreProductBundleIdentifier(GameStoreProductId.Unlock_All));

@@ -371,7 +371,6 @@ class GamePhotoSceneBgController : MonoBehaviour {
 	
 	////////////////////////////////////	Background Functions ////////////////////////////////////
 	public void SelectNextImage(bool bNext) {
-		mImageBackgroundIsMoving = true;
 
 		mImageBackgroundScrollTotalTime = 2f;
 		mImageBackgroundScrolledTime = 0f;
@@ -381,6 +380,7 @@ class GamePhotoSceneBgController : MonoBehaviour {
 		} else {
 			mImageBackgroundScrollTargetDistance -= mImageBackgroundSpacingX;
 		}
+		StartCoroutine(AutoAlignImageBackground());
 	}
 	
 	////////////////////////////////////	Camera Functions ////////////////////////////////////

@@ -800,6 +800,7 @@ public class GameSpaSceneManager : GameSceneManagerBase
 
 		mValidGestureTypes |=
 			TallenorGestureType.Tap |
+			TallenorGestureType.Drag |
 			TallenorGestureType.Down |
 			TallenorGestureType.Up;
 	}

@@ -1,0 +1,145 @@
+// The host plays Unity's part and no more: it builds the objects the two scenes held (only those the scripts
+// look up by tag or name), loads the splash level, and turns typed commands into frames, touches and keys.
+using System;
+using System.Globalization;
+using System.Text;
+using UnityEngine;
+using RenreRia.GlobalCommon;
+using RenreRia.DressOrganization;
+using RenreRia.SceneManagement;
+
+public static class GameHost
+{
+	public static void Start(string pPersistentDataPath)
+	{
+		EngineHost.Reset(pPersistentDataPath);
+		EngineHost.RegisterLevel(0, "Splash", BuildSplash);
+		EngineHost.RegisterLevel(1, "Game", BuildGame);
+		Application.LoadLevel(0);
+	}
+
+	static GameObject Add(string pName, string pTag, Transform pParent, params Type[] pComponents)
+	{
+		GameObject tGo = new GameObject(pName, pComponents);
+		if (pTag != null)
+			tGo.tag = pTag;
+		if (pParent != null)
+			tGo.transform.parent = pParent;
+		return tGo;
+	}
+
+	static void BuildSplash()
+	{
+		GameObject tSplash = Add("Splash", null, null, typeof(TallenorGlobalSplash));
+		Add("Texture", null, tSplash.transform, typeof(UITexture));
+	}
+
+	static void BuildGame()
+	{
+		Transform tScreen = Add("Screen_Root", "Screen_Root", null).transform;
+		GameObject tMask = Add("ScreenMask", null, tScreen, typeof(UITexture), typeof(BoxCollider), typeof(TallenorUIScreenMask));
+		tMask.GetComponent<TallenorUIScreenMask>().fadeCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+		Add("UI_Root", "UI_Root", null);
+
+		Transform tScene = Add("Scene_Root", "Scene_Root", null).transform;
+		Add("Main Camera", "MainCamera", tScene, typeof(Camera));
+		Add("Scene_Content_Root", "Scene_Content_Root", tScene);
+		Add("Scene_Background_Root", "Scene_Background_Root", tScene, typeof(BoxCollider));
+		Transform tCharacterRoot = Add("Scene_Character_Root", "Scene_Character_Root", tScene).transform;
+		Transform tPlayer = Add("Player", "Player", tCharacterRoot, typeof(Animation)).transform;
+		Add("doll Pelvis", null, Add("doll", null, tPlayer).transform);
+		Add("Scene_Character_ParticleEffect", "Scene_Character_ParticleEffect", tScene, typeof(ParticleSystem)).GetComponent<ParticleSystem>().Stop();
+
+		Transform tGestures = Add("UIPanel_GestureIcon", "UIPanel_GestureIcon", tScreen, typeof(GameGesturePanel)).transform;
+		foreach (string tType in Enum.GetNames(typeof(TallenorGestureType)))
+			Add(tType, null, tGestures, typeof(UISprite)).GetComponent<UISprite>().spriteName = "icon_gesture_" + tType.ToLower();
+		Add("MoreApps_AppShelf", "MoreApps_AppShelf", tScreen);
+
+		GameObject tMain = Add("GameMainController", null, null, typeof(AudioSource), typeof(GameStoreController), typeof(TallenorDressController), typeof(GameMainController));
+		tMain.GetComponent<AudioSource>().playOnAwake = false;
+		Add("FingerGestures", null, tMain.transform, typeof(FingerGestures));
+	}
+
+	public static string Execute(string pCommandLine)
+	{
+		string[] tArgs = pCommandLine.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+		if (tArgs.Length == 0 || tArgs[0].StartsWith("#"))
+			return "";
+		switch (tArgs[0])
+		{
+			case "frames":
+				EngineHost.RunFrames(int.Parse(tArgs[1]));
+				return "frame " + Time.frameCount;
+			case "click":
+				GameObject tTarget = GameObject.Find(pCommandLine.Trim().Substring(6));
+				if (tTarget == null)
+					return "no active object " + pCommandLine.Trim().Substring(6);
+				bool tClicked = UICamera.Click(tTarget);
+				EngineHost.RunFrames(1);
+				return tClicked ? "clicked " + tTarget.name : "click refused " + tTarget.name;
+			case "tap":
+				EngineHost.SetTouches(Point(tArgs, 1));
+				EngineHost.RunFrames(1);
+				EngineHost.SetTouches();
+				EngineHost.RunFrames(1);
+				return "tapped";
+			case "drag":
+				int tFrames = tArgs.Length > 5 ? int.Parse(tArgs[5]) : 10;
+				for (int i = 0; i <= tFrames; i++)
+				{
+					EngineHost.SetTouches(Vector2.Lerp(Point(tArgs, 1), Point(tArgs, 3), (float)i / tFrames));
+					EngineHost.RunFrames(1);
+				}
+				EngineHost.SetTouches();
+				EngineHost.RunFrames(1);
+				return "dragged";
+			case "back":
+				EngineHost.PressKey(KeyCode.Escape);
+				EngineHost.RunFrames(1);
+				return "back";
+			case "pause":
+			case "resume":
+				EngineHost.Pause(tArgs[0] == "pause");
+				return tArgs[0] + "d";
+			case "show":
+				StringBuilder tOut = new StringBuilder();
+				foreach (Transform tRoot in UnityEngine.Object.FindObjectsOfType<Transform>())
+					if (tRoot.parent == null)
+						Show(tOut, tRoot, 0);
+				return tOut.ToString().TrimEnd();
+			case "quit":
+				return "quit";
+		}
+		return "unknown command: " + tArgs[0];
+	}
+
+	static Vector2 Point(string[] pArgs, int pIndex)
+	{
+		return new Vector2(float.Parse(pArgs[pIndex], CultureInfo.InvariantCulture), float.Parse(pArgs[pIndex + 1], CultureInfo.InvariantCulture));
+	}
+
+	// active objects that hold a widget or a button, indented by depth
+	static void Show(StringBuilder pOut, Transform pTrans, int pDepth)
+	{
+		if (!pTrans.gameObject.activeInHierarchy)
+			return;
+		string tInfo = "";
+		bool tIsWidget = false;
+		foreach (Component tComponent in pTrans.GetComponents<Component>())
+		{
+			if (tComponent is UILabel)
+				tInfo += " label=\"" + ((UILabel)tComponent).text + "\"";
+			else if (tComponent is UISprite)
+				tInfo += " sprite=" + ((UISprite)tComponent).spriteName;
+			else if (tComponent is UITexture)
+				tInfo += " texture=" + (((UITexture)tComponent).mainTexture != null ? ((UITexture)tComponent).mainTexture.name : "none");
+			else if (tComponent is IGameUIButtonIdentifier)
+				tInfo += " button=" + ((IGameUIButtonIdentifier)tComponent).ButtonId;
+			tIsWidget |= tComponent is UIWidget;
+		}
+		if (tInfo != "" || tIsWidget)
+			pOut.Append(new string(' ', pDepth * 2)).Append(pTrans.name).Append(tInfo).Append('\n');
+		foreach (Transform tChild in pTrans)
+			Show(pOut, tChild, pDepth + 1);
+	}
+}

@@ -1,0 +1,247 @@
+using System;
+using System.IO;
+using RenreRia.GlobalCommon;
+using UnityEngine;
+using Xunit;
+
+// The photo scene, played from the start: main menu → Main_Start → map → Map_Photo.
+public class PhotoSceneTests
+{
+	const string cPhotoProduct = "spasalon.scenelimitation_photo";
+
+	static void Do(string pCommand)
+	{
+		string tResult = GameHost.Execute(pCommand);
+		Assert.True(!tResult.StartsWith("no active") && !tResult.StartsWith("click refused"), pCommand + ": " + tResult);
+	}
+
+	// to the map; when pBuy, the photo product is bought as the game does after a paid purchase
+	static string StartAtMap(bool pBuy, string pDir = null)
+	{
+		string tDir = pDir ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+		GameHost.Start(tDir);
+		TestEngine.RunUntil(() => GameObject.Find("Main_Start") != null, "main menu", 900);
+		Do("frames 60");
+		Do("click Main_Start");
+		TestEngine.RunUntil(() => GameObject.Find("Map_Photo") != null, "map", 900);
+		Do("frames 60");
+		if (pBuy)
+		{
+			NativeStoreKit.SetProductPaid(cPhotoProduct);
+			TestEngine.RunUntil(TestEngine.Start(GamePluginManager.ShareManager.StoreKitPurchaseProduct(cPhotoProduct)), "purchase");
+			NativeStoreKit.SetProductPaid(cPhotoProduct, false);
+		}
+		return tDir;
+	}
+
+	static string EnterPhoto(bool pBuy = true, string pDir = null)
+	{
+		string tDir = StartAtMap(pBuy, pDir);
+		Do("click Map_Photo");
+		TestEngine.RunUntil(() => GameObject.Find("UI Root (2D) - Photo") != null, "photo scene", 900);
+		Do("frames 60");
+		return tDir;
+	}
+
+	// the background centred in front of the camera
+	static string ShownBackground()
+	{
+		foreach (Transform tChild in GameObject.FindWithTag("Scene_Background_Root").transform)
+		{
+			Texture tTexture = tChild.GetComponent<UITexture>().mainTexture;
+			if (tChild.gameObject.activeSelf && Mathf.Abs(tChild.localPosition.x) < 0.01f && tTexture != null)
+				return tTexture.name;
+		}
+		return null;
+	}
+
+	static string Logged(Action pAction)
+	{
+		TextWriter tOut = Console.Out;
+		StringWriter tLog = new StringWriter();
+		Console.SetOut(tLog);
+		try { pAction(); }
+		finally { Console.SetOut(tOut); }
+		return tLog.ToString();
+	}
+
+	static readonly string[] cShipped = { "bg_garden", "bg_beach", "bg_castle" };
+
+	[Fact]
+	public void ImageButtons_CycleTheShippedBackgrounds()
+	{
+		EnterPhoto();
+		string tFirst = ShownBackground();
+		Assert.Contains(tFirst, cShipped);
+
+		Do("click Photo_ImageNext");
+		Do("frames 90");
+		string tSecond = ShownBackground();
+		Assert.Contains(tSecond, cShipped);
+		Assert.NotEqual(tFirst, tSecond);
+
+		Do("click Photo_ImagePrev");
+		Do("frames 90");
+		Assert.Equal(tFirst, ShownBackground());
+	}
+
+	[Fact]
+	public void DraggingTheBackground_ScrollsItAndHidesTheTipForGood()
+	{
+		string tDir = EnterPhoto();
+		string tFirst = ShownBackground();
+		Assert.NotNull(GameObject.FindWithTag("Tips_MoveBackground"));
+
+		Do("drag 900 384 100 384 20");
+		Do("frames 90");
+		Assert.NotEqual(tFirst, ShownBackground());
+		Assert.Null(GameObject.FindWithTag("Tips_MoveBackground"));
+		Assert.Equal(1, PlayerPrefs.GetInt("moveBackgroundTip"));
+
+		EnterPhoto(true, tDir);
+		Assert.Null(GameObject.FindWithTag("Tips_MoveBackground"));
+	}
+
+	[Fact]
+	public void PinchAndTwoFingerDrag_ScaleAndTurnTheCharacter()
+	{
+		EnterPhoto();
+		Transform tRoot = GameObject.FindWithTag("Scene_Character_Root").transform;
+		Transform tPlayer = GameObject.FindWithTag("Player").transform;
+		float tScale = tRoot.localScale.x;
+
+		for (int i = 0; i <= 10; i++)
+		{
+			EngineHost.SetTouches(new Vector2(500 - 20 * i, 384), new Vector2(524 + 20 * i, 384));
+			EngineHost.RunFrames(1);
+		}
+		EngineHost.SetTouches();
+		EngineHost.RunFrames(2);
+		Assert.True(tRoot.localScale.x > tScale, "pinched " + tRoot.localScale.x);
+
+		float tYaw = tPlayer.localEulerAngles.y;
+		for (int i = 0; i <= 10; i++)
+		{
+			EngineHost.SetTouches(new Vector2(400 + 20 * i, 300), new Vector2(400 + 20 * i, 460));
+			EngineHost.RunFrames(1);
+		}
+		EngineHost.SetTouches();
+		EngineHost.RunFrames(2);
+		Assert.NotEqual(tYaw, tPlayer.localEulerAngles.y);
+	}
+
+	[Fact]
+	public void PhotoEffect_PlaysTheSceneParticles()
+	{
+		EnterPhoto();
+		ParticleSystem tEffect = GameObject.FindWithTag("Scene_Character_ParticleEffect").GetComponent<ParticleSystem>();
+		Assert.False(tEffect.isPlaying);
+
+		Do("click Photo_Effect");
+		Assert.True(tEffect.isPlaying);
+	}
+
+	[Fact]
+	public void Shoot_WritesTheScreenAsPngAndShowsItInThePreview()
+	{
+		EnterPhoto();
+		string tPath = GameMainController.SharedController.ScreenshotPath;
+		Assert.False(File.Exists(tPath));
+
+		Do("click Common_Shoot");
+		Do("frames 30");
+		byte[] tBytes = File.ReadAllBytes(tPath);
+		Texture2D tShot = new Texture2D(2, 2);
+		Assert.True(tShot.LoadImage(tBytes));
+		Assert.Equal(Screen.width, tShot.width);
+		Assert.Equal(Screen.height, tShot.height);
+		// the watermark logo sits in the bottom-right corner, over a screen that renders black
+		Assert.Equal(new Color32(255, 102, 178, 255), (Color32)tShot.GetPixel(Screen.width - Screen.width / 64 - 16, Screen.height / 64 + 8));
+		Assert.Equal(new Color32(0, 0, 0, 255), (Color32)tShot.GetPixel(10, 10));
+
+		Texture tShown = GameObject.Find("Photo").GetComponent<UITexture>().mainTexture;
+		Assert.Equal(Screen.width, tShown.width);
+		Assert.Null(GameObject.Find("Share_Facebook"));
+
+		Do("click Share_Closed");
+		Do("frames 5");
+		Assert.Null(GameObject.Find("common_photo_preview_popup(Clone)"));
+		Assert.Null(GameObject.Find("Photo"));
+		Do("click Photo_Effect");
+		Assert.True(GameObject.FindWithTag("Scene_Character_ParticleEffect").GetComponent<ParticleSystem>().isPlaying);
+	}
+
+	[Fact]
+	public void ShareButtons_PassTheScreenshotOn()
+	{
+		EnterPhoto();
+		string tPath = GameMainController.SharedController.ScreenshotPath;
+		Do("click Common_Shoot");
+		Do("frames 30");
+
+		Do("click Share_Btn");
+		Assert.Equal(tPath, ShareManager.Instance.LastSharedPath);
+
+		string tLog = Logged(() => { Do("click Share_Mail"); Do("frames 3"); });
+		Assert.Contains("NativeSharing.ShareByMail", tLog);
+		Assert.Contains(tPath, tLog);
+
+		tLog = Logged(() => { Do("click Share_PhotoAlbum"); Do("frames 3"); });
+		Assert.Contains("com.jalvivex.mhszd.UnityHelper.getHelper.savePhoto", tLog);
+	}
+
+	[Fact]
+	public void BackKey_ClosesThePreviewThenLeavesForTheMap()
+	{
+		EnterPhoto();
+		Do("click Common_Shoot");
+		Do("frames 30");
+		Assert.NotNull(GameObject.Find("Share_Closed"));
+
+		Do("back");
+		Do("frames 5");
+		Assert.Null(GameObject.Find("Share_Closed"));
+		Assert.NotNull(GameObject.Find("UI Root (2D) - Photo"));
+
+		Do("back");
+		TestEngine.RunUntil(() => GameObject.Find("Map_Photo") != null, "back on the map", 900);
+	}
+
+	[Fact]
+	public void WithoutThePurchase_TheSceneIsLockedAndIgnoresTouches()
+	{
+		EnterPhoto(false);
+		Do("frames 30");
+		Do("click Photo_Effect");
+		Assert.False(GameObject.FindWithTag("Scene_Character_ParticleEffect").GetComponent<ParticleSystem>().isPlaying);
+	}
+
+	// the shipped interface hides Photo_ModeSwitch and Photo_ImageAlbum; shown again, they meet a device without camera or album picture
+	[Fact]
+	public void HiddenModeAndAlbumButtons_MeetNoCameraAndACancelledPick()
+	{
+		EnterPhoto();
+		string tFirst = ShownBackground();
+		GameObject tModeSwitch = GameObject.Find("UI Root (2D) - Photo").transform.Find("Photo_ModeSwitch").gameObject;
+		GameObject tAlbum = GameObject.Find("UI Root (2D) - Photo").transform.Find("Photo_ImageAlbum").gameObject;
+		Assert.False(tModeSwitch.activeSelf);
+		Assert.False(tAlbum.activeSelf);
+
+		tModeSwitch.SetActive(true);
+		Do("click Photo_ModeSwitch");
+		Do("frames 90");
+		Assert.Null(ShownBackground());
+		Assert.Null(GameObject.Find("Photo_CameraSwitch"));
+
+		Do("click Photo_ModeSwitch");
+		Do("frames 60");
+		Assert.Equal(tFirst, ShownBackground());
+
+		tAlbum.SetActive(true);
+		Do("click Photo_ImageAlbum");
+		Do("frames 3");
+		Do("click Photo_Effect");
+		Assert.True(GameObject.FindWithTag("Scene_Character_ParticleEffect").GetComponent<ParticleSystem>().isPlaying);
+		Assert.Equal(tFirst, ShownBackground());
+	}
+}
