@@ -52,7 +52,8 @@ public static class GameHost
 
 		Transform tGestures = Add("UIPanel_GestureIcon", "UIPanel_GestureIcon", tScreen, typeof(GameGesturePanel)).transform;
 		foreach (string tType in Enum.GetNames(typeof(TallenorGestureType)))
-			Add(tType, null, tGestures, typeof(UISprite)).GetComponent<UISprite>().spriteName = "icon_gesture_" + tType.ToLower();
+			if (tType != "None")
+				Add(tType, null, tGestures, typeof(UISprite)).GetComponent<UISprite>().spriteName = "icon_gesture_" + tType.ToLower();
 		Add("MoreApps_AppShelf", "MoreApps_AppShelf", tScreen);
 
 		GameObject tMain = Add("GameMainController", null, null, typeof(AudioSource), typeof(GameStoreController), typeof(TallenorDressController), typeof(GameMainController));
@@ -71,9 +72,10 @@ public static class GameHost
 				EngineHost.RunFrames(int.Parse(tArgs[1]));
 				return "frame " + Time.frameCount;
 			case "click":
-				GameObject tTarget = GameObject.Find(pCommandLine.Trim().Substring(6));
+				string tName = pCommandLine.Trim().Substring(5).Trim();
+				GameObject tTarget = GameObject.Find(tName);
 				if (tTarget == null)
-					return "no active object " + pCommandLine.Trim().Substring(6);
+					return "no active object " + tName;
 				bool tClicked = UICamera.Click(tTarget);
 				EngineHost.RunFrames(1);
 				return tClicked ? "clicked " + tTarget.name : "click refused " + tTarget.name;

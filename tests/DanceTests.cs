@@ -1,25 +1,202 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
+// The dance scene, reached as a player does: start, main menu, map, Map_Prince, the second place of the select-place scene.
 public class DanceTests
 {
-	readonly ITestOutputHelper mOut;
-	public DanceTests(ITestOutputHelper pOut) { mOut = pOut; }
+	static string Run(params string[] pCommands)
+	{
+		string tResult = "";
+		foreach (string tCommand in pCommands)
+		{
+			tResult = GameHost.Execute(tCommand);
+			Assert.DoesNotContain("no active object", tResult);
+		}
+		return tResult;
+	}
 
-	string Run(string pCmd) { string r = GameHost.Execute(pCmd); mOut.WriteLine("> " + pCmd + "\n" + r); return r; }
+	static void Until(Func<bool> pDone, string pWhat, int pMaxFrames = 3000)
+	{
+		TestEngine.RunUntil(pDone, pWhat, pMaxFrames);
+	}
 
-	[Fact]
-	public void Scratch()
+	// the active button of that id, clicked by its name as the host's click command does
+	static void Click(GameButtonId pId)
+	{
+		foreach (GameUISpriteIDButton tButton in UnityEngine.Object.FindObjectsOfType<GameUISpriteIDButton>())
+			if (tButton.buttonId == pId)
+			{
+				Assert.StartsWith("clicked", Run("click " + tButton.name));
+				return;
+			}
+		Assert.Fail("no active button " + pId);
+	}
+
+	static bool Active(string pName)
+	{
+		return GameObject.Find(pName) != null;
+	}
+
+	static int Score(string pDancer)
+	{
+		return int.Parse(GameObject.Find("Label - " + pDancer + " - Score").GetComponent<UILabel>().text);
+	}
+
+	static GameDanceSceneManager Scene
+	{
+		get { return UnityEngine.Object.FindObjectOfType<GameDanceSceneManager>(); }
+	}
+
+	static string DanceProduct
+	{
+		get { return GamePluginManager.ShareManager.StoreProductBundleIdentifier(GameStoreProductId.SceneLimitation_Dance); }
+	}
+
+	// level objects the host does not build yet (requests-host.md), added only when missing
+	static void AddHostObjectsWhenMissing()
+	{
+		var tLevels = (System.Collections.IDictionary)typeof(EngineHost).GetField("sLevels", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		if (!tLevels.Contains(2))
+		{
+			EngineHost.RegisterLevel(2, "Dance", () => UnityEngine.Object.Instantiate(Resources.Load("level_dance")));
+			EngineHost.RegisterLevel(3, "Empty", () => { });
+		}
+		GameObject tRoot = GameObject.FindWithTag("Scene_Character_Root");
+		if (tRoot.GetComponent<WindowAutoYaw>() == null)
+			tRoot.AddComponent<WindowAutoYaw>().uiCamera = Camera.main;
+		GameObject tUiRoot = GameObject.FindWithTag("UI_Root");
+		if (tUiRoot.GetComponent<Camera>() == null)
+			tUiRoot.AddComponent<Camera>();
+		if (GameObject.FindWithTag("GameController") == null)
+			GameMainController.SharedController.gameObject.tag = "GameController";
+		Animation tPlayer = GameObject.FindWithTag("Player").GetComponent<Animation>();
+		if (tPlayer.GetClip("dance_01") == null)
+			foreach (AnimationClip tClip in ((GameObject)Resources.Load("dance_doll")).GetComponent<Animation>().clips)
+				tPlayer.AddClip(tClip, tClip.name);
+	}
+
+	// pFirstOpen: a new player (the map's first-open popups lead to the dance); else a returning one.
+	// pBuy: the dance product bought through the game's purchase call, the store stand-in answering paid.
+	static void EnterDance(bool pFirstOpen, bool pBuy)
 	{
 		GameHost.Start(Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
-		EngineHost.RegisterLevel(2, "Dance", () => UnityEngine.Object.Instantiate(Resources.Load("level_dance")));
-		EngineHost.RegisterLevel(3, "Empty", () => { });
-		Run("frames 300");
-		GameData.SharedData.ReleaseSceneAllowEnter(new[] { GameSceneId.SelectPlace, GameSceneId.Dance }, false);
-		foreach (string tCmd in new[] { "click Main_Start", "frames 300", "click Map_Prince", "frames 400", "show", "click Texture - Dance2", "frames 400", "show" })
-			Run(tCmd);
+		NativeStoreKit.SetProductPaid("spasalon.scenelimitation_dance", false);
+		if (!pFirstOpen)
+			PlayerPrefs.SetInt("isFristOpenGame", 1);
+		// the score manager keeps the dress controller of the first world it saw (requests-host.md)
+		typeof(GameScoreManager).GetField("mSharedInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		Until(() => Active("Main_Start"), "main menu shown");
+		AddHostObjectsWhenMissing();
+		if (pBuy)
+		{
+			NativeStoreKit.SetProductPaid(DanceProduct);
+			Until(TestEngine.Start(GamePluginManager.ShareManager.StoreKitPurchaseProduct(DanceProduct)), "purchase ends");
+		}
+		Run("click Main_Start", "frames 300");
+		if (pFirstOpen)
+		{
+			Run("back", "frames 100");
+			Click(GameButtonId.Tutorial_GoDance);
+		}
+		else
+			Run("click Map_Prince");
+		Until(() => Active("Texture - Dance2"), "select place shown");
+		Run("click Texture - Dance2");
+		Until(() => Active(pFirstOpen ? "UI Panel - Popup DanceHardSelect_Tutorial" : "UI Panel - Popup DanceHardSelect"), "dance choice shown");
+	}
+
+	static DanceSceneButtonClick NextButton()
+	{
+		Until(() => UnityEngine.Object.FindObjectOfType<DanceSceneButtonClick>() != null, "a dance button appears");
+		return UnityEngine.Object.FindObjectOfType<DanceSceneButtonClick>();
+	}
+
+	[Fact]
+	public void BeginnerDance_TapInTimeScores_MissDoesNot()
+	{
+		EnterDance(true, true);
+		Click(GameButtonId.Dance_Beginner);
+		Assert.True(Active("dance_popup_tutorial(Clone)"));
+		Click(GameButtonId.Dance_Tutorial_Close);
+		Assert.False(Active("dance_popup_tutorial(Clone)"));
+
+		// the first button grows for a second: tapped on the beat it scores a perfect 3
+		DanceSceneButtonClick tButton = NextButton();
+		Assert.Equal(new Vector3(-250, 120, 0), tButton.transform.localPosition);
+		Run("frames 30");
+		Assert.Equal(Vector3.one, tButton.transform.localScale);
+		Run("click " + tButton.name);
+		Assert.Equal(3, Score("Tallenor"));
+		Assert.True(Score("Dancer1") > 3);
+
+		// the second one is left to expire: the score stays
+		tButton = NextButton();
+		Run("frames 60");
+		Assert.True(tButton == null);
+		Assert.Equal(3, Score("Tallenor"));
+	}
+
+	[Fact]
+	public void PauseAndContinue_StopTimeAndMusicThenResume()
+	{
+		EnterDance(false, true);
+		Click(GameButtonId.Dance_Master);
+		DanceSceneButtonClick tButton = NextButton();
+		AudioSource tMusic = GameMainController.SharedController.GetComponent<AudioSource>();
+		Assert.Equal("Sound/bg_dance_music", tMusic.clip.name);
+
+		Click(GameButtonId.Dance_Pause);
+		Assert.True(Active("dance_popup_pause(Clone)"));
+		Assert.Equal(0f, Time.timeScale);
+		Assert.False(tMusic.isPlaying);
+		Run("frames 100");
+		Assert.True(tButton != null);
+
+		Click(GameButtonId.Dance_Continue);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.False(Active("dance_popup_pause(Clone)"));
+
+		// the back key and a return from the background pause it too
+		Run("back");
+		Assert.True(Active("dance_popup_pause(Clone)"));
+		Click(GameButtonId.Dance_Continue);
+		Run("pause", "resume", "frames 1");
+		Assert.True(Active("dance_popup_pause(Clone)"));
+		Click(GameButtonId.Dance_Map);
+		Assert.Equal(1f, Time.timeScale);
+		Until(() => UnityEngine.Object.FindObjectOfType<GameMapSceneManager>() != null && Scene == null, "back on the map");
+	}
+
+	[Fact]
+	public void DanceEnd_ShowsEachTotalScoreThenTheFinalMenu()
+	{
+		EnterDance(false, true);
+		Click(GameButtonId.Dance_Beginner);
+		Assert.False(Active("dance_popup_tutorial(Clone)"));
+		DanceSceneButtonClick tButton = NextButton();
+		Run("frames 28", "click " + tButton.name);
+		int tDanceScore = Score("Tallenor");
+		Assert.Equal(3, tDanceScore);
+
+		Until(() => Active("UI - GameObject - ScoreTotal - NO3(Clone)"), "total scores shown", 2400);
+		bool tFound = false;
+		foreach (string tPlace in new[] { "NO1", "NO2", "NO3" })
+		{
+			Transform tTotal = GameObject.Find("UI - GameObject - ScoreTotal - " + tPlace + "(Clone)").transform;
+			int tSum = 0;
+			foreach (string tPart in new[] { "Spa", "MakeUp", "DressUp", "Dance" })
+				tSum += int.Parse(tTotal.Find("UI - Label - Score" + tPart).GetComponent<UILabel>().text);
+			Assert.Equal(tSum, int.Parse(tTotal.Find("UI - Label - ScoreTotal").GetComponent<UILabel>().text));
+			tFound |= tTotal.Find("UI - Label - ScoreDance").GetComponent<UILabel>().text == tDanceScore.ToString();
+		}
+		Assert.True(tFound);
+
+		Until(() => Active("UI Panel - Popup DanceContinue_01") || Active("UI Panel - Popup DanceContinue"), "final menu shown", 600);
+		Assert.False(Active("UI - GameObject - ScoreTotal - NO1(Clone)"));
+		Click(GameButtonId.Dance_Map);
+		Until(() => UnityEngine.Object.FindObjectOfType<GameMapSceneManager>() != null && Scene == null, "back on the map");
 	}
 }

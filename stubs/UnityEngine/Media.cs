@@ -47,7 +47,7 @@ namespace UnityEngine
 			if (!mPlaying || mPaused) return;
 			mTime += dt;
 			if (mTime < clip.length) return;
-			if (loop && clip.length > 0f) mTime %= clip.length;
+			if (loop) mTime = clip.length > 0f ? mTime % clip.length : 0f;
 			else { mPlaying = false; mTime = 0f; }
 		}
 	}
@@ -56,6 +56,15 @@ namespace UnityEngine
 	{
 		public float length { get; set; }
 		public WrapMode wrapMode { get; set; }
+		public AnimationEvent[] events = new AnimationEvent[0];
+	}
+
+	// a clip's event: the animated object gets SendMessage(functionName) when the clip passes time
+	[Serializable]
+	public class AnimationEvent
+	{
+		public string functionName;
+		public float time;
 	}
 
 	public class AnimationState
@@ -126,10 +135,13 @@ namespace UnityEngine
 
 		void ITicking.Tick()
 		{
-			foreach (AnimationState s in States.Values)
+			foreach (AnimationState s in new List<AnimationState>(States.Values))
 			{
 				if (!s.mPlaying) continue;
+				float before = s.time;
 				s.time += Time.deltaTime * s.speed;
+				foreach (AnimationEvent e in s.clip.events)
+					if (e.time > Math.Min(before, s.time) && e.time <= Math.Max(before, s.time)) gameObject.SendMessage(e.functionName, SendMessageOptions.DontRequireReceiver);
 				WrapMode mode = s.wrapMode == WrapMode.Default ? wrapMode : s.wrapMode;
 				bool ended = s.speed >= 0f ? s.time >= s.length : s.time <= 0f;
 				if (ended && (mode == WrapMode.Once || mode == WrapMode.Default)) { s.mPlaying = false; s.time = 0f; }

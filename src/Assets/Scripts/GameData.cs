@@ -70,7 +70,7 @@ public class GameData
 	private static readonly Dictionary<GameDressMainCategory, GameDressSubCategory[]> mDressSubCategories = new Dictionary<GameDressMainCategory, GameDressSubCategory[]>
 	{
 		{ GameDressMainCategory.Dressup, new GameDressSubCategory[] { GameDressSubCategory.Hair, GameDressSubCategory.Dress, GameDressSubCategory.Suit, GameDressSubCategory.Stick } },
-		{ GameDressMainCategory.Makeup, new GameDressSubCategory[] { GameDressSubCategory.skin, GameDressSubCategory.lip_gloss, GameDressSubCategory.cheek,
+		{ GameDressMainCategory.Makeup, new GameDressSubCategory[] { GameDressSubCategory.lip_gloss, GameDressSubCategory.cheek,
 			GameDressSubCategory.eyeshadow, GameDressSubCategory.lipstick, GameDressSubCategory.eyeliner, GameDressSubCategory.facepainting,
 			GameDressSubCategory.eyelash, GameDressSubCategory.eyecolor } },
 		{ GameDressMainCategory.Spa, new GameDressSubCategory[] { GameDressSubCategory.cleanser, GameDressSubCategory.corneum, GameDressSubCategory.mask,

@@ -16,10 +16,11 @@ namespace RenreRia.GlobalCommon
 		// like NGUITools.AddChild: the copy sits under the parent at its origin, on the parent's layer
 		public static GameObject AddChild(GameObject pParent, string pName, GameObject pPrefab)
 		{
-			if (pPrefab == null)
+			if (pPrefab == null && string.IsNullOrEmpty(pName))
 				return null;
 
-			GameObject tChild = Object.Instantiate(pPrefab) as GameObject;
+			// a name without a prefab gives a new empty child
+			GameObject tChild = (pPrefab != null) ? Object.Instantiate(pPrefab) as GameObject : new GameObject();
 			if (!string.IsNullOrEmpty(pName))
 				tChild.name = pName;
 

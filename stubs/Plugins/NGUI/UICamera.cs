@@ -83,7 +83,8 @@ public class UICamera : MonoBehaviour
 		return true;
 	}
 
-	public static bool Drag(GameObject pTarget, Vector2 pDelta, int pSteps)
+	// pFramesPerStep: frames the finger rests after each step (a drag spans frames, as a player's does)
+	public static bool Drag(GameObject pTarget, Vector2 pDelta, int pSteps, int pFramesPerStep = 0)
 	{
 		if (!Begin(pTarget))
 			return false;
@@ -98,6 +99,7 @@ public class UICamera : MonoBehaviour
 			currentTouch.totalDelta += tStep;
 			currentTouch.pos += tStep;
 			Send(pTarget, "OnDrag", tStep);
+			EngineHost.RunFrames(pFramesPerStep);
 		}
 		Send(pTarget, "OnDragEnd", null);
 		currentTouch.pressed = null;

@@ -4,7 +4,8 @@ using UnityEngine;
 
 namespace RenreRia.MakeupSalon
 {
-	// Paints on canvas layers over a copy of the target's texture. Each layer keeps a colour and a
+	// Paints on canvas layers over the target's texture, in place (as the makeup scene keeps the made-up
+	// texture to show it again later). Each layer keeps a colour and a
 	// coverage (alpha) per pixel; the shown texture is the original pixels with the layers over them
 	// in layer id order, so erasing coverage brings the original pixels back.
 	public class TallenorMakeupPaintKit
@@ -24,7 +25,7 @@ namespace RenreRia.MakeupSalon
 			mHeight		= (tSource != null) ? tSource.height : cBlankCanvasSize;
 			mOriginPixels	= (tSource != null) ? tSource.GetPixels32() : new Color32[mWidth * mHeight];
 
-			mCanvas		= new Texture2D(mWidth, mHeight, TextureFormat.RGBA32, false);
+			mCanvas		= (tSource != null) ? tSource : new Texture2D(mWidth, mHeight, TextureFormat.RGBA32, false);
 			mDirtyMinX	= 0;
 			mDirtyMinY	= 0;
 			mDirtyMaxX	= mWidth - 1;

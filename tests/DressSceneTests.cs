@@ -1,0 +1,225 @@
+using System;
+using System.IO;
+using System.Reflection;
+using RenreRia.DressOrganization;
+using UnityEngine;
+using Xunit;
+
+// The dress scene, reached as a player does: start, main menu, map, Map_Dressup.
+public class DressSceneTests
+{
+	static TallenorDressController Dress
+	{
+		get { return TallenorDressController.SharedController; }
+	}
+
+	static string Run(params string[] pCommands)
+	{
+		string tResult = "";
+		foreach (string tCommand in pCommands)
+		{
+			tResult = GameHost.Execute(tCommand);
+			Assert.DoesNotContain("no active object", tResult);
+		}
+		return tResult;
+	}
+
+	// pPrefs: key, value pairs of the player's record before the game starts
+	static void EnterDress(params string[] pPrefs)
+	{
+		GameHost.Start(Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
+		PlayerPrefs.SetInt("isFristOpenGame", 1);
+		for (int i = 0; i < pPrefs.Length; i += 2)
+			PlayerPrefs.SetString(pPrefs[i], pPrefs[i + 1]);
+		// the score manager keeps the dress controller of the first world it saw (requests-host.md)
+		typeof(GameScoreManager).GetField("mSharedInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		Run("frames 300", "click Main_Start", "frames 300");
+		GameObject tRoot = GameObject.FindWithTag("Scene_Character_Root");
+		if (tRoot.GetComponent<WindowAutoYaw>() == null)
+			tRoot.AddComponent<WindowAutoYaw>().uiCamera = Camera.main;
+		if (tRoot.GetComponent<CapsuleCollider>() == null)
+			tRoot.AddComponent<CapsuleCollider>();
+		Run("click Map_Dressup", "frames 300");
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<GameDressSceneManager>());
+	}
+
+	// the category buttons share one name: the click goes to the one showing that category
+	static void ClickCategory(string pName)
+	{
+		foreach (GameUIDressCategoryFrameSpriteButton tButton in UnityEngine.Object.FindObjectsOfType<GameUIDressCategoryFrameSpriteButton>())
+			if (tButton.ItemData.Name == pName)
+				Assert.True(UICamera.Click(tButton.gameObject));
+		Run("frames 60");
+	}
+
+	static string DressedIn(string pCategory)
+	{
+		foreach (string tKey in Dress.mDressedSytleItemLinkedRenderers.Keys)
+			if (Dress.CurrStyleItemData(tKey).StyleItemInfo.category == pCategory)
+				return tKey;
+		return null;
+	}
+
+	static GameUIDressIconSpriteButton Icon(string pName)
+	{
+		return GameObject.Find(pName).GetComponent<GameUIDressIconSpriteButton>();
+	}
+
+	static GameUIDressCategoryFrameSpriteButton SelectedCategory()
+	{
+		foreach (GameUIDressCategoryFrameSpriteButton tButton in UnityEngine.Object.FindObjectsOfType<GameUIDressCategoryFrameSpriteButton>())
+			if (tButton.Selected)
+				return tButton;
+		return null;
+	}
+
+	[Fact]
+	public void OpenCategoryAndTapIcon_DressesTheItem_ClearRemovesIt()
+	{
+		EnterDress();
+		Assert.Equal("hair", SelectedCategory().ItemData.Name);
+
+		ClickCategory("stick");
+		Assert.Equal("stick", SelectedCategory().ItemData.Name);
+		Assert.NotNull(GameObject.Find("__Clear"));
+		Run("click _stick_01", "frames 60");
+		Assert.True(Dress.StyleItemIsDressed("stick_01"));
+		Assert.Equal(GameObject.FindWithTag("Player").transform, Dress.mDressedSytleItemLinkedRenderers["stick_01"].transform.parent);
+		Assert.True(Icon("_stick_01").Selected);
+
+		Run("click __Clear", "frames 60");
+		Assert.False(Dress.StyleItemIsDressed("stick_01"));
+		Assert.False(Icon("_stick_01").Selected);
+	}
+
+	[Fact]
+	public void TapAnotherInSameSlot_Replaces_TapAgain_BringsBackTheBasicOne()
+	{
+		EnterDress();
+		string tBasicHair = DressedIn("hair");
+		string tOtherHair = tBasicHair == "hair_01" ? "hair_02" : "hair_01";
+
+		Run("click _" + tOtherHair, "frames 60");
+		Assert.Equal(tOtherHair, DressedIn("hair"));
+		Assert.False(Dress.StyleItemIsDressed(tBasicHair));
+		Assert.True(Icon("_" + tOtherHair).Selected);
+		Assert.False(Icon("_" + tBasicHair).Selected);
+
+		Run("click _" + tOtherHair, "frames 60");
+		Assert.Equal(tBasicHair, DressedIn("hair"));
+	}
+
+	[Fact]
+	public void LockedItem_AdReportsNoAd_StaysLocked()
+	{
+		EnterDress();
+		GameUIDressIconSpriteButton tIcon = Icon("_hair_03");
+		Assert.True(tIcon.Locked);
+		// TallenorAdRewardController.IsAdReady always answers true: the icon offers the reward ad, not the store
+		Assert.True(tIcon.IsGetFreeShowed);
+
+		Run("click _hair_03", "frames 60");
+		Assert.True(tIcon.Locked);
+		Assert.False(Dress.StyleItemIsDressed("hair_03"));
+		Assert.False(PlayerPrefs.HasKey("hair_03"));
+		Assert.Null(GameObject.Find("common_mini_store(Clone)"));
+	}
+
+	[Fact]
+	public void FullSuit_RaisesScoreByItsSuitScore_AndPlaysSuitEffect()
+	{
+		EnterDress();
+		int tBefore = GameScoreManager.SharedScore.SceneScore(GameSceneNames.DressUp);
+		Assert.Equal(5 + 10, tBefore);
+
+		ClickCategory("suit");
+		Assert.True(Icon("_suit_princess").Locked);
+		Run("click _suit_sweet", "frames 30");
+		Assert.Equal("dress_02", DressedIn("dress"));
+		Assert.Equal("hair_04", DressedIn("hair"));
+		Assert.Equal(5 + 10 + 15, GameScoreManager.SharedScore.SceneScore(GameSceneNames.DressUp));
+		Assert.True(GameObject.FindWithTag("Scene_Character_ParticleEffect").GetComponent<ParticleSystem>().isPlaying);
+	}
+
+	[Fact]
+	public void ColorSlider_TintsTheDressedHair_HiddenForTheDress()
+	{
+		EnterDress();
+		string tHair = DressedIn("hair");
+		GameObject tSlider = GameObject.Find("ColorSlider");
+		Assert.NotNull(tSlider);
+
+		// what the slider does while the player drags its thumb halfway
+		Assert.True(UICamera.Press(tSlider, true));
+		tSlider.GetComponent<UISlider>().value = 0.5f;
+		Assert.True(UICamera.Press(tSlider, false));
+		Run("frames 5");
+		Color tColor = Dress.mDressedSytleItemLinkedRenderers[tHair].material.GetColor("_Graycolor");
+		Assert.Equal(0.765f, tColor.r, 3);
+		Assert.Equal(0.51f, tColor.g, 3);
+		Assert.Equal(0.315f, tColor.b, 3);
+
+		ClickCategory("dress");
+		Assert.Null(GameObject.Find("ColorSlider"));
+	}
+
+	[Fact]
+	public void MapButton_LeavesWithCrossPromo_AndRecordsPopularValues()
+	{
+		EnterDress();
+		GameObject tCrossPromo = GameObject.Find("CpButton(Clone)");
+		Transform tButton = tCrossPromo.transform.Find("CrossPromoButton");
+		Assert.False(tButton.gameObject.activeSelf);
+		Assert.Equal(GameObject.Find("background(Clone)/follower").transform.position, tButton.position);
+
+		Run("click Button_Map", "frames 300", "pause");
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<GameMapSceneManager>());
+		Assert.Null(UnityEngine.Object.FindObjectOfType<GameDressSceneManager>());
+		Assert.Null(GameObject.Find("CpButton(Clone)"));
+		string tPopular = PlayerPrefs.GetString("record_popular_values");
+		Assert.Contains("Dress/hair=1", tPopular);
+		Assert.Contains("Dress/dress=1", tPopular);
+	}
+
+	[Fact]
+	public void NextButton_GoesOnToMakeup_BackKeyToMap()
+	{
+		EnterDress();
+		Run("back", "frames 300");
+		Assert.Equal(GameSceneId.Map, GameMainController.SharedController.CurSceneId);
+
+		Run("click Map_Dressup", "frames 300", "click Button_Next", "frames 300");
+		Assert.Equal(GameSceneId.MakeUp, GameMainController.SharedController.CurSceneId);
+		Assert.Null(UnityEngine.Object.FindObjectOfType<GameDressSceneManager>());
+	}
+
+	[Fact]
+	public void BoughtPack_ShowsNewFlag_ClearedWhenDressed()
+	{
+		// the Dresses product bought, hair_03 (item 4 of style_basic) flagged new
+		EnterDress("record_purchased_products", "spasalon.dresses", "new_unlock_flag_style_basic", Convert.ToBase64String(new byte[] { 1 << 4 }));
+		GameUIDressIconSpriteButton tIcon = Icon("_hair_03");
+		Assert.False(tIcon.Locked);
+		Assert.True(tIcon.IsNew);
+
+		Run("click _hair_03", "frames 60");
+		Assert.True(Dress.StyleItemIsDressed("hair_03"));
+		Assert.False(tIcon.newTarget.gameObject.activeSelf);
+		Assert.Equal(Convert.ToBase64String(new byte[] { 0 }), PlayerPrefs.GetString("new_unlock_flag_style_basic"));
+	}
+
+	[Fact]
+	public void RewardRecord_UnlocksItsItem()
+	{
+		EnterDress();
+		Run("click Button_Map", "frames 300");
+		// a reward earned earlier is kept under the model item's name
+		PlayerPrefs.SetInt("hair_03", 1);
+		Run("click Map_Dressup", "frames 300");
+		GameUIDressIconSpriteButton tIcon = Icon("_hair_03");
+		Assert.False(tIcon.Locked);
+		Assert.False(tIcon.lockTarget.gameObject.activeSelf);
+		Run("click _hair_03", "frames 60");
+		Assert.True(Dress.StyleItemIsDressed("hair_03"));
+	}
+}
