@@ -13,6 +13,8 @@ public static class GameHost
 	public static void Start(string pPersistentDataPath)
 	{
 		EngineHost.Reset(pPersistentDataPath);
+		// the ad index server (Localization "url_ad_index") is a local folder
+		EngineHost.UrlMap["https://ads.tallenor.example/"] = System.IO.Path.Combine(Application.streamingAssetsPath, "AdIndex");
 		EngineHost.RegisterLevel(0, "Splash", BuildSplash);
 		EngineHost.RegisterLevel(1, "Game", BuildGame);
 		Application.LoadLevel(0);
@@ -28,6 +30,9 @@ public static class GameHost
 		return tGo;
 	}
 
+	// the character's animation clips (the names GameData's animation datas play)
+	const string PlayerClips = "idle_dress idle_dress_01 idle_dress_02 idle_stick idle_stick_01 idle_makeup idle_makeup_01 idle_spa_eye idle_photo pose_photo_01 pose_photo_02 pose_photo_03 idle_dance idle_dance_01 spa_bow spa_rebow spa_lookup spa_relookup spa_close_eyes spa_open_eyes spa_close_eyes_steam spa_open_eyes_steam spa_pain spa_smell makeup_left_right stick_appear stick_disappear dance_entrance_01 dance_entrance_02 dance_entrance_03";
+
 	static void BuildSplash()
 	{
 		GameObject tSplash = Add("Splash", null, null, typeof(TallenorGlobalSplash));
@@ -42,11 +47,16 @@ public static class GameHost
 		Add("UI_Root", "UI_Root", null);
 
 		Transform tScene = Add("Scene_Root", "Scene_Root", null).transform;
-		Add("Main Camera", "MainCamera", tScene, typeof(Camera));
+		Transform tCamera = Add("Main Camera", "MainCamera", tScene, typeof(Camera)).transform;
+		Add("Scene_Prop_Root", "Scene_Prop_Root", tCamera).transform.localPosition = new Vector3(0f, 0f, 1f);
+		Add("Scene_Nozzle_Root", "Scene_Nozzle_Root", tCamera).transform.localPosition = new Vector3(0f, 0f, 1f);
 		Add("Scene_Content_Root", "Scene_Content_Root", tScene);
 		Add("Scene_Background_Root", "Scene_Background_Root", tScene, typeof(BoxCollider));
 		Transform tCharacterRoot = Add("Scene_Character_Root", "Scene_Character_Root", tScene).transform;
 		Transform tPlayer = Add("Player", "Player", tCharacterRoot, typeof(Animation)).transform;
+		Animation tPlayerAnimation = tPlayer.GetComponent<Animation>();
+		foreach (string tClip in PlayerClips.Split(' '))
+			tPlayerAnimation.AddClip(new AnimationClip { name = tClip, length = 1f }, tClip);
 		Add("doll Pelvis", null, Add("doll", null, tPlayer).transform);
 		Add("Scene_Character_ParticleEffect", "Scene_Character_ParticleEffect", tScene, typeof(ParticleSystem)).GetComponent<ParticleSystem>().Stop();
 
@@ -54,7 +64,7 @@ public static class GameHost
 		foreach (string tType in Enum.GetNames(typeof(TallenorGestureType)))
 			if (tType != "None")
 				Add(tType, null, tGestures, typeof(UISprite)).GetComponent<UISprite>().spriteName = "icon_gesture_" + tType.ToLower();
-		Add("MoreApps_AppShelf", "MoreApps_AppShelf", tScreen);
+		TallenorGlobalDefs.AddChild(Add("MoreApps_AppShelf", "MoreApps_AppShelf", tScreen), "Texture_MoreApp", Resources.Load("common_app_shelf") as GameObject);
 
 		GameObject tMain = Add("GameMainController", null, null, typeof(AudioSource), typeof(GameStoreController), typeof(TallenorDressController), typeof(GameMainController));
 		tMain.GetComponent<AudioSource>().playOnAwake = false;
@@ -73,7 +83,7 @@ public static class GameHost
 				return "frame " + Time.frameCount;
 			case "click":
 				string tName = pCommandLine.Trim().Substring(5).Trim();
-				GameObject tTarget = GameObject.Find(tName);
+				GameObject tTarget = GameObject.Find(tName) ?? FindBySprite(tName);
 				if (tTarget == null)
 					return "no active object " + tName;
 				bool tClicked = UICamera.Click(tTarget);
@@ -113,6 +123,17 @@ public static class GameHost
 				return "quit";
 		}
 		return "unknown command: " + tArgs[0];
+	}
+
+	// a button shown by its sprite: the nearest object with a collider above an active sprite of that name
+	static GameObject FindBySprite(string pSpriteName)
+	{
+		foreach (UISprite tSprite in UnityEngine.Object.FindObjectsOfType<UISprite>())
+			if (tSprite.spriteName == pSpriteName && tSprite.gameObject.activeInHierarchy)
+				for (Transform tTrans = tSprite.transform; tTrans != null; tTrans = tTrans.parent)
+					if (tTrans.GetComponent<Collider>() != null)
+						return tTrans.gameObject;
+		return null;
 	}
 
 	static Vector2 Point(string[] pArgs, int pIndex)
