@@ -83,16 +83,24 @@ public class DressTests
 	{
 		PrepareBasicDress();
 		// the score manager keeps the controller it first saw; this world has a new one
-		typeof(GameScoreManager).GetField("mSharedInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		FieldInfo tField = typeof(GameScoreManager).GetField("mSharedInstance", BindingFlags.NonPublic | BindingFlags.Static);
+		tField.SetValue(null, null);
 		GameScoreManager tScore = GameScoreManager.SharedScore;
 
-		Add("dress_02", "hair_04");
-		Assert.True(mController.CurrStyleItemData("dress_02").linkedSuitDatas[0].AllItemIsDressed);
-		Assert.Equal(10 + 5 + 15, tScore.SceneScore(GameSceneNames.DressUp));
+		try
+		{
+			Add("dress_02", "hair_04");
+			Assert.True(mController.CurrStyleItemData("dress_02").linkedSuitDatas[0].AllItemIsDressed);
+			Assert.Equal(10 + 5 + 15, tScore.SceneScore(GameSceneNames.DressUp));
 
-		mController.PrepareRemoveStyleItem("hair_04", mController.CurrStyleItemData("hair_04"));
-		mController.UpdateStyleItems(false, false, true);
-		Assert.False(mController.CurrStyleItemData("dress_02").linkedSuitDatas[0].AllItemIsDressed);
-		Assert.Equal(10 + 5, tScore.SceneScore(GameSceneNames.DressUp));
+			mController.PrepareRemoveStyleItem("hair_04", mController.CurrStyleItemData("hair_04"));
+			mController.UpdateStyleItems(false, false, true);
+			Assert.False(mController.CurrStyleItemData("dress_02").linkedSuitDatas[0].AllItemIsDressed);
+			Assert.Equal(10 + 5, tScore.SceneScore(GameSceneNames.DressUp));
+		}
+		finally
+		{
+			tField.SetValue(null, null);
+		}
 	}
 }

@@ -82,6 +82,25 @@ public class GameDataTests
 	}
 
 	[Fact]
+	public void PluginManager_ParentalGateRefusedOnCancel_BackKeyBelongsToIndicator()
+	{
+		TestEngine.Fresh();
+		GamePluginManager tPlugins = GamePluginManager.ShareManager;
+		List<bool> tAnswers = new List<bool>();
+		TestEngine.RunUntil(TestEngine.Start(tPlugins.ShowParentalGate(b => tAnswers.Add(b))), "parental gate ends");
+		Assert.Equal(new[] { false }, tAnswers);
+
+		EngineHost.PressKey(KeyCode.Escape);
+		EngineHost.RunFrames(1);
+		Assert.True(tPlugins.BackKeyIsTouched);
+		tPlugins.StartActivityIndicator("wait");
+		Assert.False(tPlugins.BackKeyIsTouched);
+		tPlugins.StopActivityIndicator();
+		EngineHost.RunFrames(1);
+		Assert.False(tPlugins.BackKeyIsTouched);
+	}
+
+	[Fact]
 	public void SpriteIDButton_ClickReachesHandlerWithItsId_PressSwitchesSprite()
 	{
 		TestEngine.Fresh();
