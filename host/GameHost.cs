@@ -17,6 +17,9 @@ public static class GameHost
 		EngineHost.UrlMap["https://ads.tallenor.example/"] = System.IO.Path.Combine(Application.streamingAssetsPath, "AdIndex");
 		EngineHost.RegisterLevel(0, "Splash", BuildSplash);
 		EngineHost.RegisterLevel(1, "Game", BuildGame);
+		// the dance stage (GameDanceSceneManager loads it by name) and the empty level it leaves to
+		EngineHost.RegisterLevel(2, "Dance", () => UnityEngine.Object.Instantiate(Resources.Load("level_dance")));
+		EngineHost.RegisterLevel(3, "Empty", () => { });
 		Application.LoadLevel(0);
 	}
 
@@ -31,7 +34,7 @@ public static class GameHost
 	}
 
 	// the character's animation clips (the names GameData's animation datas play)
-	const string PlayerClips = "idle_dress idle_dress_01 idle_dress_02 idle_stick idle_stick_01 idle_makeup idle_makeup_01 idle_spa_eye idle_photo pose_photo_01 pose_photo_02 pose_photo_03 idle_dance idle_dance_01 spa_bow spa_rebow spa_lookup spa_relookup spa_close_eyes spa_open_eyes spa_close_eyes_steam spa_open_eyes_steam spa_pain spa_smell makeup_left_right stick_appear stick_disappear dance_entrance_01 dance_entrance_02 dance_entrance_03";
+	const string PlayerClips = "idle_dress idle_dress_01 idle_dress_02 idle_stick idle_stick_01 idle_makeup idle_makeup_01 idle_spa_eye idle_photo pose_photo_01 pose_photo_02 pose_photo_03 idle_dance idle_dance_01 spa_bow spa_rebow spa_lookup spa_relookup spa_close_eyes spa_open_eyes spa_close_eyes_steam spa_open_eyes_steam spa_pain spa_smell makeup_left_right stick_appear stick_disappear dance_entrance_01 dance_entrance_02 dance_entrance_03 dance_01 dance_02 dance_03 angery qingzhu";
 
 	static void BuildSplash()
 	{
@@ -44,19 +47,21 @@ public static class GameHost
 		Transform tScreen = Add("Screen_Root", "Screen_Root", null).transform;
 		GameObject tMask = Add("ScreenMask", null, tScreen, typeof(UITexture), typeof(BoxCollider), typeof(TallenorUIScreenMask));
 		tMask.GetComponent<TallenorUIScreenMask>().fadeCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
-		Add("UI_Root", "UI_Root", null);
+		Add("UI_Root", "UI_Root", null, typeof(Camera));
 
 		Transform tScene = Add("Scene_Root", "Scene_Root", null).transform;
-		Transform tCamera = Add("Main Camera", "MainCamera", tScene, typeof(Camera)).transform;
-		Add("Scene_Prop_Root", "Scene_Prop_Root", tCamera).transform.localPosition = new Vector3(0f, 0f, 1f);
-		Add("Scene_Nozzle_Root", "Scene_Nozzle_Root", tCamera).transform.localPosition = new Vector3(0f, 0f, 1f);
+		Camera tCamera = Add("Main Camera", "MainCamera", tScene, typeof(Camera)).GetComponent<Camera>();
+		tCamera.transform.localPosition = new Vector3(0f, 0f, -10f);
+		Add("Scene_Prop_Root", "Scene_Prop_Root", tScene);
+		Add("Scene_Nozzle_Root", "Scene_Nozzle_Root", tScene).transform.localPosition = new Vector3(-0.3f, 0f, 0f);
 		Add("Scene_Content_Root", "Scene_Content_Root", tScene);
 		Add("Scene_Background_Root", "Scene_Background_Root", tScene, typeof(BoxCollider));
-		Transform tCharacterRoot = Add("Scene_Character_Root", "Scene_Character_Root", tScene).transform;
+		Transform tCharacterRoot = Add("Scene_Character_Root", "Scene_Character_Root", tScene, typeof(WindowAutoYaw), typeof(CapsuleCollider)).transform;
+		tCharacterRoot.GetComponent<WindowAutoYaw>().uiCamera = tCamera;
 		Transform tPlayer = Add("Player", "Player", tCharacterRoot, typeof(Animation)).transform;
 		Animation tPlayerAnimation = tPlayer.GetComponent<Animation>();
 		foreach (string tClip in PlayerClips.Split(' '))
-			tPlayerAnimation.AddClip(new AnimationClip { name = tClip, length = 1f }, tClip);
+			tPlayerAnimation.AddClip(new AnimationClip { name = tClip, length = tClip.StartsWith("dance_0") ? 22f : 1f }, tClip);
 		Add("doll Pelvis", null, Add("doll", null, tPlayer).transform);
 		Add("Scene_Character_ParticleEffect", "Scene_Character_ParticleEffect", tScene, typeof(ParticleSystem)).GetComponent<ParticleSystem>().Stop();
 
@@ -66,7 +71,8 @@ public static class GameHost
 				Add(tType, null, tGestures, typeof(UISprite)).GetComponent<UISprite>().spriteName = "icon_gesture_" + tType.ToLower();
 		TallenorGlobalDefs.AddChild(Add("MoreApps_AppShelf", "MoreApps_AppShelf", tScreen), "Texture_MoreApp", Resources.Load("common_app_shelf") as GameObject);
 
-		GameObject tMain = Add("GameMainController", null, null, typeof(AudioSource), typeof(GameStoreController), typeof(TallenorDressController), typeof(GameMainController));
+		Add("GameFaceController", null, null, typeof(GameFaceController));
+		GameObject tMain = Add("GameMainController", "GameController", null, typeof(AudioSource), typeof(GameStoreController), typeof(TallenorDressController), typeof(GameMainController));
 		tMain.GetComponent<AudioSource>().playOnAwake = false;
 		Add("FingerGestures", null, tMain.transform, typeof(FingerGestures));
 	}

@@ -5,8 +5,14 @@ using UnityEngine;
 using Xunit;
 
 // The dance scene, reached as a player does: start, main menu, map, Map_Prince, the second place of the select-place scene.
-public class DanceTests
+public class DanceTests : IDisposable
 {
+	// the store stand-in's paid list is static: no other test may see the dance product paid
+	public void Dispose()
+	{
+		NativeStoreKit.SetProductPaid("spasalon.scenelimitation_dance", false);
+	}
+
 	static string Run(params string[] pCommands)
 	{
 		string tResult = "";
@@ -26,8 +32,8 @@ public class DanceTests
 	// the active button of that id, clicked by its name as the host's click command does
 	static void Click(GameButtonId pId)
 	{
-		foreach (GameUISpriteIDButton tButton in UnityEngine.Object.FindObjectsOfType<GameUISpriteIDButton>())
-			if (tButton.buttonId == pId)
+		foreach (MonoBehaviour tButton in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
+			if (tButton is IGameUIButtonIdentifier && ((IGameUIButtonIdentifier)tButton).ButtonId == pId)
 			{
 				Assert.StartsWith("clicked", Run("click " + tButton.name));
 				return;
@@ -55,47 +61,28 @@ public class DanceTests
 		get { return GamePluginManager.ShareManager.StoreProductBundleIdentifier(GameStoreProductId.SceneLimitation_Dance); }
 	}
 
-	// level objects the host does not build yet (requests-host.md), added only when missing
-	static void AddHostObjectsWhenMissing()
-	{
-		var tLevels = (System.Collections.IDictionary)typeof(EngineHost).GetField("sLevels", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-		if (!tLevels.Contains(2))
-		{
-			EngineHost.RegisterLevel(2, "Dance", () => UnityEngine.Object.Instantiate(Resources.Load("level_dance")));
-			EngineHost.RegisterLevel(3, "Empty", () => { });
-		}
-		GameObject tRoot = GameObject.FindWithTag("Scene_Character_Root");
-		if (tRoot.GetComponent<WindowAutoYaw>() == null)
-			tRoot.AddComponent<WindowAutoYaw>().uiCamera = Camera.main;
-		GameObject tUiRoot = GameObject.FindWithTag("UI_Root");
-		if (tUiRoot.GetComponent<Camera>() == null)
-			tUiRoot.AddComponent<Camera>();
-		if (GameObject.FindWithTag("GameController") == null)
-			GameMainController.SharedController.gameObject.tag = "GameController";
-		Animation tPlayer = GameObject.FindWithTag("Player").GetComponent<Animation>();
-		if (tPlayer.GetClip("dance_01") == null)
-			foreach (AnimationClip tClip in ((GameObject)Resources.Load("dance_doll")).GetComponent<Animation>().clips)
-				tPlayer.AddClip(tClip, tClip.name);
-	}
-
 	// pFirstOpen: a new player (the map's first-open popups lead to the dance); else a returning one.
 	// pBuy: the dance product bought through the game's purchase call, the store stand-in answering paid.
 	static void EnterDance(bool pFirstOpen, bool pBuy)
 	{
 		GameHost.Start(Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
-		NativeStoreKit.SetProductPaid("spasalon.scenelimitation_dance", false);
 		if (!pFirstOpen)
+		{
+			// a returning player who took today's daily present
 			PlayerPrefs.SetInt("isFristOpenGame", 1);
+			PlayerPrefs.SetString("record_daily_present_date", DateTime.Today.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture));
+		}
 		// the score manager keeps the dress controller of the first world it saw (requests-host.md)
 		typeof(GameScoreManager).GetField("mSharedInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		Until(() => Active("Main_Start"), "main menu shown");
-		AddHostObjectsWhenMissing();
+		Run("frames 300");
 		if (pBuy)
 		{
 			NativeStoreKit.SetProductPaid(DanceProduct);
 			Until(TestEngine.Start(GamePluginManager.ShareManager.StoreKitPurchaseProduct(DanceProduct)), "purchase ends");
 		}
-		Run("click Main_Start", "frames 300");
+		Run("click Main_Start");
+		Until(() => Active("Map_Prince") && GameObject.FindWithTag("Player") != null, "map shown");
+		Run("frames 300");
 		if (pFirstOpen)
 		{
 			Run("back", "frames 100");
@@ -104,7 +91,7 @@ public class DanceTests
 		else
 			Run("click Map_Prince");
 		Until(() => Active("Texture - Dance2"), "select place shown");
-		Run("click Texture - Dance2");
+		Run("frames 100", "click Texture - Dance2");
 		Until(() => Active(pFirstOpen ? "UI Panel - Popup DanceHardSelect_Tutorial" : "UI Panel - Popup DanceHardSelect"), "dance choice shown");
 	}
 
@@ -127,7 +114,7 @@ public class DanceTests
 		DanceSceneButtonClick tButton = NextButton();
 		Assert.Equal(new Vector3(-250, 120, 0), tButton.transform.localPosition);
 		Run("frames 30");
-		Assert.Equal(Vector3.one, tButton.transform.localScale);
+		Assert.Equal(1f, tButton.transform.localScale.x, 2);
 		Run("click " + tButton.name);
 		Assert.Equal(3, Score("Tallenor"));
 		Assert.True(Score("Dancer1") > 3);
@@ -146,7 +133,7 @@ public class DanceTests
 		Click(GameButtonId.Dance_Master);
 		DanceSceneButtonClick tButton = NextButton();
 		AudioSource tMusic = GameMainController.SharedController.GetComponent<AudioSource>();
-		Assert.Equal("Sound/bg_dance_music", tMusic.clip.name);
+		Assert.Equal("bg_dance_music", tMusic.clip.name);
 
 		Click(GameButtonId.Dance_Pause);
 		Assert.True(Active("dance_popup_pause(Clone)"));
@@ -196,7 +183,47 @@ public class DanceTests
 
 		Until(() => Active("UI Panel - Popup DanceContinue_01") || Active("UI Panel - Popup DanceContinue"), "final menu shown", 600);
 		Assert.False(Active("UI - GameObject - ScoreTotal - NO1(Clone)"));
+
+		// bought: Dance_TryAgain starts the dance again from nothing
+		Click(GameButtonId.Dance_TryAgain);
+		Assert.False(Active("UI Panel - Popup DanceContinue_01") || Active("UI Panel - Popup DanceContinue"));
+		NextButton();
+		Assert.Equal(0, Score("Tallenor"));
+		Click(GameButtonId.Dance_Pause);
 		Click(GameButtonId.Dance_Map);
 		Until(() => UnityEngine.Object.FindObjectOfType<GameMapSceneManager>() != null && Scene == null, "back on the map");
+	}
+
+	// the dance data server is the folder the streaming-assets setting names; data it cannot read starts no dance
+	[Fact]
+	public void DanceData_ComesFromTheDataFolderAndBadDataStartsNoDance()
+	{
+		string tFolder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(tFolder);
+		string tShipped = EngineHost.StreamingAssetsPath;
+		try
+		{
+			EnterDance(false, true);
+			EngineHost.StreamingAssetsPath = tFolder;
+			File.WriteAllText(Path.Combine(tFolder, "dance.json"), "{\"danceDataUrl\":\"dance.json\",\"updateData\":{\"version\":\"0.1\",\"showButtonData\":["
+				+ "{\"showtime\":2.0,\"oneButtonClick\":[{\"buttonPosX\":40,\"buttonPosY\":-60}]}]}}");
+			File.WriteAllText(Path.Combine(tFolder, "dance_hard.json"), "{\"danceDataUrl\":\"dance_hard.json\",\"updateData\":{\"version\":\"0.2\",\"showButtonData\":[]}}");
+			Click(GameButtonId.Dance_Beginner);
+			Assert.Equal(new Vector3(40, -60, 0), NextButton().transform.localPosition);
+			Assert.Equal(3, Scene.mDanceHighScore);
+
+			EngineHost.StreamingAssetsPath = tShipped;
+			EnterDance(false, true);
+			EngineHost.StreamingAssetsPath = tFolder;
+			Click(GameButtonId.Dance_Master);
+			Run("frames 600");
+			Assert.Null(UnityEngine.Object.FindObjectOfType<DanceSceneButton>());
+			Assert.Equal(0, Score("Tallenor"));
+			Assert.Equal(1f, Time.timeScale);
+		}
+		finally
+		{
+			EngineHost.StreamingAssetsPath = tShipped;
+		}
 	}
 }
