@@ -18,18 +18,29 @@ public class PhotoSceneTests
 	// to the map; when pBuy, the photo product is bought as the game does after a paid purchase
 	static string StartAtMap(bool pBuy, string pDir = null)
 	{
-		string tDir = pDir ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+		string tDir = pDir;
+		if (tDir == null)
+		{
+			// a returning player: the map's first-open popups were closed in an earlier game
+			tDir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+			GameHost.Start(tDir);
+			PlayerPrefs.SetInt("isFristOpenGame", 1);
+			PlayerPrefs.Save();
+		}
 		GameHost.Start(tDir);
 		TestEngine.RunUntil(() => GameObject.Find("Main_Start") != null, "main menu", 900);
 		Do("frames 60");
 		Do("click Main_Start");
 		TestEngine.RunUntil(() => GameObject.Find("Map_Photo") != null, "map", 900);
 		Do("frames 60");
+		if (GameObject.Find("Invitation_Later") != null)
+			Do("click Invitation_Later");
+		Do("frames 30");
 		if (pBuy)
 		{
 			NativeStoreKit.SetProductPaid(cPhotoProduct);
-			TestEngine.RunUntil(TestEngine.Start(GamePluginManager.ShareManager.StoreKitPurchaseProduct(cPhotoProduct)), "purchase");
-			NativeStoreKit.SetProductPaid(cPhotoProduct, false);
+			try { TestEngine.RunUntil(TestEngine.Start(GamePluginManager.ShareManager.StoreKitPurchaseProduct(cPhotoProduct)), "purchase"); }
+			finally { NativeStoreKit.SetProductPaid(cPhotoProduct, false); }
 		}
 		return tDir;
 	}
@@ -208,12 +219,27 @@ public class PhotoSceneTests
 	}
 
 	[Fact]
-	public void WithoutThePurchase_TheSceneIsLockedAndIgnoresTouches()
+	public void WithoutThePurchase_TheSceneIsLockedUntilBoughtInTheMiniStore()
 	{
 		EnterPhoto(false);
 		Do("frames 30");
+		Assert.NotNull(GameObject.Find("Common_Store"));
 		Do("click Photo_Effect");
 		Assert.False(GameObject.FindWithTag("Scene_Character_ParticleEffect").GetComponent<ParticleSystem>().isPlaying);
+
+		// bought as a player buys it: the lock's unlock button, then the product in the mini store
+		NativeStoreKit.SetProductPaid(cPhotoProduct);
+		try
+		{
+			Do("click Common_Store");
+			TestEngine.RunUntil(() => GameObject.Find("Product_Single") != null, "mini store");
+			Do("click Product_Single");
+			TestEngine.RunUntil(() => GameObject.Find("Common_Store") == null && GameObject.Find("Product_Single") == null, "unlocked");
+		}
+		finally { NativeStoreKit.SetProductPaid(cPhotoProduct, false); }
+		Do("frames 30");
+		Do("click Photo_Effect");
+		Assert.True(GameObject.FindWithTag("Scene_Character_ParticleEffect").GetComponent<ParticleSystem>().isPlaying);
 	}
 
 	// the shipped interface hides Photo_ModeSwitch and Photo_ImageAlbum; shown again, they meet a device without camera or album picture

@@ -114,8 +114,10 @@ namespace UnityEngine
 			// the game's activity answers a reward-ad request as a phone without ads: UnitySendMessage(object, "AdFinish", "false"), a frame later
 			GameObject tTarget = methodName == "rewardAd" && args.Length > 1 ? GameObject.Find(args[1] as string) : null;
 			if (tTarget != null && tTarget.GetComponent<MonoBehaviour>() != null)
-				tTarget.GetComponent<MonoBehaviour>().StartCoroutine(SendLater(tTarget, "AdFinish", "false"));
+				tTarget.GetComponent<MonoBehaviour>().StartCoroutine(SendLater(tTarget, "AdFinish", RewardAdIsWatched ? "true" : "false"));
 		}
+		// test hook: the reward ad reports that it was watched to the end
+		public static bool RewardAdIsWatched;
 		static System.Collections.IEnumerator SendLater(GameObject pTarget, string pMethod, string pValue) { yield return null; pTarget.SendMessage(pMethod, pValue); }
 		public T Call<T>(string methodName, params object[] args) { Log("Call", methodName); return Answer<T>(methodName); }
 		public void CallStatic(string methodName, params object[] args) { Log("CallStatic", methodName); }

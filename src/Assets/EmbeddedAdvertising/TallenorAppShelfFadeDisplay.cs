@@ -26,6 +26,7 @@ namespace RenreRia.EmbeddedAdvertising
                 this.mIconUITexture = this.transform.GetComponent<UITexture>();
             }
             Debug.LogWarning("注 主页，右下角，开始循环播放");
+            TallenorAppShelfIconController.InitAd(Localization.Get("url_ad_index"));
 
             StartCoroutine(DisplayGameImage());
         }
@@ -36,10 +37,12 @@ namespace RenreRia.EmbeddedAdvertising
 
         void OnEnable()
         {
+            TallenorAppShelfIconController.DisplayAdCoroutneFunc = DisplayImage;
         }
 
         void OnDisable()
         {
+            TallenorAppShelfIconController.DisplayAdCoroutneFunc = null;
         }
 
 

@@ -469,7 +469,7 @@ public class GamePhotoSceneManager : GameSceneManagerBase
         base.InitSceneGestureTypes();
         
         mValidGestureTypes |= TallenorGestureType.Down;
-        mValidGestureTypes |= TallenorGestureType.Tap | TallenorGestureType.Swipe;
+        mValidGestureTypes |= TallenorGestureType.Tap | TallenorGestureType.Swipe | TallenorGestureType.Drag | TallenorGestureType.Pinch | TallenorGestureType.TwoFingerDrag;
     }
     
     // method: init gesture maps
