@@ -101,6 +101,14 @@ public static class GameHost
 				EngineHost.SetTouches();
 				EngineHost.RunFrames(1);
 				return "tapped";
+			case "drag" when tArgs.Length > 3 && !float.TryParse(tArgs[1], NumberStyles.Float, CultureInfo.InvariantCulture, out _):
+				GameObject tDragged = GameObject.Find(tArgs[1]) ?? FindBySprite(tArgs[1]);
+				if (tDragged == null)
+					return "no active object " + tArgs[1];
+				int tSteps = tArgs.Length > 4 ? int.Parse(tArgs[4]) : 10;
+				bool tDrag = UICamera.Drag(tDragged, Point(tArgs, 2), tSteps, 1);
+				EngineHost.RunFrames(1);
+				return tDrag ? "dragged " + tDragged.name : "drag refused " + tDragged.name;
 			case "drag":
 				int tFrames = tArgs.Length > 5 ? int.Parse(tArgs[5]) : 10;
 				for (int i = 0; i <= tFrames; i++)

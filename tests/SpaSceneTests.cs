@@ -19,10 +19,11 @@ public class SpaSceneTests
 		GameHost.Execute("frames 300");
 		GameHost.Execute("click Main_Start");
 		GameHost.Execute("frames 300");
-		// level objects the spa looks up (see /work/requests-host.md), only when the start does not build them yet
-		Transform tSceneRoot = GameObject.FindWithTag("Scene_Root").transform;
-		foreach (string tTag in new[] { "Scene_Prop_Root", "Scene_Nozzle_Root" })
-			if (GameObject.FindWithTag(tTag) == null) { GameObject tGo = new GameObject(tTag); tGo.tag = tTag; tGo.transform.parent = tSceneRoot; }
+		// the daily present of a new day greets the player on the map
+		if (GameObject.Find("Invitation_Later") != null)
+			GameHost.Execute("click Invitation_Later");
+		GameHost.Execute("frames 60");
+		// the character stands at z 0: the camera looks at it from the front (see /work/requests-host.md)
 		if (Camera.main.transform.position == Vector3.zero)
 			Camera.main.transform.position = new Vector3(0, 0, -10);
 		Assert.Equal("clicked Map_SPA", GameHost.Execute("click Map_SPA"));
@@ -34,9 +35,7 @@ public class SpaSceneTests
 
 	static void ChooseCategory(string pName)
 	{
-		foreach (GameUIDressCategoryFrameSpriteButton tButton in UnityEngine.Object.FindObjectsOfType<GameUIDressCategoryFrameSpriteButton>())
-			if (tButton.ItemData.Name == pName)
-				Assert.True(UICamera.Click(tButton.gameObject));
+		Assert.StartsWith("clicked", GameHost.Execute("click category_" + pName));
 		GameHost.Execute("frames 30");
 	}
 
@@ -61,7 +60,6 @@ public class SpaSceneTests
 		Vector2 tFace = Camera.main.WorldToScreenPoint(Face.transform.TransformPoint(new Vector3(pUV.x - 0.5f, pUV.y - 0.5f, -0.5f)));
 		Vector2 tTarget = tFace - (Vector2)pProp.ItemData.resPointPos;
 		Assert.True(UICamera.Drag(pProp.gameObject, tTarget - tStart, pSteps, pFramesPerStep));
-		GameHost.Execute("frames 20");
 	}
 
 	static Color FacePixel(string pTexture, Vector2 pUV)
@@ -83,7 +81,7 @@ public class SpaSceneTests
 		Assert.True(FacePixel("_DetailTex1", tUV).a > tBefore.a);
 		Assert.True(GameObject.Find("stooge").GetComponent<Animation>().IsPlaying("spa_open_eyes"));
 		// the stooge wears the towel of the hidden "towel" category, which has no button in the panel
-		Assert.Equal("towel_01", TallenorDressController.SharedController.CurrStyleItemData("towel").StyleItemInfo.name);
+		Assert.Contains(GameObject.Find("stooge").GetComponentsInChildren<SkinnedMeshRenderer>(), r => r.name.StartsWith("towel_01"));
 		Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<GameUIDressCategoryFrameSpriteButton>(), b => b.ItemData.Name == "towel");
 	}
 
@@ -101,11 +99,15 @@ public class SpaSceneTests
 			DragProp(Prop("spa_01_pimple_01"), new Vector2(tPimples[i, 0], tPimples[i, 1]));
 			if (i == 0)
 				Assert.True(GameObject.Find("stooge").GetComponent<Animation>().IsPlaying("spa_pain"));
+			GameHost.Execute("frames 20");
 		}
 		Assert.False(tSpa.mOperationsResults["pimple"]);
 		for (int i = 0; i < 6; i++)
+		{
 			DragProp(Prop("spa_01_pimple_02"), new Vector2(tPimples[i, 0], tPimples[i, 1]));
-		GameHost.Execute("frames 60");
+			GameHost.Execute("frames 20");
+		}
+		GameHost.Execute("frames 40");
 
 		Assert.True(tSpa.mOperationsResults["pimple"]);
 		Assert.NotEqual(tBefore, FacePixel(null, tFirst));
@@ -120,9 +122,11 @@ public class SpaSceneTests
 
 		// one second over the face: the ring (3 s) is not through
 		DragProp(Prop("spa_01_steam_01"), new Vector2(0.5f, 0.5f), 1, 30);
+		GameHost.Execute("frames 20");
 		Assert.False(tSpa.mOperationsResults["steam"]);
 
 		DragProp(Prop("spa_01_steam_01"), new Vector2(0.5f, 0.5f), 1, 100);
+		GameHost.Execute("frames 20");
 		Assert.True(tSpa.mOperationsResults["steam"]);
 	}
 
@@ -132,6 +136,7 @@ public class SpaSceneTests
 		GameSpaSceneManager tSpa = EnterSpa();
 		ChooseCategory("steam");
 		DragProp(Prop("spa_01_steam_01"), new Vector2(0.5f, 0.5f), 1, 100);
+		GameHost.Execute("frames 40");
 
 		Assert.Equal("clicked Common_Next", GameHost.Execute("click Common_Next"));
 		GameHost.Execute("frames 400");

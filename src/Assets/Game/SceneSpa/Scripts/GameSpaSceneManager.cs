@@ -2304,7 +2304,6 @@ public class GameSpaSceneManager : GameSceneManagerBase
 			mCurrUIPlayTween = tDress.GetComponentInChildren<UIPlayTween>();
 		}
 		iTween.MoveTo(mNozzleRes, iTween.Hash("position", new Vector3(-0.3f, 0.0f, 0.0f), "movetopath", false, "islocal", true, "time", 0.5f));
-		StartCoroutine(OnSomeOperationFinished());
 
 		var tKeys = new List<string>();
 		tKeys.AddRange(mOperationsResults.Keys);
@@ -2316,6 +2315,7 @@ public class GameSpaSceneManager : GameSceneManagerBase
 				break;
 			}
 		}
+		StartCoroutine(OnSomeOperationFinished());
 
 	}
 
