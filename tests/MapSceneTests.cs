@@ -308,7 +308,7 @@ public class MapSceneTests
 	}
 
 	[Fact]
-	public void SelectPlace_PressHighlightsAPlace_SecondLeadsToTheDance_MapAndBackReturn()
+	public void SelectPlace_PressHighlightsAPlace_FirstLeadsToTheSecondDance_MapAndBackReturn()
 	{
 		StartToMap(false, () => PlayerPrefs.SetString("record_released_scenes", "SelectPlace|Dance|Dance_02"));
 		Run("click Map_Prince");
@@ -331,7 +331,8 @@ public class MapSceneTests
 		UntilScene(GameSceneId.Map);
 		Run("click Map_Prince");
 		UntilScene(GameSceneId.SelectPlace);
-		Run("click Texture - Dance2");
+		Run("click Texture - Dance1");
+		UntilScene(GameSceneId.Dance_02);
 		UntilEntered<GameDanceSceneManager>();
 	}
 }
