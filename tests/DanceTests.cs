@@ -72,7 +72,7 @@ public class DanceTests : IDisposable
 			PlayerPrefs.SetInt("isFristOpenGame", 1);
 			PlayerPrefs.SetString("record_daily_present_date", DateTime.Today.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture));
 		}
-		// the score manager keeps the dress controller of the first world it saw (requests-host.md)
+		// the score manager keeps the dress controller of the first world this test process saw
 		typeof(GameScoreManager).GetField("mSharedInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		Run("frames 300");
 		if (pBuy)

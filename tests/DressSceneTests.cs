@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using RenreRia.DressOrganization;
@@ -24,23 +25,27 @@ public class DressSceneTests
 		return tResult;
 	}
 
-	// pPrefs: key, value pairs of the player's record before the game starts
+	static void UntilScene(GameSceneId pSceneId)
+	{
+		GameMainController tMain = GameMainController.SharedController;
+		TestEngine.RunUntil(() => tMain.SceneSwitchTransitionFinished && tMain.CurSceneId == pSceneId, "scene " + pSceneId, 1500);
+		Run("frames 60");
+	}
+
+	// a returning player who took today's daily present; pPrefs: key, value pairs of the record before the game reads it
 	static void EnterDress(params string[] pPrefs)
 	{
 		GameHost.Start(Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
 		PlayerPrefs.SetInt("isFristOpenGame", 1);
+		PlayerPrefs.SetString("record_daily_present_date", DateTime.Today.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
 		for (int i = 0; i < pPrefs.Length; i += 2)
 			PlayerPrefs.SetString(pPrefs[i], pPrefs[i + 1]);
-		// the score manager keeps the dress controller of the first world it saw (requests-host.md)
+		// the score manager keeps the dress controller of the first world this test process saw
 		typeof(GameScoreManager).GetField("mSharedInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		Run("frames 300", "click Main_Start", "frames 300");
-		GameObject tRoot = GameObject.FindWithTag("Scene_Character_Root");
-		if (tRoot.GetComponent<WindowAutoYaw>() == null)
-			tRoot.AddComponent<WindowAutoYaw>().uiCamera = Camera.main;
-		if (tRoot.GetComponent<CapsuleCollider>() == null)
-			tRoot.AddComponent<CapsuleCollider>();
-		Run("click Map_Dressup", "frames 300");
-		Assert.NotNull(UnityEngine.Object.FindObjectOfType<GameDressSceneManager>());
+		Run("frames 45", "click Main_Start");
+		UntilScene(GameSceneId.Map);
+		Run("click Map_Dressup");
+		UntilScene(GameSceneId.Dress);
 	}
 
 	// the category buttons share one name: the click goes to the one showing that category
@@ -172,8 +177,9 @@ public class DressSceneTests
 		Assert.False(tButton.gameObject.activeSelf);
 		Assert.Equal(GameObject.Find("background(Clone)/follower").transform.position, tButton.position);
 
-		Run("click Button_Map", "frames 300", "pause");
-		Assert.NotNull(UnityEngine.Object.FindObjectOfType<GameMapSceneManager>());
+		Run("click Button_Map");
+		UntilScene(GameSceneId.Map);
+		Run("pause");
 		Assert.Null(UnityEngine.Object.FindObjectOfType<GameDressSceneManager>());
 		Assert.Null(GameObject.Find("CpButton(Clone)"));
 		string tPopular = PlayerPrefs.GetString("record_popular_values");
@@ -185,11 +191,13 @@ public class DressSceneTests
 	public void NextButton_GoesOnToMakeup_BackKeyToMap()
 	{
 		EnterDress();
-		Run("back", "frames 300");
-		Assert.Equal(GameSceneId.Map, GameMainController.SharedController.CurSceneId);
+		Run("back");
+		UntilScene(GameSceneId.Map);
 
-		Run("click Map_Dressup", "frames 300", "click Button_Next", "frames 300");
-		Assert.Equal(GameSceneId.MakeUp, GameMainController.SharedController.CurSceneId);
+		Run("click Map_Dressup");
+		UntilScene(GameSceneId.Dress);
+		Run("click Button_Next", "frames 300");
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<GameMakeUpSceneManager>());
 		Assert.Null(UnityEngine.Object.FindObjectOfType<GameDressSceneManager>());
 	}
 
@@ -212,10 +220,12 @@ public class DressSceneTests
 	public void RewardRecord_UnlocksItsItem()
 	{
 		EnterDress();
-		Run("click Button_Map", "frames 300");
+		Run("click Button_Map");
+		UntilScene(GameSceneId.Map);
 		// a reward earned earlier is kept under the model item's name
 		PlayerPrefs.SetInt("hair_03", 1);
-		Run("click Map_Dressup", "frames 300");
+		Run("click Map_Dressup");
+		UntilScene(GameSceneId.Dress);
 		GameUIDressIconSpriteButton tIcon = Icon("_hair_03");
 		Assert.False(tIcon.Locked);
 		Assert.False(tIcon.lockTarget.gameObject.activeSelf);

@@ -53,9 +53,6 @@ public class MapSceneTests
 		if (pRecord != null)
 			pRecord();
 		Run("frames 45");
-		// the face controller the map waits for: a level object (see /work/requests-host.md), added only while the start lacks it
-		if (GameFaceController.SharedController == null)
-			Main.gameObject.AddComponent<GameFaceController>();
 		Run("click Main_Start");
 		UntilScene(GameSceneId.Map);
 	}

@@ -34,9 +34,6 @@ public class RoleSceneTests
 		Console.SetOut(tOut);
 		GameHost.Start(pFolder);
 		PlayerPrefs.SetInt("isFristOpenGame", 1);
-		// the level's face controller (requests-host.md)
-		if (GameFaceController.SharedController == null)
-			new GameObject("GameFaceController", typeof(GameFaceController));
 		Run("frames 300", "click Main_Start", "frames 300");
 		// the daily present of a new day greets the player on the map
 		if (GameObject.Find("Invitation_Later") != null)
