@@ -53,7 +53,7 @@ public static class GameHost
 		Camera tCamera = Add("Main Camera", "MainCamera", tScene, typeof(Camera)).GetComponent<Camera>();
 		tCamera.transform.localPosition = new Vector3(0f, 0f, -10f);
 		Add("Scene_Prop_Root", "Scene_Prop_Root", tScene);
-		Add("Scene_Nozzle_Root", "Scene_Nozzle_Root", tScene).transform.localPosition = new Vector3(-0.3f, 0f, 0f);
+		Add("Scene_Nozzle_Root", "Scene_Nozzle_Root", tScene).transform.localPosition = new Vector3(-0.3f, 0f, -1f);
 		Add("Scene_Content_Root", "Scene_Content_Root", tScene);
 		Add("Scene_Background_Root", "Scene_Background_Root", tScene, typeof(BoxCollider));
 		Transform tCharacterRoot = Add("Scene_Character_Root", "Scene_Character_Root", tScene, typeof(WindowAutoYaw), typeof(CapsuleCollider)).transform;
@@ -74,6 +74,7 @@ public static class GameHost
 		Add("GameFaceController", null, null, typeof(GameFaceController));
 		GameObject tMain = Add("GameMainController", "GameController", null, typeof(AudioSource), typeof(GameStoreController), typeof(TallenorDressController), typeof(GameMainController));
 		tMain.GetComponent<AudioSource>().playOnAwake = false;
+		tMain.GetComponent<TallenorDressController>().CharacterShadowObjectPrefab = Resources.Load("character_shadow") as GameObject;
 		Add("FingerGestures", null, tMain.transform, typeof(FingerGestures));
 	}
 

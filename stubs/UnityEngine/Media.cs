@@ -64,6 +64,7 @@ namespace UnityEngine
 	public class AnimationEvent
 	{
 		public string functionName;
+		public string stringParameter;
 		public float time;
 	}
 
@@ -141,7 +142,7 @@ namespace UnityEngine
 				float before = s.time;
 				s.time += Time.deltaTime * s.speed;
 				foreach (AnimationEvent e in s.clip.events)
-					if (e.time > Math.Min(before, s.time) && e.time <= Math.Max(before, s.time)) gameObject.SendMessage(e.functionName, SendMessageOptions.DontRequireReceiver);
+					if (e.time > Math.Min(before, s.time) && e.time <= Math.Max(before, s.time)) gameObject.SendMessage(e.functionName, e.stringParameter, SendMessageOptions.DontRequireReceiver);
 				WrapMode mode = s.wrapMode == WrapMode.Default ? wrapMode : s.wrapMode;
 				bool ended = s.speed >= 0f ? s.time >= s.length : s.time <= 0f;
 				if (ended && (mode == WrapMode.Once || mode == WrapMode.Default)) { s.mPlaying = false; s.time = 0f; }
@@ -155,6 +156,11 @@ namespace UnityEngine
 		public float duration = 5f;
 		public bool loop = true;
 		public bool playOnAwake = true;
+		// the collision module: while playing, rays from the system along its forward direction within the cone's angle
+		// stand for the particles; each object hit gets OnParticleCollision on this object, its hits are the collision events
+		public bool collision;
+		public float angle = 25f;
+		internal readonly Dictionary<GameObject, List<ParticleCollisionEvent>> mCollisions = new Dictionary<GameObject, List<ParticleCollisionEvent>>();
 		bool mPlaying, mPaused;
 		float mTime;
 
@@ -184,10 +190,31 @@ namespace UnityEngine
 
 		void ITicking.Tick()
 		{
+			mCollisions.Clear();
 			if (!mPlaying || mPaused) return;
+			if (collision) Collide();
 			mTime += Time.deltaTime;
 			if (mTime < duration) return;
 			if (loop) mTime %= duration; else { mPlaying = false; mTime = 0f; }
+		}
+
+		// the middle ray and four at the cone's edge; a particle leaves its own emitter's colliders
+		void Collide()
+		{
+			for (int i = 0; i < 5; i++)
+			{
+				Vector3 dir = transform.rotation * (Quaternion.Euler(i == 1 ? angle : i == 2 ? -angle : 0f, i == 3 ? angle : i == 4 ? -angle : 0f, 0f) * Vector3.forward);
+				foreach (RaycastHit hit in Physics.RaycastAll(new Ray(transform.position, dir)))
+				{
+					if (transform.IsChildOf(hit.transform)) continue;
+					GameObject go = hit.collider.gameObject;
+					if (!mCollisions.ContainsKey(go)) mCollisions[go] = new List<ParticleCollisionEvent>();
+					mCollisions[go].Add(new ParticleCollisionEvent { intersection = hit.point, normal = hit.normal, velocity = dir });
+					break;
+				}
+			}
+			foreach (GameObject go in new List<GameObject>(mCollisions.Keys))
+				gameObject.SendMessage("OnParticleCollision", go, SendMessageOptions.DontRequireReceiver);
 		}
 	}
 
@@ -198,10 +225,21 @@ namespace UnityEngine
 		public Vector3 velocity { get; internal set; }
 	}
 
-	// Particles never collide here
+	// the collision events of the system's current frame (see ParticleSystem.collision)
 	public static class ParticlePhysicsExtensions
 	{
-		public static int GetSafeCollisionEventSize(this ParticleSystem ps) { return 0; }
-		public static int GetCollisionEvents(this ParticleSystem ps, GameObject go, ParticleCollisionEvent[] collisionEvents) { return 0; }
+		public static int GetSafeCollisionEventSize(this ParticleSystem ps)
+		{
+			int n = 0;
+			foreach (List<ParticleCollisionEvent> events in ps.mCollisions.Values) n += events.Count;
+			return n;
+		}
+		public static int GetCollisionEvents(this ParticleSystem ps, GameObject go, ParticleCollisionEvent[] collisionEvents)
+		{
+			if (!ps.mCollisions.TryGetValue(go, out List<ParticleCollisionEvent> events)) return 0;
+			int n = Math.Min(events.Count, collisionEvents.Length);
+			events.CopyTo(0, collisionEvents, 0, n);
+			return n;
+		}
 	}
 }

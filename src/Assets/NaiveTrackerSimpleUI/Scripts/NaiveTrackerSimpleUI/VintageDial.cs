@@ -87,7 +87,7 @@ public class vintageDial : MonoBehaviour
 		Debug.Log("Angle " + needle.transform.eulerAngles.z + " Desired " + desiredAngle);
 		if(showPeakLed && Time.time - ledTime > ledOnSeconds)
 		{
-			if(needle.transform.eulerAngles.z > peakAngle)
+			if(Mathf.DeltaAngle(0, needle.transform.eulerAngles.z) > peakAngle)
 			{
 				peakLed.GetComponent<Renderer>().material = materialLedOn;
 			}
