@@ -2,25 +2,20 @@ using System;
 using System.Globalization;
 using System.IO;
 using RenreRia.GlobalCommon;
+using RenreRia.DressOrganization;
 using UnityEngine;
 using Xunit;
 
 // The makeup scene played from the start: map → Map_Makeup, a category, an item, then the prop dragged onto the face.
 public class MakeupSceneTests
 {
+	// a returning player who took today's daily present: main menu → Main_Start → map → Map_Makeup
 	static void EnterMakeup()
 	{
 		GameHost.Start(Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
-		Run("frames 300", "click Main_Start");GameMainController.SharedController.WillSwitchNextScene(GameSceneId.MakeUp);
-		// the level's prop root (see report: the host should build it)
-		if (GameObject.FindWithTag("Scene_Prop_Root") == null)
-		{
-			GameObject tPropRoot = new GameObject("Scene_Prop_Root");
-			tPropRoot.tag = "Scene_Prop_Root";
-			tPropRoot.transform.parent = Camera.main.transform;
-			tPropRoot.transform.localPosition = new Vector3(0, 0, 1);
-		}
-		Run("frames 700");
+		PlayerPrefs.SetInt("isFristOpenGame", 1);
+		PlayerPrefs.SetString("record_daily_present_date", DateTime.Today.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
+		Run("frames 300", "click Main_Start", "frames 300", "click Map_Makeup", "frames 400");
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<GameMakeUpSceneManager>());
 	}
 
@@ -36,10 +31,21 @@ public class MakeupSceneTests
 	// a player taps the category button that shows this category's icon
 	static void ChooseCategory(string pCategory)
 	{
-		foreach (GameUIDressCategoryFrameSpriteButton tButton in UnityEngine.Object.FindObjectsOfType<GameUIDressCategoryFrameSpriteButton>())
-			if (tButton.target.spriteName == "category_" + pCategory)
-				Assert.True(UICamera.Click(tButton.gameObject));
-		Run("frames 60");
+		Run("click category_" + pCategory, "frames 60");
+	}
+
+	static TallenorDressController Dress
+	{
+		get { return TallenorDressController.SharedController; }
+	}
+
+	static int Changed(Color[] pBefore, Color[] pAfter)
+	{
+		int tChanged = 0;
+		for (int i = 0; i < pBefore.Length; i++)
+			if (pBefore[i] != pAfter[i])
+				tChanged++;
+		return tChanged;
 	}
 
 	static Texture2D FaceTexture()
@@ -122,19 +128,107 @@ public class MakeupSceneTests
 		ChooseCategory("cheek");
 		Run("click _cheek_01", "frames 90");
 		Assert.NotNull(GameObject.Find("spa@saihong(Clone)"));
+		ChooseCategory("eyelash");
+		Run("click _eyelash_02", "frames 90");
+		Assert.True(Dress.StyleItemIsDressed("eyelash_02"));
 		ChooseCategory("lipstick");
 		Run("click _lipstick_01", "frames 90");
 		DragPropToLips("prop_lipstick");
 		Color[] tMadeUp = FaceTexture().GetPixels();
 
 		Run("click Common_Map", "frames 400");
+		Assert.Equal(GameSceneId.Map, GameMainController.SharedController.CurSceneId);
 		Assert.Null(UnityEngine.Object.FindObjectOfType<GameMakeUpSceneManager>());
-		// lipstick 4 + cheek 3 chosen
-		Assert.Equal(7, GameScoreManager.SharedScore.SceneScore(GameSceneNames.MakeUp));
+		// lipstick 4 + cheek 3 + eyelash 5 chosen
+		Assert.Equal(12, GameScoreManager.SharedScore.SceneScore(GameSceneNames.MakeUp));
 
-		GameMainController.SharedController.WillSwitchNextScene(GameSceneId.MakeUp);
-		UnityEngine.Object.FindObjectOfType<GameMapSceneManager>().SendMessage("PlayEnd");Run("frames 400");
+		Run("click Map_Makeup", "frames 400");
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<GameMakeUpSceneManager>());
 		Assert.Equal(tMadeUp, FaceTexture().GetPixels());
+		Assert.True(Dress.StyleItemIsDressed("eyelash_02"));
+		ChooseCategory("eyelash");
+		Assert.True(GameObject.Find("_eyelash_02").GetComponent<GameUIDressIconSpriteButton>().Selected);
+	}
+
+	[Fact]
+	public void Clear_StopsThePropPainting_AndTakesOffTheDressedItem()
+	{
+		EnterMakeup();
+		ChooseCategory("lipstick");
+		Run("click _lipstick_01", "frames 90", "click __Clear", "frames 60");
+		Color[] tBefore = FaceTexture().GetPixels();
+		DragPropToLips("prop_lipstick");
+		Assert.Equal(tBefore, FaceTexture().GetPixels());
+
+		// a dressed eyelash is taken off; the basic one comes back in its slot
+		ChooseCategory("eyelash");
+		Run("click _eyelash_02", "frames 60");
+		Assert.False(Dress.StyleItemIsDressed("eyelash_01"));
+		Run("click __Clear", "frames 60");
+		Assert.False(Dress.StyleItemIsDressed("eyelash_02"));
+		Assert.True(Dress.StyleItemIsDressed("eyelash_01"));
+	}
+
+	// eyeliner and eyeshadow show how they are put on the first time only; the course ends when the drag starts or the category changes
+	[Fact]
+	public void PropAnimations_ShowTheCourseOnce()
+	{
+		EnterMakeup();
+		TallenorRoleIdleAnimationPlayer tIdle = GameObject.FindWithTag("Player").GetComponent<TallenorRoleIdleAnimationPlayer>();
+		ChooseCategory("eyeliner");
+		Run("click _eyeliner_01", "frames 30");
+		GameObject tCourse = GameObject.Find("spa@yanxian(Clone)");
+		Assert.True(tCourse.GetComponent<Animation>().isPlaying);
+		Assert.Equal("Player", tCourse.transform.parent.name);
+		Assert.False(tIdle.enabled);
+		DragPropToLips("prop_eyeliner");
+		Assert.Null(GameObject.Find("spa@yanxian(Clone)"));
+		Assert.True(tIdle.enabled);
+
+		ChooseCategory("eyeshadow");
+		Run("click _eyeshadow_01", "frames 30");
+		Assert.NotNull(GameObject.Find("spa@yanying(Clone)"));
+		ChooseCategory("cheek");
+		Assert.Null(GameObject.Find("spa@yanying(Clone)"));
+		ChooseCategory("eyeshadow");
+		Run("click _eyeshadow_02", "frames 30");
+		Assert.Null(GameObject.Find("spa@yanying(Clone)"));
+	}
+
+	// lip gloss is put on at once when chosen: no prop, only inside the lips' mask
+	[Fact]
+	public void LipGloss_IsPutOnAtOnce()
+	{
+		EnterMakeup();
+		Color[] tBefore = FaceTexture().GetPixels();
+		ChooseCategory("lip_gloss");
+		Run("click _lip_gloss_01", "frames 60");
+		Color[] tAfter = FaceTexture().GetPixels();
+		Color[] tMask = Mask("lipstick_mask").GetPixels();
+		for (int i = 0; i < tAfter.Length; i++)
+			Assert.False(tAfter[i] != tBefore[i] && tMask[i].a == 0, "pixel " + i + " outside the lips changed");
+		Assert.True(Changed(tBefore, tAfter) > 0);
+		Assert.Empty(GameObject.FindWithTag("Scene_Prop_Root").GetComponentsInChildren<BoxCollider>());
+	}
+
+	[Fact]
+	public void Next_LeadsToThePhotoScene()
+	{
+		EnterMakeup();
+		Run("click Common_Next", "frames 400");
+		Assert.Equal(GameSceneId.Photo, GameMainController.SharedController.CurSceneId);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<GamePhotoSceneManager>());
+	}
+
+	// a score of 5 or less (one blush) is not kept
+	[Fact]
+	public void Home_LeadsToTheMainMenu_AndALittleMakeupIsNotScored()
+	{
+		EnterMakeup();
+		ChooseCategory("cheek");
+		Run("click _cheek_01", "frames 90", "click Common_Home", "frames 400");
+		Assert.Equal(GameSceneId.Main, GameMainController.SharedController.CurSceneId);
+		Assert.NotNull(GameObject.Find("Main_Start"));
+		Assert.Equal(0, GameScoreManager.SharedScore.SceneScore(GameSceneNames.MakeUp));
 	}
 }
