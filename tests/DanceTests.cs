@@ -1,8 +1,8 @@
 using System;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static TestEngine;
 
 // The dance scene, reached as a player does: start, main menu, map, Map_Prince, the second place of the select-place scene.
 public class DanceTests : IDisposable
@@ -11,17 +11,6 @@ public class DanceTests : IDisposable
 	public void Dispose()
 	{
 		NativeStoreKit.SetProductPaid("spasalon.scenelimitation_dance", false);
-	}
-
-	static string Run(params string[] pCommands)
-	{
-		string tResult = "";
-		foreach (string tCommand in pCommands)
-		{
-			tResult = GameHost.Execute(tCommand);
-			Assert.DoesNotContain("no active object", tResult);
-		}
-		return tResult;
 	}
 
 	static void Until(Func<bool> pDone, string pWhat, int pMaxFrames = 3000)
@@ -39,11 +28,6 @@ public class DanceTests : IDisposable
 				return;
 			}
 		Assert.Fail("no active button " + pId);
-	}
-
-	static bool Active(string pName)
-	{
-		return GameObject.Find(pName) != null;
 	}
 
 	static int Score(string pDancer)
@@ -65,15 +49,8 @@ public class DanceTests : IDisposable
 	// pBuy: the dance product bought through the game's purchase call, the store stand-in answering paid.
 	static void EnterDance(bool pFirstOpen, bool pBuy)
 	{
-		GameHost.Start(Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
-		if (!pFirstOpen)
-		{
-			// a returning player who took today's daily present
-			PlayerPrefs.SetInt("isFristOpenGame", 1);
-			PlayerPrefs.SetString("record_daily_present_date", DateTime.Today.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture));
-		}
-		// the score manager keeps the dress controller of the first world this test process saw
-		typeof(GameScoreManager).GetField("mSharedInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		StartGame(pFirstOpen);
+		ResetScoreManager();
 		Run("frames 300");
 		if (pBuy)
 		{
@@ -198,7 +175,7 @@ public class DanceTests : IDisposable
 	[Fact]
 	public void DanceData_ComesFromTheDataFolderAndBadDataStartsNoDance()
 	{
-		string tFolder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+		string tFolder = NewFolder();
 		Directory.CreateDirectory(tFolder);
 		string tShipped = EngineHost.StreamingAssetsPath;
 		try

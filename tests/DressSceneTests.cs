@@ -1,47 +1,18 @@
 using System;
-using System.Globalization;
-using System.IO;
-using System.Reflection;
-using RenreRia.DressOrganization;
 using UnityEngine;
 using Xunit;
+using static TestEngine;
 
 // The dress scene, reached as a player does: start, main menu, map, Map_Dressup.
 public class DressSceneTests
 {
-	static TallenorDressController Dress
-	{
-		get { return TallenorDressController.SharedController; }
-	}
-
-	static string Run(params string[] pCommands)
-	{
-		string tResult = "";
-		foreach (string tCommand in pCommands)
-		{
-			tResult = GameHost.Execute(tCommand);
-			Assert.DoesNotContain("no active object", tResult);
-		}
-		return tResult;
-	}
-
-	static void UntilScene(GameSceneId pSceneId)
-	{
-		GameMainController tMain = GameMainController.SharedController;
-		TestEngine.RunUntil(() => tMain.SceneSwitchTransitionFinished && tMain.CurSceneId == pSceneId, "scene " + pSceneId, 1500);
-		Run("frames 60");
-	}
-
 	// a returning player who took today's daily present; pPrefs: key, value pairs of the record before the game reads it
 	static void EnterDress(params string[] pPrefs)
 	{
-		GameHost.Start(Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
-		PlayerPrefs.SetInt("isFristOpenGame", 1);
-		PlayerPrefs.SetString("record_daily_present_date", DateTime.Today.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
+		StartGame();
 		for (int i = 0; i < pPrefs.Length; i += 2)
 			PlayerPrefs.SetString(pPrefs[i], pPrefs[i + 1]);
-		// the score manager keeps the dress controller of the first world this test process saw
-		typeof(GameScoreManager).GetField("mSharedInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		ResetScoreManager();
 		Run("frames 45", "click Main_Start");
 		UntilScene(GameSceneId.Map);
 		Run("click Map_Dressup");

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
-using System.Reflection;
 using RenreRia.DressOrganization;
 using UnityEngine;
 using Xunit;
+using static TestEngine;
 
 public class DressTests
 {
@@ -83,8 +83,7 @@ public class DressTests
 	{
 		PrepareBasicDress();
 		// the score manager keeps the controller it first saw; this world has a new one
-		FieldInfo tField = typeof(GameScoreManager).GetField("mSharedInstance", BindingFlags.NonPublic | BindingFlags.Static);
-		tField.SetValue(null, null);
+		ResetScoreManager();
 		GameScoreManager tScore = GameScoreManager.SharedScore;
 
 		try
@@ -100,7 +99,7 @@ public class DressTests
 		}
 		finally
 		{
-			tField.SetValue(null, null);
+			ResetScoreManager();
 		}
 	}
 }

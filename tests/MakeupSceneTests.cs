@@ -1,10 +1,8 @@
-using System;
 using System.Globalization;
-using System.IO;
 using RenreRia.GlobalCommon;
-using RenreRia.DressOrganization;
 using UnityEngine;
 using Xunit;
+using static TestEngine;
 
 // The makeup scene played from the start: map → Map_Makeup, a category, an item, then the prop dragged onto the face.
 public class MakeupSceneTests
@@ -12,31 +10,15 @@ public class MakeupSceneTests
 	// a returning player who took today's daily present: main menu → Main_Start → map → Map_Makeup
 	static void EnterMakeup()
 	{
-		GameHost.Start(Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
-		PlayerPrefs.SetInt("isFristOpenGame", 1);
-		PlayerPrefs.SetString("record_daily_present_date", DateTime.Today.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
-		Run("frames 300", "click Main_Start", "frames 300", "click Map_Makeup", "frames 400");
+		StartGame();
+		Do("frames 300", "click Main_Start", "frames 300", "click Map_Makeup", "frames 400");
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<GameMakeUpSceneManager>());
-	}
-
-	static void Run(params string[] pCommands)
-	{
-		foreach (string tCommand in pCommands)
-		{
-			string tResult = GameHost.Execute(tCommand);
-			Assert.False(tResult.StartsWith("no active") || tResult.StartsWith("click refused"), tCommand + ": " + tResult);
-		}
 	}
 
 	// a player taps the category button that shows this category's icon
 	static void ChooseCategory(string pCategory)
 	{
-		Run("click category_" + pCategory, "frames 60");
-	}
-
-	static TallenorDressController Dress
-	{
-		get { return TallenorDressController.SharedController; }
+		Do("click category_" + pCategory, "frames 60");
 	}
 
 	static int Changed(Color[] pBefore, Color[] pAfter)
@@ -59,7 +41,7 @@ public class MakeupSceneTests
 		Camera tCamera = Camera.main;
 		Vector3 tFrom = tCamera.WorldToScreenPoint(GameObject.Find(pProp + "(Clone)").transform.position);
 		Vector3 tTo = tCamera.WorldToScreenPoint(GameObject.Find("face").transform.TransformPoint(new Vector3(0, -0.25f, 0.5f)));
-		Run(string.Format(CultureInfo.InvariantCulture, "drag {0} {1} {2} {3} 30", tFrom.x, tFrom.y, tTo.x, tTo.y));
+		Do(string.Format(CultureInfo.InvariantCulture, "drag {0} {1} {2} {3} 30", tFrom.x, tFrom.y, tTo.x, tTo.y));
 	}
 
 	static Texture2D Mask(string pName)
@@ -72,7 +54,7 @@ public class MakeupSceneTests
 	{
 		EnterMakeup();
 		ChooseCategory("lipstick");
-		Run("click _lipstick_01", "frames 90");
+		Do("click _lipstick_01", "frames 90");
 		Color[] tBefore = FaceTexture().GetPixels();
 
 		DragPropToLips("prop_lipstick");
@@ -98,11 +80,11 @@ public class MakeupSceneTests
 	{
 		EnterMakeup();
 		ChooseCategory("lipstick");
-		Run("click _lipstick_01", "frames 90");
+		Do("click _lipstick_01", "frames 90");
 		DragPropToLips("prop_lipstick");
 		Color[] tFirst = FaceTexture().GetPixels();
 
-		Run("click _lipstick_02", "frames 90");
+		Do("click _lipstick_02", "frames 90");
 		Assert.True(GameObject.Find("_lipstick_02").GetComponent<GameUIDressIconSpriteButton>().Selected);
 		Assert.False(GameObject.Find("_lipstick_01").GetComponent<GameUIDressIconSpriteButton>().Selected);
 		Assert.Single(GameObject.FindWithTag("Scene_Prop_Root").GetComponentsInChildren<BoxCollider>());
@@ -126,23 +108,23 @@ public class MakeupSceneTests
 	{
 		EnterMakeup();
 		ChooseCategory("cheek");
-		Run("click _cheek_01", "frames 90");
+		Do("click _cheek_01", "frames 90");
 		Assert.NotNull(GameObject.Find("spa@saihong(Clone)"));
 		ChooseCategory("eyelash");
-		Run("click _eyelash_02", "frames 90");
+		Do("click _eyelash_02", "frames 90");
 		Assert.True(Dress.StyleItemIsDressed("eyelash_02"));
 		ChooseCategory("lipstick");
-		Run("click _lipstick_01", "frames 90");
+		Do("click _lipstick_01", "frames 90");
 		DragPropToLips("prop_lipstick");
 		Color[] tMadeUp = FaceTexture().GetPixels();
 
-		Run("click Common_Map", "frames 400");
+		Do("click Common_Map", "frames 400");
 		Assert.Equal(GameSceneId.Map, GameMainController.SharedController.CurSceneId);
 		Assert.Null(UnityEngine.Object.FindObjectOfType<GameMakeUpSceneManager>());
 		// lipstick 4 + cheek 3 + eyelash 5 chosen
 		Assert.Equal(12, GameScoreManager.SharedScore.SceneScore(GameSceneNames.MakeUp));
 
-		Run("click Map_Makeup", "frames 400");
+		Do("click Map_Makeup", "frames 400");
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<GameMakeUpSceneManager>());
 		Assert.Equal(tMadeUp, FaceTexture().GetPixels());
 		Assert.True(Dress.StyleItemIsDressed("eyelash_02"));
@@ -155,16 +137,16 @@ public class MakeupSceneTests
 	{
 		EnterMakeup();
 		ChooseCategory("lipstick");
-		Run("click _lipstick_01", "frames 90", "click __Clear", "frames 60");
+		Do("click _lipstick_01", "frames 90", "click __Clear", "frames 60");
 		Color[] tBefore = FaceTexture().GetPixels();
 		DragPropToLips("prop_lipstick");
 		Assert.Equal(tBefore, FaceTexture().GetPixels());
 
 		// a dressed eyelash is taken off; the basic one comes back in its slot
 		ChooseCategory("eyelash");
-		Run("click _eyelash_02", "frames 60");
+		Do("click _eyelash_02", "frames 60");
 		Assert.False(Dress.StyleItemIsDressed("eyelash_01"));
-		Run("click __Clear", "frames 60");
+		Do("click __Clear", "frames 60");
 		Assert.False(Dress.StyleItemIsDressed("eyelash_02"));
 		Assert.True(Dress.StyleItemIsDressed("eyelash_01"));
 	}
@@ -176,7 +158,7 @@ public class MakeupSceneTests
 		EnterMakeup();
 		TallenorRoleIdleAnimationPlayer tIdle = GameObject.FindWithTag("Player").GetComponent<TallenorRoleIdleAnimationPlayer>();
 		ChooseCategory("eyeliner");
-		Run("click _eyeliner_01", "frames 30");
+		Do("click _eyeliner_01", "frames 30");
 		GameObject tCourse = GameObject.Find("spa@yanxian(Clone)");
 		Assert.True(tCourse.GetComponent<Animation>().isPlaying);
 		Assert.Equal("Player", tCourse.transform.parent.name);
@@ -186,12 +168,12 @@ public class MakeupSceneTests
 		Assert.True(tIdle.enabled);
 
 		ChooseCategory("eyeshadow");
-		Run("click _eyeshadow_01", "frames 30");
+		Do("click _eyeshadow_01", "frames 30");
 		Assert.NotNull(GameObject.Find("spa@yanying(Clone)"));
 		ChooseCategory("cheek");
 		Assert.Null(GameObject.Find("spa@yanying(Clone)"));
 		ChooseCategory("eyeshadow");
-		Run("click _eyeshadow_02", "frames 30");
+		Do("click _eyeshadow_02", "frames 30");
 		Assert.Null(GameObject.Find("spa@yanying(Clone)"));
 	}
 
@@ -202,7 +184,7 @@ public class MakeupSceneTests
 		EnterMakeup();
 		Color[] tBefore = FaceTexture().GetPixels();
 		ChooseCategory("lip_gloss");
-		Run("click _lip_gloss_01", "frames 60");
+		Do("click _lip_gloss_01", "frames 60");
 		Color[] tAfter = FaceTexture().GetPixels();
 		Color[] tMask = Mask("lipstick_mask").GetPixels();
 		for (int i = 0; i < tAfter.Length; i++)
@@ -215,7 +197,7 @@ public class MakeupSceneTests
 	public void Next_LeadsToThePhotoScene()
 	{
 		EnterMakeup();
-		Run("click Common_Next", "frames 400");
+		Do("click Common_Next", "frames 400");
 		Assert.Equal(GameSceneId.Photo, GameMainController.SharedController.CurSceneId);
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<GamePhotoSceneManager>());
 	}
@@ -226,7 +208,7 @@ public class MakeupSceneTests
 	{
 		EnterMakeup();
 		ChooseCategory("cheek");
-		Run("click _cheek_01", "frames 90", "click Common_Home", "frames 400");
+		Do("click _cheek_01", "frames 90", "click Common_Home", "frames 400");
 		Assert.Equal(GameSceneId.Main, GameMainController.SharedController.CurSceneId);
 		Assert.NotNull(GameObject.Find("Main_Start"));
 		Assert.Equal(0, GameScoreManager.SharedScore.SceneScore(GameSceneNames.MakeUp));

@@ -1,9 +1,9 @@
 using System;
-using System.Globalization;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static TestEngine;
 
 // The map and select-place scenes, played from the start: main menu → Main_Start → map, then the map's buttons and popups.
 public class MapSceneTests
@@ -16,21 +16,15 @@ public class MapSceneTests
 			Console.WriteLine("> " + tCommand + ": " + GameHost.Execute(tCommand));
 	}
 
-	static bool Active(string pName)
-	{
-		return GameObject.Find(pName) != null;
-	}
-
 	static GameMainController Main
 	{
 		get { return GameMainController.SharedController; }
 	}
 
-	// the scene that is current once its transition is over
+	// with the end of the console output when it fails
 	static void UntilScene(GameSceneId pSceneId)
 	{
-		TestEngine.RunUntil(() => Main.SceneSwitchTransitionFinished && Main.CurSceneId == pSceneId, "scene " + pSceneId + "\n" + Tail(), 1500);
-		Run("frames 30");
+		TestEngine.UntilScene(pSceneId, 30, "\n" + Tail());
 	}
 
 	static void UntilEntered<T>() where T : GameSceneManagerBase
@@ -42,14 +36,9 @@ public class MapSceneTests
 	// pRecord: more of the record, set before the game reads it
 	static void StartToMap(bool pFirstOpen, Action pRecord = null)
 	{
-		GameHost.Start(Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
+		StartGame(pFirstOpen);
 		mOut = new StringWriter();
 		Console.SetOut(mOut);
-		if (!pFirstOpen)
-		{
-			PlayerPrefs.SetInt("isFristOpenGame", 1);
-			PresentTakenDaysAgo(0);
-		}
 		if (pRecord != null)
 			pRecord();
 		Run("frames 45");
@@ -61,11 +50,6 @@ public class MapSceneTests
 	{
 		string tOut = mOut.ToString();
 		return tOut.Substring(Math.Max(0, tOut.Length - 3000));
-	}
-
-	static void PresentTakenDaysAgo(int pDays)
-	{
-		PlayerPrefs.SetString("record_daily_present_date", DateTime.Today.AddDays(-pDays).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
 	}
 
 	static T Field<T>(object pTarget, string pName)

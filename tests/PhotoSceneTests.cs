@@ -3,17 +3,12 @@ using System.IO;
 using RenreRia.GlobalCommon;
 using UnityEngine;
 using Xunit;
+using static TestEngine;
 
 // The photo scene, played from the start: main menu → Main_Start → map → Map_Photo.
 public class PhotoSceneTests
 {
 	const string cPhotoProduct = "spasalon.scenelimitation_photo";
-
-	static void Do(string pCommand)
-	{
-		string tResult = GameHost.Execute(pCommand);
-		Assert.True(!tResult.StartsWith("no active") && !tResult.StartsWith("click refused"), pCommand + ": " + tResult);
-	}
 
 	// to the map; when pBuy, the photo product is bought as the game does after a paid purchase
 	static string StartAtMap(bool pBuy, string pDir = null)
@@ -22,7 +17,7 @@ public class PhotoSceneTests
 		if (tDir == null)
 		{
 			// a returning player: the map's first-open popups were closed in an earlier game
-			tDir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+			tDir = NewFolder();
 			GameHost.Start(tDir);
 			PlayerPrefs.SetInt("isFristOpenGame", 1);
 			PlayerPrefs.Save();

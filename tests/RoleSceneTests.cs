@@ -6,6 +6,7 @@ using RenreRia.GlobalCommon;
 using RenreRia.SceneManagement;
 using UnityEngine;
 using Xunit;
+using static TestEngine;
 
 // The Role scene (the face designer), reached as a player does: start, main menu, map, Map_Role.
 public class RoleSceneTests
@@ -20,11 +21,6 @@ public class RoleSceneTests
 			Assert.DoesNotContain("refused", tResult);
 		}
 		return tResult;
-	}
-
-	static string NewFolder()
-	{
-		return Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 	}
 
 	// starts (a returning player: no first-visit tutorial) and goes to the map; returns the console output

@@ -3,26 +3,14 @@ using System.Globalization;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
+using static TestEngine;
 
 // The spa scene, entered as a player does: main menu, map, Map_SPA (the scene released in the game's record, as after a purchase).
 public class SpaSceneTests
 {
 	static GameSpaSceneManager EnterSpa()
 	{
-		string tDir = TestEngine.Fresh();
-		PlayerPrefs.SetString("record_released_scenes", "Spa");
-		PlayerPrefs.SetInt("isFristOpenGame", 1);
-		PlayerPrefs.Save();
-		GameHost.Start(tDir);
-		GameHost.Execute("frames 300");
-		GameHost.Execute("click Main_Start");
-		GameHost.Execute("frames 300");
-		// the daily present of a new day greets the player on the map
-		if (GameObject.Find("Invitation_Later") != null)
-			GameHost.Execute("click Invitation_Later");
-		GameHost.Execute("frames 60");
-		Assert.Equal("clicked Map_SPA", GameHost.Execute("click Map_SPA"));
-		GameHost.Execute("frames 400");
+		StartToSpa();
 		GameSpaSceneManager tSpa = UnityEngine.Object.FindObjectOfType<GameSpaSceneManager>();
 		Assert.NotNull(tSpa);
 		return tSpa;

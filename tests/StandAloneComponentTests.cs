@@ -3,6 +3,7 @@ using System.IO;
 using RenreRia.GlobalCommon;
 using UnityEngine;
 using Xunit;
+using static TestEngine;
 
 // The components that sit on objects and work by themselves through the engine's calls (issue 16).
 public class StandAloneComponentTests
@@ -12,12 +13,6 @@ public class StandAloneComponentTests
 		GameObject tGo = new GameObject(pName, pComponents);
 		tGo.transform.parent = pParent.transform;
 		return tGo;
-	}
-
-	static void StartToMainMenu()
-	{
-		GameHost.Start(Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
-		GameHost.Execute("frames 45");
 	}
 
 	[Fact]
@@ -237,20 +232,7 @@ public class StandAloneComponentTests
 	[Fact]
 	public void CharacterShadow_IsPlacedUnderTheSpaCharacterFollowingItsRootBone()
 	{
-		string tDir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-		EngineHost.Reset(tDir);
-		PlayerPrefs.SetString("record_released_scenes", "Spa");
-		PlayerPrefs.SetInt("isFristOpenGame", 1);
-		PlayerPrefs.Save();
-		GameHost.Start(tDir);
-		GameHost.Execute("frames 300");
-		GameHost.Execute("click Main_Start");
-		GameHost.Execute("frames 300");
-		if (GameObject.Find("Invitation_Later") != null)
-			GameHost.Execute("click Invitation_Later");
-		GameHost.Execute("frames 60");
-		Assert.Equal("clicked Map_SPA", GameHost.Execute("click Map_SPA"));
-		GameHost.Execute("frames 400");
+		StartToSpa();
 
 		TallenorSceneObjectShadow tShadow = GameObject.Find("stooge").GetComponentInChildren<TallenorSceneObjectShadow>();
 		Assert.NotNull(tShadow);

@@ -3,25 +3,11 @@ using System.IO;
 using UnityEngine;
 using RenreRia.GlobalCommon;
 using Xunit;
+using static TestEngine;
 
 // The start as a player starts it: GameHost.Start, then the host's typed commands (parallelization is off in TestEngine.cs).
 public class StartTests
 {
-	static string NewFolder()
-	{
-		return Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-	}
-
-	// starts the game and runs until the main menu plays; returns the console output from then on
-	static StringWriter StartToMainMenu(string pFolder)
-	{
-		StringWriter tOut = new StringWriter();
-		Console.SetOut(tOut);
-		GameHost.Start(pFolder);
-		GameHost.Execute("frames 45");
-		return tOut;
-	}
-
 	static AudioSource Music
 	{
 		get { return GameMainController.SharedController.GetComponent<AudioSource>(); }

@@ -5,15 +5,11 @@ using RenreRia.DressOrganization;
 using RenreRia.EmbeddedAdvertising;
 using UnityEngine;
 using Xunit;
+using static TestEngine;
 
 // The store, ads and the daily invitation, played from the start (parallelization is off in TestEngine.cs).
 public class StoreTests
 {
-	static string NewFolder()
-	{
-		return Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-	}
-
 	// a returning player (no first-visit popups) reaches the map; pPresentDate is the day of the last daily present
 	static StringWriter StartToMap(string pFolder, DateTime pPresentDate)
 	{
