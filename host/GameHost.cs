@@ -107,7 +107,7 @@ public static class GameHost
 				if (tDragged == null)
 					return "no active object " + tArgs[1];
 				int tSteps = tArgs.Length > 4 ? int.Parse(tArgs[4]) : 10;
-				bool tDrag = UICamera.Drag(tDragged, Point(tArgs, 2), tSteps, 1);
+				bool tDrag = UICamera.Drag(tDragged, Point(tArgs, 2), tSteps, tArgs.Length > 5 ? int.Parse(tArgs[5]) : 1);
 				EngineHost.RunFrames(1);
 				return tDrag ? "dragged " + tDragged.name : "drag refused " + tDragged.name;
 			case "drag":

@@ -65,11 +65,12 @@ public class SpaSceneTests
 		Assert.StartsWith("dragged", GameHost.Execute("drag " + tProp.IconSprite.spriteName + " " + F(tMove.x) + " " + F(tMove.y) + " " + pSteps));
 	}
 
-	// a prop held over the face: one step there, then resting pFrames frames before it is let go (no host command rests)
+	// a prop held over the face: one step there, then resting pFrames frames before it is let go
 	static void HoldProp(string pName, Vector2 pUV, int pFrames)
 	{
 		GameUIDragButton tProp = Prop(pName);
-		Assert.True(UICamera.Drag(tProp.gameObject, PropMove(tProp, pUV), 1, pFrames));
+		Vector2 tMove = PropMove(tProp, pUV);
+		Assert.StartsWith("dragged", GameHost.Execute("drag " + tProp.IconSprite.spriteName + " " + F(tMove.x) + " " + F(tMove.y) + " 1 " + pFrames));
 	}
 
 	// takes the showerhead by its handle and moves it until its water (aimed at the look-at point) lands on the face at pUV and a bit beyond
