@@ -13,43 +13,34 @@ namespace RenreRia.GlobalCommon
 			return AddChild(pParent, null, pPrefab);
 		}
 
-		// like NGUITools.AddChild: the copy sits under the parent at its origin, on the parent's layer
+		// NGUITools.AddChild: the copy sits under the parent at its origin, on the parent's layer;
+		// a name without a prefab gives a new empty child there
 		public static GameObject AddChild(GameObject pParent, string pName, GameObject pPrefab)
 		{
 			if (pPrefab == null && string.IsNullOrEmpty(pName))
 				return null;
 
-			// a name without a prefab gives a new empty child
-			GameObject tChild = (pPrefab != null) ? Object.Instantiate(pPrefab) as GameObject : new GameObject();
+			GameObject tChild;
+			if (pPrefab != null)
+				tChild = NGUITools.AddChild(pParent, pPrefab);
+			else
+			{
+				tChild = new GameObject();
+				if (pParent != null)
+				{
+					tChild.transform.SetParent(pParent.transform, false);
+					tChild.layer = pParent.layer;
+				}
+			}
 			if (!string.IsNullOrEmpty(pName))
 				tChild.name = pName;
-
-			if (pParent != null)
-			{
-				Transform tTrans = tChild.transform;
-				tTrans.parent = pParent.transform;
-				tTrans.localPosition = Vector3.zero;
-				tTrans.localRotation = Quaternion.identity;
-				tTrans.localScale = Vector3.one;
-				tChild.layer = pParent.layer;
-			}
 
 			return tChild;
 		}
 
 		public static T FindInParents<T>(GameObject pObject) where T : Component
 		{
-			if (pObject == null)
-				return null;
-
-			for (Transform tTrans = pObject.transform; tTrans != null; tTrans = tTrans.parent)
-			{
-				T tComponent = tTrans.GetComponent<T>();
-				if (tComponent != null)
-					return tComponent;
-			}
-
-			return null;
+			return NGUITools.FindInParents<T>(pObject);
 		}
 
 		public static IEnumerator CleanUnusedAssets()
