@@ -134,12 +134,30 @@ public class DanceTests : IDisposable
 		Until(() => UnityEngine.Object.FindObjectOfType<GameMapSceneManager>() != null && Scene == null, "back on the map");
 	}
 
+	// three misses make the dancer angry; once the angry clip has played, taps on the beat score again
+	[Fact]
+	public void MasterDance_AfterThreeMissesTheAngryClipEndsAndTapsScoreAgain()
+	{
+		EnterDance(false, true);
+		Click(GameButtonId.Dance_Master);
+		for (int i = 0; i < 3; i++)
+			Run("click " + NextButton().name);
+		Assert.Equal(0, Score("Tallenor"));
+		Animation tDancer = GameObject.FindWithTag("Player").GetComponent<Animation>();
+		Until(() => tDancer.IsPlaying("angery"), "the dancer is angry");
+		Until(() => !tDancer.IsPlaying("angery"), "the angry clip ends");
+		Run("frames 60");
+		DanceSceneButtonClick tButton = NextButton();
+		Run("frames 30", "click " + tButton.name);
+		Assert.Equal(3, Score("Tallenor"));
+	}
+
 	[Fact]
 	public void DanceEnd_ShowsEachTotalScoreThenTheFinalMenu()
 	{
-		EnterDance(false, true);
+		EnterDance(true, true);
 		Click(GameButtonId.Dance_Beginner);
-		Assert.False(Active("dance_popup_tutorial(Clone)"));
+		Click(GameButtonId.Dance_Tutorial_Close);
 		DanceSceneButtonClick tButton = NextButton();
 		Run("frames 28", "click " + tButton.name);
 		int tDanceScore = Score("Tallenor");
@@ -158,14 +176,17 @@ public class DanceTests : IDisposable
 		}
 		Assert.True(tFound);
 
-		Until(() => Active("UI Panel - Popup DanceContinue_01") || Active("UI Panel - Popup DanceContinue"), "final menu shown", 600);
+		// a first opening shows the _01 menu
+		Until(() => Active("UI Panel - Popup DanceContinue_01"), "final menu shown", 600);
 		Assert.False(Active("UI - GameObject - ScoreTotal - NO1(Clone)"));
 
 		// bought: Dance_TryAgain starts the dance again from nothing
 		Click(GameButtonId.Dance_TryAgain);
 		Assert.False(Active("UI Panel - Popup DanceContinue_01") || Active("UI Panel - Popup DanceContinue"));
-		NextButton();
+		tButton = NextButton();
 		Assert.Equal(0, Score("Tallenor"));
+		Run("frames 28", "click " + tButton.name);
+		Assert.Equal(3, Score("Tallenor"));
 		Click(GameButtonId.Dance_Pause);
 		Click(GameButtonId.Dance_Map);
 		Until(() => UnityEngine.Object.FindObjectOfType<GameMapSceneManager>() != null && Scene == null, "back on the map");

@@ -121,9 +121,9 @@ namespace UnityEngine
 		{
 			AnimationState s = this[animation];
 			if (s == null) { Debug.LogWarning("The animation state " + animation + " could not be played because it couldn't be found!"); return false; }
-			foreach (AnimationState o in States.Values) if (o != s) o.mPlaying = false;
+			// the others stop and rewind; this one goes on from its time (0 once stopped or ended), as in Unity
+			foreach (AnimationState o in States.Values) if (o != s && o.mPlaying) { o.mPlaying = false; o.time = 0f; }
 			s.mPlaying = true;
-			s.time = 0f;
 			s.weight = 1f;
 			return true;
 		}

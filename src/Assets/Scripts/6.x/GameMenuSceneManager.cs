@@ -2005,6 +2005,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
 			if (mData.IsSceneReleasedAllowEnter(GameSceneId.SelectPlace)) {
 				
 				mFinalScoreMenuObj.SetActive(false);
+				mFinalScoreMenuObj_01.SetActive(false);
 				CleanPartyQueen();
                 for (int i = 0; i < mDanceNames.Length; i++)
                 {
@@ -2027,6 +2028,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
 					if (pResult) 
 					{
 						mFinalScoreMenuObj.SetActive(false);
+						mFinalScoreMenuObj_01.SetActive(false);
 						CleanPartyQueen();
 		                for (int i = 0; i < mDanceNames.Length; i++)
 		                {
