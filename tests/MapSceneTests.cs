@@ -211,6 +211,52 @@ public class MapSceneTests
 		Assert.False(Active("UI_SceneLockMask(Clone)"));
 	}
 
+	// the game reads the clock through DateTime.Now: a local time zone of one offset (a TZif file named by TZ) sets it
+	static void UseTimeZone(int pOffsetMinutes)
+	{
+		string tFile = NewFolder() + ".tzif";
+		using (BinaryWriter tWriter = new BinaryWriter(File.Create(tFile)))
+		{
+			tWriter.Write("TZif".ToCharArray());
+			tWriter.Write(new byte[16]);
+			// no transition, one type (its offset in seconds, big-endian) and its 4-byte abbreviation
+			foreach (int tValue in new[] { 0, 0, 0, 0, 1, 4, pOffsetMinutes * 60 })
+				tWriter.Write(new[] { (byte)(tValue >> 24), (byte)(tValue >> 16), (byte)(tValue >> 8), (byte)tValue });
+			tWriter.Write("\0\0TST\0".ToCharArray());
+		}
+		Environment.SetEnvironmentVariable("TZ", tFile);
+		TimeZoneInfo.ClearCachedData();
+	}
+
+	[Fact]
+	public void Countdown_EndsAtMidnightWithThePresent_LaterPlacesTheCard()
+	{
+		string tZone = Environment.GetEnvironmentVariable("TZ");
+		// the local clock at 23:58 and some seconds
+		int tOffset = 1438 - (int)DateTime.UtcNow.TimeOfDay.TotalMinutes;
+		tOffset = tOffset >= 720 ? tOffset - 1440 : tOffset;
+		try
+		{
+			UseTimeZone(tOffset);
+			StartToMap(false);
+			Assert.True(Active("Label_RemainTime"));
+			Assert.False(Active("UI_DailyPresent(Clone)"));
+
+			// two minutes later the day has changed: the countdown ends with the day's present
+			UseTimeZone(tOffset + 2);
+			TestEngine.RunUntil(() => Active("Invitation_Later"), "present shown\n" + Tail());
+			Run("click Invitation_Later", "frames 60");
+			Assert.True(Active("Invitation_Card(Clone)"));
+			Run("click Map_Prince");
+			UntilScene(GameSceneId.SelectPlace);
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("TZ", tZone);
+			TimeZoneInfo.ClearCachedData();
+		}
+	}
+
 	[Fact]
 	public void Gestures_DragMovesAndPinchScalesTheMapWithinItsEdges()
 	{

@@ -200,7 +200,8 @@ public class GameInvitationController : MonoBehaviour
                     xRemainTimeSpan = xTimeLabelEndDateTime - DateTime.Now;
                 }
 
-                pRemainTimeObject.SetActive(false);
+                Destroy(pRemainTimeObject);
+                this.mRemainingTimeLabel = null;
 
                 this.mNeedShowDailyPresent = true;
                 this.CheckDailyPresentAndSwitchToPlayStatus();
