@@ -19,13 +19,10 @@ public class DressSceneTests
 		UntilScene(GameSceneId.Dress);
 	}
 
-	// the category buttons share one name: the click goes to the one showing that category
+	// the category buttons share one name: the click goes to the one showing that category's sprite
 	static void ClickCategory(string pName)
 	{
-		foreach (GameUIDressCategoryFrameSpriteButton tButton in UnityEngine.Object.FindObjectsOfType<GameUIDressCategoryFrameSpriteButton>())
-			if (tButton.ItemData.Name == pName)
-				Assert.True(UICamera.Click(tButton.gameObject));
-		Run("frames 60");
+		Do("click category_" + pName, "frames 60");
 	}
 
 	static string DressedIn(string pCategory)
@@ -63,7 +60,7 @@ public class DressSceneTests
 		Assert.Equal(GameObject.FindWithTag("Player").transform, Dress.mDressedSytleItemLinkedRenderers["stick_01"].transform.parent);
 		Assert.True(Icon("_stick_01").Selected);
 
-		Run("click __Clear", "frames 60");
+		Run("click icon_clear", "frames 60");
 		Assert.False(Dress.StyleItemIsDressed("stick_01"));
 		Assert.False(Icon("_stick_01").Selected);
 	}
@@ -99,6 +96,21 @@ public class DressSceneTests
 		Assert.False(Dress.StyleItemIsDressed("hair_03"));
 		Assert.False(PlayerPrefs.HasKey("hair_03"));
 		Assert.Null(GameObject.Find("common_mini_store(Clone)"));
+		// a watched ad would play the scene's unlock effect
+		Assert.NotNull(tIcon.GetComponent<GameUnlockItemController>().unlockEffectObjectPrefab.GetComponent<ParticleSystem>());
+	}
+
+	[Fact]
+	public void SkinCategory_SwitchesTheSkin()
+	{
+		EnterDress();
+		ClickCategory("skin");
+		// the first skin is a random basic one
+		string tOther = Dress.StyleItemIsSkinned("skin_tan") ? "skin_light" : "skin_tan";
+
+		Do("click " + tOther, "frames 60");
+		Assert.True(Dress.StyleItemIsSkinned(tOther));
+		Assert.True(Icon("_" + tOther).Selected);
 	}
 
 	[Fact]
@@ -125,11 +137,8 @@ public class DressSceneTests
 		GameObject tSlider = GameObject.Find("ColorSlider");
 		Assert.NotNull(tSlider);
 
-		// what the slider does while the player drags its thumb halfway
-		Assert.True(UICamera.Press(tSlider, true));
-		tSlider.GetComponent<UISlider>().value = 0.5f;
-		Assert.True(UICamera.Press(tSlider, false));
-		Run("frames 5");
+		// the bar is 300 wide: dragged halfway along it
+		Do("drag ColorSlider 150 0", "frames 5");
 		Color tColor = Dress.mDressedSytleItemLinkedRenderers[tHair].material.GetColor("_Graycolor");
 		Assert.Equal(0.765f, tColor.r, 3);
 		Assert.Equal(0.51f, tColor.g, 3);

@@ -69,7 +69,7 @@ public class GameData
 
 	private static readonly Dictionary<GameDressMainCategory, GameDressSubCategory[]> mDressSubCategories = new Dictionary<GameDressMainCategory, GameDressSubCategory[]>
 	{
-		{ GameDressMainCategory.Dressup, new GameDressSubCategory[] { GameDressSubCategory.Hair, GameDressSubCategory.Dress, GameDressSubCategory.Suit, GameDressSubCategory.Stick } },
+		{ GameDressMainCategory.Dressup, new GameDressSubCategory[] { GameDressSubCategory.Hair, GameDressSubCategory.Dress, GameDressSubCategory.Suit, GameDressSubCategory.Stick, GameDressSubCategory.skin } },
 		{ GameDressMainCategory.Makeup, new GameDressSubCategory[] { GameDressSubCategory.lip_gloss, GameDressSubCategory.cheek,
 			GameDressSubCategory.eyeshadow, GameDressSubCategory.lipstick, GameDressSubCategory.eyeliner, GameDressSubCategory.facepainting,
 			GameDressSubCategory.eyelash, GameDressSubCategory.eyecolor } },

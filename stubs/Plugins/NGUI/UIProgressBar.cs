@@ -1,4 +1,5 @@
-// Stand-in for NGUI UIProgressBar/UISlider: a clamped value that runs the onChange callbacks when it changes
+// Stand-in for NGUI UIProgressBar/UISlider: a clamped value that runs the onChange callbacks when it changes;
+// a drag on the slider's own collider moves the value along its bar
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -48,4 +49,9 @@ public class UIProgressBar : UIWidgetContainer
 
 public class UISlider : UIProgressBar
 {
+	// the bar is the slider's widget, left to right over its width (one unit a screen pixel): the value follows the drag
+	void OnDrag(Vector2 pDelta)
+	{
+		value = mValue + pDelta.x / GetComponent<UIWidget>().width;
+	}
 }
