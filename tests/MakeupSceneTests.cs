@@ -11,6 +11,7 @@ public class MakeupSceneTests
 	static void EnterMakeup()
 	{
 		StartGame();
+		ResetScoreManager();
 		Do("frames 300", "click Main_Start", "frames 300", "click Map_Makeup", "frames 400");
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<GameMakeUpSceneManager>());
 	}
@@ -130,6 +131,19 @@ public class MakeupSceneTests
 		Assert.True(Dress.StyleItemIsDressed("eyelash_02"));
 		ChooseCategory("eyelash");
 		Assert.True(GameObject.Find("_eyelash_02").GetComponent<GameUIDressIconSpriteButton>().Selected);
+	}
+
+	// face painting lists its item, is put on the face and adds its 2 points (eyelash 5 more) when leaving
+	[Fact]
+	public void FacePainting_IsListedPutOnAndScored()
+	{
+		EnterMakeup();
+		ChooseCategory("painting");
+		Do("click _facepainting_01", "frames 90");
+		Assert.True(Dress.StyleItemIsDressed("facepainting_01"));
+		ChooseCategory("eyelash");
+		Do("click _eyelash_02", "frames 90", "click Common_Map", "frames 400");
+		Assert.Equal(7, GameScoreManager.SharedScore.SceneScore(GameSceneNames.MakeUp));
 	}
 
 	[Fact]

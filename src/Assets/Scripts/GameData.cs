@@ -71,7 +71,7 @@ public class GameData
 	{
 		{ GameDressMainCategory.Dressup, new GameDressSubCategory[] { GameDressSubCategory.Hair, GameDressSubCategory.Dress, GameDressSubCategory.Suit, GameDressSubCategory.Stick, GameDressSubCategory.skin } },
 		{ GameDressMainCategory.Makeup, new GameDressSubCategory[] { GameDressSubCategory.lip_gloss, GameDressSubCategory.cheek,
-			GameDressSubCategory.eyeshadow, GameDressSubCategory.lipstick, GameDressSubCategory.eyeliner, GameDressSubCategory.facepainting,
+			GameDressSubCategory.eyeshadow, GameDressSubCategory.lipstick, GameDressSubCategory.eyeliner, GameDressSubCategory.painting,
 			GameDressSubCategory.eyelash, GameDressSubCategory.eyecolor } },
 		{ GameDressMainCategory.Spa, new GameDressSubCategory[] { GameDressSubCategory.cleanser, GameDressSubCategory.corneum, GameDressSubCategory.mask,
 			GameDressSubCategory.steam, GameDressSubCategory.pimple, GameDressSubCategory.pouch, GameDressSubCategory.concealer, GameDressSubCategory.perfume } },
@@ -82,7 +82,7 @@ public class GameData
 	// makeup categories painted with the makeup kit, in makeup step order (GameMakeUpSceneManager's step index)
 	private static readonly string[] mMakeupPaintCategories = new string[] { "lip_gloss", "cheek", "eyeshadow", "lipstick", "eyeliner" };
 	private static readonly string[] mOnceMakeupCategories = new string[] { "lip_gloss" };
-	private static readonly string[] mCleanableCategories = new string[] { "stick", "lip_gloss", "cheek", "eyeshadow", "lipstick", "eyeliner", "facepainting", "eyelash" };
+	private static readonly string[] mCleanableCategories = new string[] { "stick", "lip_gloss", "cheek", "eyeshadow", "lipstick", "eyeliner", "painting", "eyelash" };
 	private static readonly string[] mSuitShowingCategories = new string[] { "suit" };
 	private static readonly string[] mColorChangeableCategories = new string[] { "hair" };
 

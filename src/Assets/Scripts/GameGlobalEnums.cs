@@ -150,7 +150,7 @@ public enum GameDressSubCategory
 	cheek,
 	lipstick,
 	lip_gloss,
-	facepainting,
+	painting,
 	eyelash,
 	eyecolor,
 
