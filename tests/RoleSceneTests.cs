@@ -57,6 +57,18 @@ public class RoleSceneTests
 		}
 	}
 
+	static Material HairMaterial
+	{
+		get
+		{
+			TallenorDressController tDress = TallenorDressController.SharedController;
+			foreach (SkinnedMeshRenderer tRenderer in tDress.mDressedSytleItemLinkedRenderers.Values)
+				if (tRenderer != null && tDress.GetDressStyleCategoryItemData(tRenderer.gameObject).StyleItemInfo.category == "hair")
+					return tRenderer.material;
+			return null;
+		}
+	}
+
 	static UISlider Slider(int pIndex)
 	{
 		return GameObject.Find("Slider_" + pIndex).GetComponent<UISlider>();
@@ -83,7 +95,7 @@ public class RoleSceneTests
 		StringWriter tOut = EnterRole(NewFolder());
 		// the first start gives the record's face type (Face1: eyeWidth 20, noseNarrow 10, mouthThin 10)
 		Assert.Equal(GameSelectFaceType.Face1, GameData.SharedData.SelectedFaceType);
-		Assert.Equal(20f, FaceMorph.GetPercent(4));
+		Assert.Equal(20f, FaceMorph.GetPercent(4), 3);
 		Assert.Equal(0.4f, Slider(4).value, 3);
 
 		Run("click Role_Plastic", "frames 30");
@@ -92,7 +104,7 @@ public class RoleSceneTests
 		Run("click Face3");
 		// the face controller first waits for the face's dress items, then changes the face
 		Assert.Equal(GameFaceController.PlayStatus.WaitLoadAssets, GameFaceController.SharedController.mPlayStatus);
-		Assert.Equal(20f, FaceMorph.GetPercent(4));
+		Assert.Equal(20f, FaceMorph.GetPercent(4), 3);
 		Run("frames 30");
 		Assert.Equal(GameFaceController.PlayStatus.Playing, GameFaceController.SharedController.mPlayStatus);
 
@@ -252,5 +264,21 @@ public class RoleSceneTests
 		Assert.Equal(0.4f, Slider(10).value, 3);
 		Run("click Role_Plastic", "frames 30");
 		Assert.Contains("Face4 texture=select_face_bg_selected", Run("show"));
+	}
+
+	// the hair slider's saved value tints the hair again when the role scene opens after a new start
+	[Fact]
+	public void HairSliderValue_IsKept_AndTintsTheHairOnTheNextStart()
+	{
+		string tFolder = NewFolder();
+		EnterRole(tFolder);
+		UICamera.Drag(Thumb(0), new Vector2(-400f, 0f), 4);
+		Run("frames 1", "pause");
+
+		EnterRole(tFolder);
+		Assert.Equal(0f, Slider(0).value);
+		// the darkest of the hair slider's colours
+		Color tHair = HairMaterial.GetColor("_Graycolor");
+		Assert.Equal(new float[] { 0.12f, 0.1f, 0.1f }, new float[] { tHair.r, tHair.g, tHair.b });
 	}
 }

@@ -15,6 +15,7 @@ public class GameChangeFace : MonoBehaviour
 	{
 		mSlider = GetComponent<UISlider>();
 		EventDelegate.Add(mSlider.onChange, OnSliderChange);
+		OnSliderChange();
 	}
 
 	void OnSliderChange()
