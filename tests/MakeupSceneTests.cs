@@ -139,7 +139,10 @@ public class MakeupSceneTests
 	{
 		EnterMakeup();
 		ChooseCategory("painting");
-		Do("click _facepainting_01", "frames 90");
+		Do("click _facepainting_01", "frames 10");
+		// the character laughs at it
+		Assert.True(GameObject.FindWithTag("Player").GetComponent<Animation>().IsPlaying("makeup_left_right"));
+		Do("frames 80");
 		Assert.True(Dress.StyleItemIsDressed("facepainting_01"));
 		ChooseCategory("eyelash");
 		Do("click _eyelash_02", "frames 90", "click Common_Map", "frames 400");

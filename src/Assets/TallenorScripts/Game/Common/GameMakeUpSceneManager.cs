@@ -1016,7 +1016,7 @@ public class GameMakeUpSceneManager : GameSceneManagerBase
             }
             else
             {
-                if (mCurrItemDataName == "facepainting")
+                if (mCurrItemDataName == "painting")
                 {
                     StopCoroutine("StopPalyOperationAnimation");
                     StartCoroutine("StopPalyOperationAnimation", mData.mCharacterLeftORRight.AnimName);
