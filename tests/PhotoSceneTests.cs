@@ -148,6 +148,31 @@ public class PhotoSceneTests
 	}
 
 	[Fact]
+	public void EffectNextAndBack_SwitchTheEffectAndLeaveForSelectPlaceAndMainMenu()
+	{
+		string tDir = EnterPhoto();
+		ParticleSystem tSuitEffect = GameObject.FindWithTag("Scene_Character_ParticleEffect").GetComponent<ParticleSystem>();
+
+		// the suit effect (for five seconds), then the dressed effect, then the suit effect again
+		Do("click Common_Effect");
+		Assert.True(tSuitEffect.isPlaying);
+		Do("frames 160");
+		Assert.False(tSuitEffect.isPlaying);
+		Do("click Common_Effect");
+		Assert.False(tSuitEffect.isPlaying);
+		Do("click Common_Effect");
+		Assert.True(tSuitEffect.isPlaying);
+
+		Do("click Common_Next");
+		UntilScene(GameSceneId.SelectPlace);
+
+		EnterPhoto(true, tDir);
+		Do("click Common_Back");
+		UntilScene(GameSceneId.Main);
+		Assert.NotNull(GameObject.Find("Main_Start"));
+	}
+
+	[Fact]
 	public void Shoot_WritesTheScreenAsPngAndShowsItInThePreview()
 	{
 		EnterPhoto();
