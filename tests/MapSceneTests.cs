@@ -173,8 +173,8 @@ public class MapSceneTests
 		Run("click Common_Store", "frames 10");
 		Assert.True(Active("UI_MiniStore(Clone)"));
 		Assert.Equal(Localization.Get("txt_store_product_scenelimitation_spa"), GameObject.Find("Product_Single/Title").GetComponent<UILabel>().text);
-		// the store answers unpaid: still locked; back closes the mini store first, the lock mask stays
-		Run("click Product_Single", "frames 10", "back", "frames 10");
+		// the store answers unpaid: still locked; back closes the preview, then the mini store, the lock mask stays
+		Run("click Product_Single", "frames 10", "click Store_Preview_Buy", "frames 10", "back", "frames 10", "back", "frames 10");
 		Assert.False(Active("UI_MiniStore(Clone)"));
 		Assert.True(Active("UI_SceneLockMask(Clone)"));
 		Assert.False(GameData.SharedData.IsSceneAllowEnter(GameSceneId.Spa));
@@ -184,7 +184,7 @@ public class MapSceneTests
 		NativeStoreKit.SetProductPaid(tProduct);
 		try
 		{
-			Run("click Common_Store", "frames 10", "click Product_Single", "frames 10");
+			Run("click Common_Store", "frames 10", "click Product_Single", "frames 10", "click Store_Preview_Buy", "frames 10", "click Store_Preview_Close", "frames 10");
 		}
 		finally
 		{

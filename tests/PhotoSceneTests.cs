@@ -253,7 +253,7 @@ public class PhotoSceneTests
 		{
 			Do("click Common_Store");
 			TestEngine.RunUntil(() => GameObject.Find("Product_Single") != null, "mini store");
-			Do("click Product_Single");
+			Do("click Product_Single", "frames 5", "click Store_Preview_Buy", "frames 5", "click Store_Preview_Close");
 			TestEngine.RunUntil(() => GameObject.Find("Common_Store") == null && GameObject.Find("Product_Single") == null, "unlocked");
 		}
 		finally { NativeStoreKit.SetProductPaid(cPhotoProduct, false); }

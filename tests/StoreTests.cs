@@ -95,13 +95,13 @@ public class StoreTests
 		StringWriter tOut = StartToMap();
 		OpenStore();
 
-		GameHost.Execute("click Product_SceneLimitation_Spa");
-		GameHost.Execute("frames 5");
+		Do("click Product_SceneLimitation_Spa", "frames 5", "click Store_Preview_Buy", "frames 5");
 		Assert.Contains("NativeStoreKit.Purchase: spasalon.scenelimitation_spa -> failed", tOut.ToString());
 		Assert.Contains("NativeAlertView.Show: Info / The purchase was not completed.", tOut.ToString());
 		Assert.False(GameData.SharedData.IsSceneAllowEnter(GameSceneId.Spa));
 		Assert.Equal("$1.99", Label("Product_SceneLimitation_Spa/Price"));
 
+		Do("click Store_Preview_Close", "frames 3");
 		GameHost.Execute("click Store_Restore");
 		GameHost.Execute("frames 5");
 		Assert.Contains("NativeAlertView.Show: Info / There was nothing to restore.", tOut.ToString());
@@ -123,8 +123,7 @@ public class StoreTests
 		try
 		{
 			OpenStore();
-			GameHost.Execute("click Product_RemoveAds");
-			GameHost.Execute("frames 5");
+			Do("click Product_RemoveAds", "frames 5", "click Store_Preview_Buy", "frames 5", "click Store_Preview_Close", "frames 5");
 		}
 		finally
 		{
@@ -172,8 +171,7 @@ public class StoreTests
 		NativeStoreKit.SetProductPaid("spasalon.scenelimitation_spa");
 		try
 		{
-			GameHost.Execute("click Product_Single");
-			GameHost.Execute("frames 5");
+			Do("click Product_Single", "frames 5", "click Store_Preview_Buy", "frames 5", "click Store_Preview_Close", "frames 5");
 		}
 		finally
 		{
@@ -183,6 +181,35 @@ public class StoreTests
 		StoreIsClosed();
 		Assert.True(GameData.SharedData.IsSceneAllowEnter(GameSceneId.Spa));
 		Assert.False(GameData.SharedData.IsSceneAllowEnter(GameSceneId.Photo));
+	}
+
+	[Fact]
+	public void LockedScene_MiniStoreProductShowsItsPreview_BuyGoesToStoreKit_CloseOutsideAndBackLeaveIt()
+	{
+		StringWriter tOut = StartToMap();
+		Do("click Map_Photo");
+		UntilScene(GameSceneId.Photo);
+		Do("click Common_Store", "frames 10", "click Product_Single", "frames 5");
+		Assert.Equal("Photo Studio", Label("common_store_preview_popup(Clone)/Preview_Content/Title"));
+
+		Do("click Store_Preview_Buy", "frames 5");
+		Assert.Contains("NativeStoreKit.Purchase: spasalon.scenelimitation_photo -> failed", tOut.ToString());
+		Assert.Contains("NativeAlertView.Show: Info / The purchase was not completed.", tOut.ToString());
+
+		// the close button, a click outside and the back key each close it; the mini store stays
+		foreach (string tClose in new[] { "click Store_Preview_Close", "click ScreenMask", "back" })
+		{
+			if (!Active("common_store_preview_popup(Clone)"))
+				Do("click Product_Single", "frames 5");
+			Do(tClose, "frames 5");
+			Assert.False(Active("common_store_preview_popup(Clone)"));
+			Assert.True(Active("UI_MiniStore(Clone)"));
+		}
+		Assert.Single(tOut.ToString().Split('\n'), pLine => pLine.StartsWith("NativeStoreKit.Purchase"));
+		Do("click Store_Close", "frames 5");
+		StoreIsClosed();
+		Assert.False(GameData.SharedData.IsSceneAllowEnter(GameSceneId.Photo));
+		Assert.True(Active("UI_SceneLockMask(Clone)"));
 	}
 
 	[Fact]

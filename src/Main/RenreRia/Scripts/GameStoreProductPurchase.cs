@@ -40,11 +40,6 @@ public class GameStoreProductPurchase : MonoBehaviour
                         mProductItemData.UIPreviewTexture, typeof(Texture2D)) as Texture2D;
             string popupTitle = Localization.Get(mProductItemData.Title);
 
-            while (mMainController.ScreenPopupIsShowing)
-            {
-                yield return new WaitForEndOfFrame();
-            }
-
             mMainController.ScreenPopupIsShowing = true;
             GameObject popupObject = TallenorGlobalDefs.AddChild(mMainController.ScreenRootTrans.gameObject,
                                                              previewPopupObjectPrefab);
@@ -131,6 +126,11 @@ public class GameStoreProductPurchase : MonoBehaviour
             case GameButtonId.Store_Preview_Buy:
                 {
                     StartCoroutine(PurchaseProduct());
+                }
+                break;
+            case GameButtonId.Store_Close:
+                {
+                    OnPopupOutsideClicked();
                 }
                 break;
         }

@@ -58,7 +58,11 @@ public abstract class GameStoreManagerBase : MonoBehaviour
 
     public void ProcessBackEvent()
     {
-        if (mStoreIsProcessing)
+        if (mGameStoreProductPurchase != null)
+        {
+            mGameStoreProductPurchase.ProcessBackEvent();
+        }
+        else if (mStoreIsProcessing)
         {
             mEventState = GameStoreController.EventState.Closed;
             mStoreTransition.Disappear();
