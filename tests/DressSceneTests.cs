@@ -25,14 +25,6 @@ public class DressSceneTests
 		Do("click category_" + pName, "frames 60");
 	}
 
-	static string DressedIn(string pCategory)
-	{
-		foreach (string tKey in Dress.mDressedSytleItemLinkedRenderers.Keys)
-			if (Dress.CurrStyleItemData(tKey).StyleItemInfo.category == pCategory)
-				return tKey;
-		return null;
-	}
-
 	static GameUIDressIconSpriteButton Icon(string pName)
 	{
 		return GameObject.Find(pName).GetComponent<GameUIDressIconSpriteButton>();

@@ -47,26 +47,12 @@ public class RoleSceneTests
 
 	static MegaMorph FaceMorph
 	{
-		get
-		{
-			TallenorDressController tDress = TallenorDressController.SharedController;
-			foreach (SkinnedMeshRenderer tRenderer in tDress.mDressedSytleItemLinkedRenderers.Values)
-				if (tRenderer != null && tDress.GetDressStyleCategoryItemData(tRenderer.gameObject).StyleItemInfo.category == "face")
-					return tRenderer.GetComponent<MegaMorph>();
-			return null;
-		}
+		get { return Dress.mDressedSytleItemLinkedRenderers[DressedIn("face")].GetComponent<MegaMorph>(); }
 	}
 
 	static Material HairMaterial
 	{
-		get
-		{
-			TallenorDressController tDress = TallenorDressController.SharedController;
-			foreach (SkinnedMeshRenderer tRenderer in tDress.mDressedSytleItemLinkedRenderers.Values)
-				if (tRenderer != null && tDress.GetDressStyleCategoryItemData(tRenderer.gameObject).StyleItemInfo.category == "hair")
-					return tRenderer.material;
-			return null;
-		}
+		get { return Dress.mDressedSytleItemLinkedRenderers[DressedIn("hair")].material; }
 	}
 
 	static UISlider Slider(int pIndex)

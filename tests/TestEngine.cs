@@ -134,6 +134,15 @@ static class TestEngine
 		get { return TallenorDressController.SharedController; }
 	}
 
+	// the name of the item dressed in that category
+	public static string DressedIn(string pCategory)
+	{
+		foreach (string tKey in Dress.mDressedSytleItemLinkedRenderers.Keys)
+			if (Dress.CurrStyleItemData(tKey).StyleItemInfo.category == pCategory)
+				return tKey;
+		return null;
+	}
+
 	static IEnumerator Wrap(IEnumerator pRoutine, Action pDone)
 	{
 		yield return pRoutine;
