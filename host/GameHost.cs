@@ -52,6 +52,8 @@ public static class GameHost
 		Transform tScene = Add("Scene_Root", "Scene_Root", null).transform;
 		Camera tCamera = Add("Main Camera", "MainCamera", tScene, typeof(Camera)).GetComponent<Camera>();
 		tCamera.transform.localPosition = new Vector3(0f, 0f, -10f);
+		// the interface layer (5) is drawn by the UI cameras: the scene's picks through this camera pass it by
+		tCamera.cullingMask = ~(1 << 5);
 		Add("Scene_Prop_Root", "Scene_Prop_Root", tScene);
 		Add("Scene_Nozzle_Root", "Scene_Nozzle_Root", tScene).transform.localPosition = new Vector3(-0.3f, 0f, -1f);
 		Add("Scene_Content_Root", "Scene_Content_Root", tScene);
@@ -75,6 +77,7 @@ public static class GameHost
 		GameObject tMain = Add("GameMainController", "GameController", null, typeof(AudioSource), typeof(GameStoreController), typeof(TallenorDressController), typeof(GameMainController));
 		tMain.GetComponent<AudioSource>().playOnAwake = false;
 		tMain.GetComponent<TallenorDressController>().CharacterShadowObjectPrefab = Resources.Load("character_shadow") as GameObject;
+		tMain.GetComponent<TallenorDressController>().DressLightEffectObjectPrefab = Resources.Load("dress_light_effect") as GameObject;
 		Add("FingerGestures", null, tMain.transform, typeof(FingerGestures));
 	}
 
@@ -173,6 +176,8 @@ public static class GameHost
 				tInfo += " texture=" + (((UITexture)tComponent).mainTexture != null ? ((UITexture)tComponent).mainTexture.name : "none");
 			else if (tComponent is IGameUIButtonIdentifier)
 				tInfo += " button=" + ((IGameUIButtonIdentifier)tComponent).ButtonId;
+			else if (tComponent is ParticleSystem && ((ParticleSystem)tComponent).isPlaying)
+				tInfo += " particles";
 			tIsWidget |= tComponent is UIWidget;
 		}
 		if (tInfo != "" || tIsWidget)

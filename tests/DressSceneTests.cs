@@ -119,6 +119,18 @@ public class DressSceneTests
 		Assert.Equal("hair_04", DressedIn("hair"));
 		Assert.Equal(5 + 10 + 15, GameScoreManager.SharedScore.SceneScore(GameSceneNames.DressUp));
 		Assert.True(GameObject.FindWithTag("Scene_Character_ParticleEffect").GetComponent<ParticleSystem>().isPlaying);
+		Assert.NotNull(Dress.mDressedSytleItemLinkedRenderers["dress_02"].GetComponentInChildren<RenreRia.DressOrganization.TallenorSkinnedMeshParticleEffect>());
+	}
+
+	[Fact]
+	public void TappingTheDressedHair_SparklesOnIt_AndOpensItsCategory()
+	{
+		EnterDress();
+		ClickCategory("suit");
+		Run("click _suit_sweet", "frames 90", "tap 512 400");
+		Assert.NotNull(Dress.mDressedSytleItemLinkedRenderers["hair_04"].GetComponentInChildren<RenreRia.DressOrganization.TallenorSkinnedMeshParticleEffect>());
+		Do("frames 60");
+		Assert.Equal("hair", SelectedCategory().ItemData.Name);
 	}
 
 	[Fact]

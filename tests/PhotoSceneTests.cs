@@ -158,8 +158,15 @@ public class PhotoSceneTests
 		Assert.True(tSuitEffect.isPlaying);
 		Do("frames 160");
 		Assert.False(tSuitEffect.isPlaying);
-		Do("click Common_Effect");
+		Do("click Common_Effect", "frames 1");
 		Assert.False(tSuitEffect.isPlaying);
+		// a sparkle burst on each dressed item, gone by itself when it is done
+		Func<string, RenreRia.DressOrganization.TallenorSkinnedMeshParticleEffect> tSparkle = pCategory =>
+			Dress.mDressedSytleItemLinkedRenderers[DressedIn(pCategory)].GetComponentInChildren<RenreRia.DressOrganization.TallenorSkinnedMeshParticleEffect>();
+		Assert.NotNull(tSparkle("hair"));
+		Assert.NotNull(tSparkle("dress"));
+		Do("frames 90");
+		Assert.Null(tSparkle("dress"));
 		Do("click Common_Effect");
 		Assert.True(tSuitEffect.isPlaying);
 

@@ -593,7 +593,7 @@ public class GameData
 			tModelPackConfigurations.Add(tModelPack, new TallenorDressModelPackConfigurationData(!tDressesPurchased, false));
 		tAssetManager.InitConfigurationDatas(tModelPackConfigurations);
 
-		tAssetManager.InitLightEffectCategoryConfigurationDatas(new Dictionary<string, bool> { { "suit", false } }, new HashSet<string> { "suit" });
+		tAssetManager.InitLightEffectCategoryConfigurationDatas(new Dictionary<string, bool> { { "hair", false }, { "dress", false }, { "stick", false } }, new HashSet<string> { "hair", "dress", "stick" });
 		tAssetManager.InitRoleAnimationConfigurationDatas(CharacterDressPoseAnimPlayerData);
 	}
 
