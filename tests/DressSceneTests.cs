@@ -119,7 +119,7 @@ public class DressSceneTests
 		Assert.Equal("hair_04", DressedIn("hair"));
 		Assert.Equal(5 + 10 + 15, GameScoreManager.SharedScore.SceneScore(GameSceneNames.DressUp));
 		Assert.True(GameObject.FindWithTag("Scene_Character_ParticleEffect").GetComponent<ParticleSystem>().isPlaying);
-		Assert.NotNull(Dress.mDressedSytleItemLinkedRenderers["dress_02"].GetComponentInChildren<RenreRia.DressOrganization.TallenorSkinnedMeshParticleEffect>());
+		Assert.NotNull(Sparkle("dress_02"));
 	}
 
 	[Fact]
@@ -128,7 +128,7 @@ public class DressSceneTests
 		EnterDress();
 		ClickCategory("suit");
 		Run("click _suit_sweet", "frames 90", "tap 512 400");
-		Assert.NotNull(Dress.mDressedSytleItemLinkedRenderers["hair_04"].GetComponentInChildren<RenreRia.DressOrganization.TallenorSkinnedMeshParticleEffect>());
+		Assert.NotNull(Sparkle("hair_04"));
 		Do("frames 60");
 		Assert.Equal("hair", SelectedCategory().ItemData.Name);
 	}

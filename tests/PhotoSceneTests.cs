@@ -161,12 +161,10 @@ public class PhotoSceneTests
 		Do("click Common_Effect", "frames 1");
 		Assert.False(tSuitEffect.isPlaying);
 		// a sparkle burst on each dressed item, gone by itself when it is done
-		Func<string, RenreRia.DressOrganization.TallenorSkinnedMeshParticleEffect> tSparkle = pCategory =>
-			Dress.mDressedSytleItemLinkedRenderers[DressedIn(pCategory)].GetComponentInChildren<RenreRia.DressOrganization.TallenorSkinnedMeshParticleEffect>();
-		Assert.NotNull(tSparkle("hair"));
-		Assert.NotNull(tSparkle("dress"));
+		Assert.NotNull(Sparkle(DressedIn("hair")));
+		Assert.NotNull(Sparkle(DressedIn("dress")));
 		Do("frames 90");
-		Assert.Null(tSparkle("dress"));
+		Assert.Null(Sparkle(DressedIn("dress")));
 		Do("click Common_Effect");
 		Assert.True(tSuitEffect.isPlaying);
 

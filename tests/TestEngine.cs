@@ -143,6 +143,12 @@ static class TestEngine
 		return null;
 	}
 
+	// the dressed sparkle put under that dressed item's renderer, if one is there
+	public static TallenorSkinnedMeshParticleEffect Sparkle(string pItemName)
+	{
+		return Dress.mDressedSytleItemLinkedRenderers[pItemName].GetComponentInChildren<TallenorSkinnedMeshParticleEffect>();
+	}
+
 	static IEnumerator Wrap(IEnumerator pRoutine, Action pDone)
 	{
 		yield return pRoutine;
