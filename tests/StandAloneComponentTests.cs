@@ -372,6 +372,22 @@ public class StandAloneComponentTests
 	}
 
 	[Fact]
+	public void FrameButtonWithoutData_KeepsItsFrame_AndAFrameAloneTakesADepth()
+	{
+		TestEngine.Fresh();
+		GameObject tButton = new GameObject("category", typeof(TallenorUIFrameSpriteButton));
+		UISprite tFrame = Child(tButton, "frame", typeof(UISprite)).GetComponent<UISprite>();
+		tFrame.spriteName = "category_frame";
+		Child(tButton, "icon", typeof(UISprite)).GetComponent<UISprite>().spriteName = "category_hair";
+		GameObject tFrameOnly = new GameObject("frame_only", typeof(UISprite), typeof(TallenorUIFrameSpriteButton));
+		EngineHost.RunFrames(1);
+		Assert.Equal("category_frame", tFrame.spriteName);
+
+		tFrameOnly.GetComponent<TallenorUIFrameSpriteButton>().Depth = 3;
+		Assert.Equal(3, tFrameOnly.GetComponent<UISprite>().depth);
+	}
+
+	[Fact]
 	public void TestAd_LoadsItsTestIndexAndOpensTheShownAppWhenTheAdIsClicked()
 	{
 		TestEngine.Fresh();

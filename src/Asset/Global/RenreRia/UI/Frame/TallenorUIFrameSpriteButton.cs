@@ -57,7 +57,10 @@ namespace RenreRia.GlobalCommon
                 if(FrameTarget != null)
                 {
                     FrameTarget.depth = value;
-                    Target.depth = value + 1;
+                    if(Target != null)
+                    {
+                        Target.depth = value + 1;
+                    }
                 }
             }
         }
@@ -67,7 +70,7 @@ namespace RenreRia.GlobalCommon
             base.Init();
             if(contentData == null)
             {
-                contentData = new TallenorUIFrameSpriteButtonData(Target == null ? string.Empty : Target.spriteName, string.Empty, string.Empty);
+                contentData = new TallenorUIFrameSpriteButtonData(Target == null ? string.Empty : Target.spriteName, FrameTarget.spriteName, string.Empty);
             }
 
             FrameTarget.spriteName = contentData.frameNormalSprite;
