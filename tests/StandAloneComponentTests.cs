@@ -413,4 +413,21 @@ public class StandAloneComponentTests
 
 		Assert.Contains("Application.OpenURL https://ads.tallenor.example/apps/ballet", tOut.ToString());
 	}
+
+	[Fact]
+	public void AdImageMissingOnTheServer_IsNotCached_TheNextAppsImageIsShown()
+	{
+		TestEngine.Fresh();
+		string tAdFolder = Path.Combine(Application.streamingAssetsPath, "AdIndex");
+		string tServer = Path.Combine(Application.persistentDataPath, "server");
+		Directory.CreateDirectory(tServer);
+		File.WriteAllText(Path.Combine(tServer, "index.json"), File.ReadAllText(Path.Combine(tAdFolder, "index.json")).Replace("ballet_ad", "missing_ad"));
+		File.Copy(Path.Combine(tAdFolder, "bakery_ad.png"), Path.Combine(tServer, "bakery_ad.png"));
+		EngineHost.UrlMap["https://ads.tallenor.example/"] = tServer;
+		new GameObject("ad_board", typeof(MeshRenderer), typeof(RenreRia.EmbeddedAdvertising.TallenorAdFadeDisplay));
+		RenreRia.EmbeddedAdvertising.TallenorAdController.InitAd("https://ads.tallenor.example/index.json");
+
+		TestEngine.RunUntil(() => RenreRia.EmbeddedAdvertising.TallenorAdController.AdIsDisplaying, "the next ad is shown");
+		Assert.Single(Directory.GetFiles(Path.Combine(Application.temporaryCachePath, "TallenorAssets")));
+	}
 }

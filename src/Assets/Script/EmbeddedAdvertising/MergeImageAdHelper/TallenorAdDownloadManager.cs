@@ -43,12 +43,12 @@ namespace RenreRia.EmbeddedAdvertising
 				string fileName = TallenorAdHelper.MD5String(pUrl+pVersion);
 
 				//save downloaded data to local file
-				if (www.bytes != null)
+				if (String.IsNullOrEmpty(www.error) && www.bytes != null)
 				{
 					TallenorAdHelper.SaveDataToTallenorAssets(www.bytes, TallenorAdHelper.GetLocalFilePath(fileName));
 				}
 				//redirect image from downloaded
-				resultTex = www.texture;
+				resultTex = String.IsNullOrEmpty(www.error) ? www.texture : null;
 			}
 
 			pEndAction(resultTex);
