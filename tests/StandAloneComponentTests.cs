@@ -191,13 +191,19 @@ public class StandAloneComponentTests
 		tContent.transform.position = new Vector3(0, 0.5f, 0);
 		GameSceneContentAutoEvade tEvade = tContent.AddComponent<GameSceneContentAutoEvade>();
 		tEvade.evadedHorizontally = true;
+		// a root set in the view, as the editor sets it
+		GameSceneContentAutoEvade tGiven = new GameObject("panel").AddComponent<GameSceneContentAutoEvade>();
+		tGiven.evadedRootTrans = new GameObject("root").transform;
+		tGiven.evadedVertically = true;
 		EngineHost.RunFrames(1);
 
 		// a quarter of the view to the right: half the view's width (aspect 4:3, half height 1)
 		tEvade.evadedOffset = new Vector2(0.25f, 0.25f);
+		tGiven.evadedOffset = new Vector2(0.25f, 0.25f);
 		EngineHost.RunFrames(1);
 		Assert.Equal(2f / 3f, tContent.transform.position.x, 3);
 		Assert.Equal(0.5f, tContent.transform.position.y, 3);
+		Assert.Equal(new Vector3(0, 0.5f, 0), tGiven.evadedRootTrans.position);
 
 		tEvade.evadedOffset = Vector2.zero;
 		EngineHost.RunFrames(1);

@@ -17,6 +17,8 @@ public class GameSceneContentAutoEvade : MonoBehaviour {
 	void Start () {
         if (evadedRootTrans == null) {
             EvadedRootTrans = transform;
+        } else if (mEvadedRootInCamera == null) {
+            EvadedRootTrans = evadedRootTrans;
         }
 	}
     
