@@ -39,7 +39,7 @@ public class TestAd : MonoBehaviour
         {
             case RuntimePlatform.Android:
             case RuntimePlatform.IPhonePlayer:
-                if (Input.touchCount == 1)
+                if (Input.touchCount == 1 && Input.GetTouch(0).phase == TouchPhase.Began)
                 {
                     pTouchPosition = Input.GetTouch(0).position;
                     return true;
