@@ -514,7 +514,7 @@ class GamePhotoSceneBgController : MonoBehaviour {
 		if (mNextWebCamTexture != null) {
 			mNextWebCamTexture.Play();
 			
-			while (mNextWebCamTexture.width < 64 || mNextWebCamTexture.height < 64) {
+			while ((mNextWebCamTexture.width < 64 || mNextWebCamTexture.height < 64) && mNextWebCamTexture.isPlaying) {
 				yield return new WaitForEndOfFrame();
 			}
 			
