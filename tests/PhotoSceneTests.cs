@@ -92,6 +92,17 @@ public class PhotoSceneTests
 	}
 
 	[Fact]
+	public void PhotoGrid_PutsItsLinesOnTheThirds()
+	{
+		EnterPhoto();
+		Transform tGrid = GameObject.Find("Photo_Grid").transform;
+		// the interface is 768 high: each line lies a sixth of its width or height from the middle
+		float tSixth = Screen.width * 768 / Screen.height / 6;
+		Assert.Equal(new[] { -tSixth, tSixth, -128f, 128f }, new[] { tGrid.Find("LineLeft").localPosition.x, tGrid.Find("LineRight").localPosition.x,
+			tGrid.Find("LineTop").localPosition.y, tGrid.Find("LineBottom").localPosition.y });
+	}
+
+	[Fact]
 	public void DraggingTheBackground_ScrollsItAndHidesTheTipForGood()
 	{
 		string tDir = EnterPhoto();

@@ -29,17 +29,21 @@ public class GamePhotoGrid : MonoBehaviour
 		mLineLeft.height = Screen.height * _uiRoot.manualHeight / Screen.height;
 		mLineRight.height = Screen.height * _uiRoot.manualHeight / Screen.height;
 
-		var _lineLeftPos = mLineLeft.transform.position;
+		var _lineLeftPos = mLineLeft.transform.localPosition;
 		_lineLeftPos.x = - (Screen.width * _uiRoot.manualHeight / Screen.height) / 6;
+		mLineLeft.transform.localPosition = _lineLeftPos;
 
-		_lineLeftPos = mLineRight.transform.position;
+		_lineLeftPos = mLineRight.transform.localPosition;
 		_lineLeftPos.x = Screen.width * _uiRoot.manualHeight / Screen.height / 6;
+		mLineRight.transform.localPosition = _lineLeftPos;
 
-		_lineLeftPos = mLineTop.transform.position;
+		_lineLeftPos = mLineTop.transform.localPosition;
 		_lineLeftPos.y = - (Screen.height * _uiRoot.manualHeight / Screen.height) / 6;
+		mLineTop.transform.localPosition = _lineLeftPos;
 
-		_lineLeftPos = mLineBottom.transform.position;
+		_lineLeftPos = mLineBottom.transform.localPosition;
 		_lineLeftPos.y = Screen.height * _uiRoot.manualHeight / Screen.height / 6;
+		mLineBottom.transform.localPosition = _lineLeftPos;
 	}
 	
 	// Update is called once per frame
