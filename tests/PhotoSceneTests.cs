@@ -73,6 +73,58 @@ public class PhotoSceneTests
 
 	static readonly string[] cShipped = { "bg_garden", "bg_beach", "bg_castle" };
 
+	// a background that the server sends late: it arrives once mArrived is set
+	class LateBackground : TallenorAssetBundleAssetRefData<Texture2D>
+	{
+		public bool mArrived;
+		public LateBackground(string pFile) : base(Path.Combine(Application.streamingAssetsPath, "Dress/Backgrounds", pFile + ".texture"), -1) { }
+		protected override void ObtainDatasFromWWW(WWW pWWW) { if (mArrived) base.ObtainDatasFromWWW(pWWW); }
+		public int Uses { get { return mRCAssetObject == null ? 0 : mRCAssetObject.ReferenceCount; } }
+	}
+
+	// the scene with a fourth background, bg_lake, still on its way as the scene opens: it waits left of the first, bg_garden
+	static void WithLateBackground(Action<LateBackground, LateBackground> pPlay)
+	{
+		StartAtMap(true);
+		var tDatas = RenreRia.DressOrganization.TallenorDressAssetManager.SharedManager.BackgroundBundleDatas;
+		var tShipped = tDatas["bg_castle"];
+		LateBackground tLake = new LateBackground("bg_garden"), tCastle = new LateBackground("bg_castle") { mArrived = true };
+		tDatas["bg_castle"] = tCastle;
+		tDatas["bg_lake"] = tLake;
+		try
+		{
+			Do("click Map_Photo");
+			TestEngine.RunUntil(() => GameObject.Find("UI Root (2D) - Photo") != null, "photo scene", 900);
+			Do("frames 60");
+			pPlay(tLake, tCastle);
+		}
+		finally { tDatas.Remove("bg_lake"); tDatas["bg_castle"] = tShipped; }
+	}
+
+	[Fact]
+	public void LateBackground_IsNotTakenAfterTheCameraModeCleanedItsPlace()
+	{
+		WithLateBackground((tLake, tCastle) => {
+			GameObject.Find("UI Root (2D) - Photo").transform.Find("Photo_ModeSwitch").gameObject.SetActive(true);
+			Do("click Photo_ModeSwitch", "frames 90");
+			tLake.mArrived = true;
+			Do("frames 5");
+			Assert.Equal(0, tLake.Uses);
+		});
+	}
+
+	[Fact]
+	public void LateBackgroundScrolledOut_ItsPlaceTakesTheNextBackgroundOnce()
+	{
+		WithLateBackground((tLake, tCastle) => {
+			Do("drag 900 384 100 384 20", "frames 90");
+			Assert.Equal(1, tCastle.Uses);
+			tLake.mArrived = true;
+			Do("frames 5");
+			Assert.Equal(1, tCastle.Uses);
+		});
+	}
+
 	[Fact]
 	public void ImageButtons_CycleTheShippedBackgrounds()
 	{

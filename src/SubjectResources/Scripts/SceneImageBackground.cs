@@ -27,6 +27,7 @@ internal class SceneImageBackground {
     public void CleanBackground()
     {
         if (mUiBackground.mainTexture == null) {
+            mIsCleaned = true;
             return;
         }
 
@@ -90,7 +91,7 @@ internal class SceneImageBackground {
                     yield return new WaitForEndOfFrame();
                 }
 
-                if (!mIsCleaned) {
+                if (!mIsCleaned && mUiBackground.mainTexture == null) {
                     UpdateBackgroundTexture();
                 }
 
