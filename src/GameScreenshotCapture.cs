@@ -247,7 +247,7 @@ public class GameScreenshotCapture : UnityEngine.MonoBehaviour
         UnityEngine.Application.CaptureScreenshot(UnityEngine.Application.temporaryCachePath + "/tempScreenshot.png");
         UnityEngine.Texture2D screenshotTexture = new UnityEngine.Texture2D(pWidth, pHeight, UnityEngine.TextureFormat.RGB24, false);
 
-        UnityEngine.WWW www = new UnityEngine.WWW("file://" + UnityEngine.Application.persistentDataPath + "/tempScreenshot.png");
+        UnityEngine.WWW www = new UnityEngine.WWW("file://" + UnityEngine.Application.temporaryCachePath + "/tempScreenshot.png");
         yield return www;
         if (string.IsNullOrEmpty(www.error))
         {

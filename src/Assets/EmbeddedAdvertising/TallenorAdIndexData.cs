@@ -112,6 +112,9 @@ namespace RenreRia.EmbeddedAdvertising
             var subJo = TallenorAdHelper.PhaseObjectFromJSONObject(pJo, mNameKey);
             sAppData.Name = (subJo == null) ? (String.Empty) : (TallenorAdHelper.PhaseStringFromJSONObject(subJo, TallenorAdHelper.DataKey_Language_Default, pLanguage));
 
+            subJo = TallenorAdHelper.PhaseObjectFromJSONObject(pJo, mDescriptionKey);
+            sAppData.Description = (subJo == null) ? (String.Empty) : (TallenorAdHelper.PhaseStringFromJSONObject(subJo, TallenorAdHelper.DataKey_Language_Default, pLanguage));
+
             subJo = TallenorAdHelper.PhaseObjectFromJSONObject(pJo, mContentImageKey);
             sAppData.ContentImage = (subJo == null) ? (String.Empty) : (TallenorAdHelper.PhaseStringFromJSONObject(subJo, TallenorAdHelper.DataKey_Language_Default, pLanguage));
 

@@ -213,8 +213,8 @@ public class GameRetaus : MonoBehaviour {
     
     void hideFeedBackPopup()
     {
-        mFeedBackPopup.onUIAppeared -= OnPreviewPopupAppeared;
-        mFeedBackPopup.onUIDisappeared -= OnPreviewPopupDisappeared;
+        mFeedBackPopup.onUIAppeared -= OnFeedBackPopupAppeared;
+        mFeedBackPopup.onUIDisappeared -= OnFeedBackPopupDisappeared;
         
         GameUISpriteIDButton[] lButtons = mFeedBackPopup.GetComponentsInChildren<GameUISpriteIDButton>();
         foreach (GameUISpriteIDButton lButton in lButtons) {

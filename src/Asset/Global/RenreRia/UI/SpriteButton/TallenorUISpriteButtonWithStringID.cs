@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace RenreRia.GlobalCommon
 {
-    [AddComponentMenu("RenreRia/Global Common/UI/Sprite Button")]
+    [AddComponentMenu("RenreRia/Global Common/UI/Sprite Button (String ID)")]
     public class TallenorUISpriteButtonWithStringID : TallenorUISpriteButton, ITallenorUIStringIdentifier
     {
         public string stringId;
