@@ -114,7 +114,7 @@ public static class GameHost
 				EngineHost.RunFrames(1);
 				return tDrag ? "dragged " + tDragged.name : "drag refused " + tDragged.name;
 			case "drag":
-				int tFrames = tArgs.Length > 5 ? int.Parse(tArgs[5]) : 10;
+				int tFrames = tArgs.Length > 5 ? Math.Max(1, int.Parse(tArgs[5])) : 10;
 				for (int i = 0; i <= tFrames; i++)
 				{
 					EngineHost.SetTouches(Vector2.Lerp(Point(tArgs, 1), Point(tArgs, 3), (float)i / tFrames));
