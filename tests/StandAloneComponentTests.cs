@@ -397,4 +397,20 @@ public class StandAloneComponentTests
 
 		Assert.Contains("Application.OpenURL https://ads.tallenor.example/apps/ballet", tOut.ToString());
 	}
+
+	// GameGlobalDefs' sounds: a one-shot asked for again while its clip is on the source stays a one-shot; a source of one-shots only stops
+	[Fact]
+	public void GlobalSounds_OneShotAskedAgainDoesNotLoop_AndOneShotsStop()
+	{
+		StartToMainMenu();
+		AudioSource tSource = new GameObject("sounds").AddComponent<AudioSource>();
+		tSource.clip = Resources.Load("chime", typeof(AudioClip)) as AudioClip;
+		GameGlobalDefs.PlayAudioSource(tSource, "chime", false);
+		Assert.False(tSource.loop);
+
+		AudioSource tOneShots = new GameObject("one-shots").AddComponent<AudioSource>();
+		GameGlobalDefs.PlayAudioSource(tOneShots, "Sound/spa_apply", false);
+		Assert.True(tOneShots.isPlaying);
+		GameGlobalDefs.StopAudioSource(tOneShots, "Sound/spa_apply");
+	}
 }

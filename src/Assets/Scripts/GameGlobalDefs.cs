@@ -86,7 +86,7 @@ public class GameGlobalDefs : TallenorGlobalDefs
             {
                 pAudioSource.loop = false;
             }
-            else
+            else if (pLoop == true)
             {
                 pAudioSource.loop = true;
                 if (pAudioSource.isPlaying == false)
@@ -161,7 +161,7 @@ public class GameGlobalDefs : TallenorGlobalDefs
             return;
         }
 
-        if (pAudioSource.clip.name == pAudioName)
+        if (pAudioSource.clip != null && pAudioSource.clip.name == pAudioName)
         {
             pAudioSource.Stop();
             Resources.UnloadAsset(pAudioSource.clip);
