@@ -410,13 +410,14 @@ public abstract class GameSceneManagerBase : TallenorSceneManagerBase
                     }
                     else
                     {
-                        GetComponent<AudioSource>().loop = true;
+                        GetComponent<AudioSource>().loop = pAudioData.AudioIsLoop;
 
                         if (! GetComponent<AudioSource>().isPlaying)
                         {
                             GetComponent<AudioSource>().Play();
                         }
                     }
+                    return;
                 }
             }
 
@@ -448,7 +449,7 @@ public abstract class GameSceneManagerBase : TallenorSceneManagerBase
                 return;
             
             // Only stop the playing animation.
-            if (GetComponent<AudioSource>().clip.name == pAudioData.AudioResourceName)
+            if (GetComponent<AudioSource>().clip != null && GetComponent<AudioSource>().clip.name == pAudioData.AudioResourceName)
             {
                 GetComponent<AudioSource>().Stop();
 

@@ -898,7 +898,7 @@ public class GameMainController : MonoBehaviour, ITallenorSceneManagerController
 			else
 			{
 				// 背景音乐当前仅执行一次
-				GetComponent<AudioSource>().loop = true;
+				GetComponent<AudioSource>().loop = pIsLooped;
 				if(!GetComponent<AudioSource>().isPlaying && MusicIsOn)
 					GetComponent<AudioSource>().Play();
 			}
