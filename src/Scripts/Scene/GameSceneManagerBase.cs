@@ -88,9 +88,9 @@ public abstract class GameSceneManagerBase : TallenorSceneManagerBase
                 case GameButtonId.Store_Mini_BuySucceed:
 					// Record this data.
                     mSceneIsLocking = false;
-					mSceneName = GameData.SharedData.mSceneName[SceneId];
+					GameData.SharedData.mSceneName.TryGetValue(SceneId, out mSceneName);
 
-                    if (mSceneName == string.Empty)
+                    if (string.IsNullOrEmpty(mSceneName))
 						break;
 
 					mSceneName = GameData.SharedData.mSceneName[SceneId] + "_duration_locked";
@@ -285,7 +285,7 @@ public abstract class GameSceneManagerBase : TallenorSceneManagerBase
         {
             base.PlayEnd();
 
-            mSceneName = GameData.SharedData.mSceneName[SceneId];
+            GameData.SharedData.mSceneName.TryGetValue(SceneId, out mSceneName);
 
             if(GameData.SharedData.mSceneName.ContainsKey(SceneId))
             {
