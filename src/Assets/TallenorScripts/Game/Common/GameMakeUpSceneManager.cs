@@ -732,7 +732,7 @@ public class GameMakeUpSceneManager : GameSceneManagerBase
             }
         }
         
-        if (mMakeUpMode)
+        if (mMakeUpMode && resTarget != null)
         {
             //取得绘图点
             hit = pTapGesture.Raycast.Hit3D;
