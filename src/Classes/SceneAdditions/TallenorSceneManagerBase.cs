@@ -88,17 +88,17 @@ public class TallenorSceneManagerBase : MonoBehaviour
 
 				if (true == ContainElementCategory(mHidedSceneElementTypes, SceneElementType.Background))
 				{
-					RemoveElementCategory(mHidedSceneElementTypes, SceneElementType.Background);
+					RemoveElementCategory(ref mHidedSceneElementTypes, SceneElementType.Background);
 					StartCoroutine(BackgroundTransition(true));
 				}
 				if (true == ContainElementCategory(mHidedSceneElementTypes, SceneElementType.Content))
 				{
-					RemoveElementCategory(mHidedSceneElementTypes, SceneElementType.Content);
+					RemoveElementCategory(ref mHidedSceneElementTypes, SceneElementType.Content);
 					StartCoroutine(ContentTransition(true));
 				}
 				if (true == ContainElementCategory(mHidedSceneElementTypes, SceneElementType.UI))
 				{
-					RemoveElementCategory(mHidedSceneElementTypes, SceneElementType.UI);
+					RemoveElementCategory(ref mHidedSceneElementTypes, SceneElementType.UI);
 					StartCoroutine(UITransition(true));
 				}
 			}
@@ -141,19 +141,19 @@ public class TallenorSceneManagerBase : MonoBehaviour
 				{
 					if (true == ContainElementCategory(mShowedSceneElementTypes, SceneElementType.Background))
 					{
-						RemoveElementCategory(mShowedSceneElementTypes, SceneElementType.Background);
+						RemoveElementCategory(ref mShowedSceneElementTypes, SceneElementType.Background);
 						StartCoroutine(BackgroundTransition(false));
 					}
 					if (true == ContainElementCategory(mShowedSceneElementTypes, SceneElementType.Content))
 					{
-						RemoveElementCategory(mShowedSceneElementTypes, SceneElementType.Content);
+						RemoveElementCategory(ref mShowedSceneElementTypes, SceneElementType.Content);
 						StartCoroutine(ContentTransition(false));
 					}
 				}
 
 				if (true == ContainElementCategory(mShowedSceneElementTypes, SceneElementType.UI))
 				{
-					RemoveElementCategory(mShowedSceneElementTypes, SceneElementType.UI);
+					RemoveElementCategory(ref mShowedSceneElementTypes, SceneElementType.UI);
 					StartCoroutine(UITransition(false));
 				}
 			}
@@ -242,7 +242,7 @@ public class TallenorSceneManagerBase : MonoBehaviour
 		return ((pTypes & pSpecialCategory) == pSpecialCategory);
 	}
 
-	protected void RemoveElementCategory(SceneElementType pTypes, SceneElementType pSpecialCategory)
+	protected void RemoveElementCategory(ref SceneElementType pTypes, SceneElementType pSpecialCategory)
 	{
 		pTypes &= ~pSpecialCategory;
 	}
@@ -448,7 +448,7 @@ public class TallenorSceneManagerBase : MonoBehaviour
 			Destroy(mUiRootTrans.gameObject);
 			mUiRootTrans = null;
 		}
-		RemoveElementCategory(mOwnedSceneElementTypes, SceneElementType.UI);
+		RemoveElementCategory(ref mOwnedSceneElementTypes, SceneElementType.UI);
 	}
 	
 	protected virtual IEnumerator UITransition(bool pShow)
@@ -473,7 +473,7 @@ public class TallenorSceneManagerBase : MonoBehaviour
 	
 	protected virtual void CleanContent()
 	{
-		RemoveElementCategory(mOwnedSceneElementTypes, SceneElementType.Content);
+		RemoveElementCategory(ref mOwnedSceneElementTypes, SceneElementType.Content);
 	}
 	
 	protected virtual IEnumerator ContentTransition(bool pShow)
@@ -505,7 +505,7 @@ public class TallenorSceneManagerBase : MonoBehaviour
 			mBackgroundRootTrans.GetComponent<Collider>().enabled = false;
 		}
 
-		RemoveElementCategory(mOwnedSceneElementTypes, SceneElementType.Background);
+		RemoveElementCategory(ref mOwnedSceneElementTypes, SceneElementType.Background);
 	}
 	
 	protected virtual IEnumerator BackgroundTransition(bool pShow)
