@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -296,5 +297,19 @@ public class SpaSceneTests
 			Assert.Equal(GameSceneId.Map, UnityEngine.Object.FindObjectOfType<GameSceneManagerBase>().SceneId);
 			Assert.Null(GameObject.Find("stooge"));
 		}
+	}
+
+	// the spa listens to finger down and up; once it is left the detectors no longer hold it
+	[Fact]
+	public void Leaving_LetsGoOfTheFingerDownAndUpHandlers()
+	{
+		EnterSpa();
+		GameHost.Execute("click Common_Map");
+		GameHost.Execute("frames 400");
+		RenreRia.SceneManagement.ITallenorSceneManagerController tMain = GameMainController.SharedController;
+		foreach (Delegate tHandlers in new Delegate[] {
+			(Delegate)typeof(FingerDownDetector).GetField("OnFingerDown", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tMain.GestureFingerDownRecognizer),
+			(Delegate)typeof(FingerUpDetector).GetField("OnFingerUp", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tMain.GestureFingerUpRecognizer) })
+			Assert.True(tHandlers == null || Array.TrueForAll(tHandlers.GetInvocationList(), h => !(h.Target is GameSpaSceneManager)));
 	}
 }

@@ -735,6 +735,16 @@ public class TallenorSceneManagerBase : MonoBehaviour
 		{
 			mMainController.GestureTwoFingerDragRecognizer.OnGesture -= OnSceneTwoFingerDrag;
 		}
+
+		if ((mValidGestureTypes & TallenorGestureType.Down) == TallenorGestureType.Down)
+		{
+			mMainController.GestureFingerDownRecognizer.OnFingerDown -= OnScenePress;
+		}
+
+		if ((mValidGestureTypes & TallenorGestureType.Up) == TallenorGestureType.Up)
+		{
+			mMainController.GestureFingerUpRecognizer.OnFingerUp -= OnSceneUp;
+		}
 	}
 	
 	protected virtual bool AllowSceneTouch
