@@ -78,6 +78,24 @@ public class MakeupTests
 		Assert.All(tCanvas.GetPixels32(), p => Assert.True(Same(cSkin, p)));
 	}
 
+	// a spa item whose paint kit was let go builds its paint data again when it is set up again
+	[Fact]
+	public void SpaItem_PaintsAgainAfterItsPaintKitWasDestroyed()
+	{
+		TestEngine.Fresh();
+		Texture2D tCanvas;
+		TallenorMakeupPaintKit tKit = NewKit(out tCanvas);
+		SpaItemPropModel tCleanser = Item(new SpaPropManager(), "cleanser", 0);
+		tCleanser.InitPaintKit(tKit);
+		tCleanser.DestoryPaintKit();
+
+		tCleanser.InitPaintKitDates();
+		tCleanser.InitPaintKit(tKit);
+		tKit.Paint(new Vector2(0.5f, 0.5f));
+		tKit.PaintEnd();
+		Assert.Contains(tCanvas.GetPixels32(), p => !Same(cSkin, p));
+	}
+
 	[Fact]
 	public void PatternFillModes_MapOverCanvasOrOverEachStamp()
 	{

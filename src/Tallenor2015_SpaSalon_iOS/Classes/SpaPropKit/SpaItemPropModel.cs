@@ -88,6 +88,7 @@ public class SpaItemPropModel {
             mTallenorMakeupBrush = null;
             mTallenorMakeupMask = null;
             mTallenorMakeupPattern = null;
+            hasInitPaintKitData = false;
 
             Resources.UnloadUnusedAssets();
             System.GC.Collect();
