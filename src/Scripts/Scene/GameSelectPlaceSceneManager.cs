@@ -80,7 +80,7 @@ public class GameSelectPlaceSceneManager : GameSceneManagerBase
 
 
         mDancePlace1Select.SetActive(false);
-        mDancePlace1Select.SetActive(false);
+        mDancePlace2Select.SetActive(false);
         if (NGUITools.IsChild(go.transform, mDancePlace1Select.transform))
         {
             mDancePlace1Select.SetActive(isPressed);

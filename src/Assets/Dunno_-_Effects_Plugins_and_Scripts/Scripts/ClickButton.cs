@@ -19,7 +19,7 @@ public class ClickButton : MonoBehaviour
 	// Update is called once per frame
 	void Update ()
 	{
-		if(Input.GetKey(KeyCode.A))	//if you need play the effect when click the GUIObject 
+		if(Input.GetKeyDown(KeyCode.A))	//if you need play the effect when click the GUIObject 
 		{
 			StartCoroutine(showClickEffects());
 		}

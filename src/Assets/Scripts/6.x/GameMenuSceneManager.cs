@@ -1497,7 +1497,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
 						if(mAllCombo)
 						{
 							mAllComboObj.SetActive(true);
-							mAllComboObj.GetComponent<Animation>().Play("mallComboDance_UI_ShowAllCombo");
+							mAllComboObj.GetComponent<Animation>().Play("Dance_UI_ShowAllCombo");
 						}
 						mIsShowCombo = false;
 						mFristShowTime= true;

@@ -101,7 +101,7 @@ public class vintageDial : MonoBehaviour
 		Quaternion before = needle.transform.rotation;
 		Quaternion after = Quaternion.Euler(needle.transform.eulerAngles.x, needle.transform.eulerAngles.y, desiredAngle);
 		float upDownSpeed = downSpeed;
-		if(needle.transform.eulerAngles.z < desiredAngle)
+		if(Mathf.DeltaAngle(0, needle.transform.eulerAngles.z) < desiredAngle)
 			upDownSpeed = upSpeed;
 		needle.transform.rotation = Quaternion.Lerp ( before, after, Time.deltaTime*upDownSpeed ) ;
 	}

@@ -77,7 +77,7 @@ public class GameUIScoreEffects : MonoBehaviour
 			{
 				iTween.ScaleFrom(mSecondObj, iTween.Hash("scale", Vector3.one*2,"time",0.2f , "easetype", iTween.EaseType.easeOutBack));
 			}
-			if(newTen == 0)
+			if(newTen == 0 && newOne == 0)
 			{					
 				iTween.ScaleFrom(mFirstObj, iTween.Hash("scale", Vector3.one*2,"time",0.2f , "easetype", iTween.EaseType.easeOutBack));
 			}
