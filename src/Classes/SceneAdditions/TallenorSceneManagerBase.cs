@@ -189,6 +189,7 @@ public class TallenorSceneManagerBase : MonoBehaviour
 		{
 			Debug.LogError(GetType() + "(" + name + ")->Init: I need a Main Controller!!");
 			Destroy(this);
+			return;
 		}
 
 		InitSceneElementTypes();

@@ -68,7 +68,7 @@ public class GameUnlockItemController : MonoBehaviour
         }
 
         // 再播放特效
-        ParticleSystem particleSystem = gameObject.GetComponentInChildren<ParticleSystem>();
+        ParticleSystem particleSystem = unlockEffectObject.GetComponentInChildren<ParticleSystem>();
         if (particleSystem == null)
         {
             Debug.LogWarning("GameUnlockStyleItemController->DressShowUnlockEffect: unlock effect object not be set, " +

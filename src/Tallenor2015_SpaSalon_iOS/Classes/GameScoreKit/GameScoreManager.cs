@@ -92,7 +92,7 @@ public class GameScoreManager
 				{
 					Debug.LogError(tItemName);
 				}
-				mSuitItems.Add(tItemName, tSuitItemModel);
+				mSuitItems[tItemName] = tSuitItemModel;
 			}
 		}
 	}
