@@ -1360,7 +1360,7 @@ public class GameDressSceneManager : GameSceneManagerBase
 			if(pUICategoryData.IsNew)
 			{
 				Int32	tempLineCount = (tempItemDataList.Count + tempUIGrid.maxPerLine - 1) / tempUIGrid.maxPerLine;
-				Single	tempPanelPosOffsetY = tempLineCount * tempUIGrid.cellHeight * tempLineCount;
+				Single	tempPanelPosOffsetY = tempLineCount * tempUIGrid.cellHeight;
 				
 				pUIPanel.transform.localPosition += new Vector3(0.0f, tempPanelPosOffsetY, 0.0f);
 				pUIPanel.clipOffset -= new Vector2(0.0f, tempPanelPosOffsetY);
