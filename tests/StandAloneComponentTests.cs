@@ -397,4 +397,43 @@ public class StandAloneComponentTests
 
 		Assert.Contains("Application.OpenURL https://ads.tallenor.example/apps/ballet", tOut.ToString());
 	}
+
+	[Fact]
+	public void RoleAnimFlow_EndsAfterEveryRandomPlay_StoppedEndsOnce_CameraBackAtTheRoot()
+	{
+		TestEngine.Fresh();
+		GameObject tRole = new GameObject("girl", typeof(Animation));
+		Child(tRole, "bone");
+		Animation tAnimation = tRole.GetComponent<Animation>();
+		tAnimation.AddClip(new AnimationClip { name = "wave", length = 0.5f }, "wave");
+		Camera tCamera = new GameObject("camera", typeof(Camera)).GetComponent<Camera>();
+		TallenorSceneRoleAnimFlowFollowInfoByRole tFollow = new TallenorSceneRoleAnimFlowFollowInfoByRole("girl", Vector3.back, false);
+		// one clip: the wave played twice, the focus and the camera following the girl
+		TallenorSceneRoleAnimFlowClipInfo[] tClips = { new TallenorSceneRoleAnimFlowClipInfo(
+			new[] { new TallenorSceneRoleAnimClipInfo(new[] { "wave" }, tFollow, 0.5f) }, 2, new[] { tFollow }) };
+		TallenorSceneRoleAnimationFlowController tFlow = new GameObject("flow").AddComponent<TallenorSceneRoleAnimationFlowController>();
+		int tEnds = 0;
+		Action tPlay = () => tFlow.AnimFlowPlay(new[] { new TallenorAnimationFlowRole(tRole, "bone") }, tCamera, tClips, false, false, () => tEnds++, null);
+
+		tPlay();
+		EngineHost.RunFrames(24);
+		Assert.Equal(0, tEnds);
+		EngineHost.RunFrames(12);
+		Assert.Equal(1, tEnds);
+		Assert.True(tCamera != null);
+		Assert.Null(tCamera.transform.parent);
+
+		// stopped in the first play, then in the second: the wave stops and the flow ends once
+		foreach (int tFrames in new[] { 5, 20 })
+		{
+			tPlay();
+			EngineHost.RunFrames(tFrames);
+			tFlow.AnimFlowStop();
+			EngineHost.RunFrames(1);
+			Assert.False(tAnimation.isPlaying);
+			EngineHost.RunFrames(30);
+		}
+		Assert.Equal(3, tEnds);
+	}
+
 }

@@ -262,7 +262,7 @@ namespace RenreRia.GlobalCommon
         IEnumerator AnimFlowPlayRoleAnimations(Animation[] pRoleAnims, GameObject pFocusFollower,
             TallenorSceneRoleAnimClipInfo[] pAnimInfos, bool pEasingOnStart, bool pEasingOnEnd)
         {
-            for (int i = 0; i < pAnimInfos.Length; i++)
+            for (int i = 0; i < pAnimInfos.Length && mAnimFlowIsRunning; i++)
             {
                 mCurrRoleAnimNames = pAnimInfos[i].Animations;
                 string[] tRoleAnimNames = mCurrRoleAnimNames;
@@ -280,7 +280,7 @@ namespace RenreRia.GlobalCommon
                     }
                 }
                 AnimFlowLaunchFollower(pFocusFollower, pAnimInfos[i].FocusFollowInfo,
-                    tRandAnimLength, null, "OnAnimFlowFocusFollowCompleted");
+                    tRandAnimLength, null, i == pAnimInfos.Length - 1 ? "OnAnimFlowFocusFollowCompleted" : null);
 
                 float tDuration = 0.0f;
                 if (pEasingOnStart && i == 0)
@@ -337,7 +337,7 @@ namespace RenreRia.GlobalCommon
             }
 
             mAnimFlowIsRunning = false;
-            if (mCamera != null && mCameraOriginParent != null)
+            if (mCamera != null)
             {
                 mCamera.transform.parent = mCameraOriginParent;
             }
@@ -432,7 +432,7 @@ namespace RenreRia.GlobalCommon
             {
                 yield return new WaitForEndOfFrame();
                 if (!mAnimFlowIsRunning)
-                    break;
+                    yield break;
 
                 if (!mAnimFlowIsPaused)
                 {
