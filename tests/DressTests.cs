@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using RenreRia.DressOrganization;
+using RenreRia.GlobalCommon;
 using UnityEngine;
 using Xunit;
 using static TestEngine;
@@ -29,15 +30,28 @@ public class DressTests
 		mController.UpdateStyleItems(false, false, true);
 	}
 
+	TallenorDressStyleCategoryItemData Item(string pName)
+	{
+		return (TallenorDressStyleCategoryItemData)mAssets.StyleCategoryData(pName.Substring(0, pName.LastIndexOf('_'))).ItemDatas[pName];
+	}
+
 	void Add(params string[] pNames)
 	{
+		Add(true, false, pNames);
+	}
+
+	void Add(bool pAddBasic, bool pUpdateAnimation, params string[] pNames)
+	{
 		foreach (string tName in pNames)
-		{
-			string tCategory = tName.Substring(0, tName.LastIndexOf('_'));
-			mController.PrepareAddStyleItem(tName, (TallenorDressStyleCategoryItemData)mAssets.StyleCategoryData(tCategory).ItemDatas[tName]);
-		}
+			mController.PrepareAddStyleItem(tName, Item(tName));
 		TestEngine.RunUntil(() => mController.AllWillAddedStyleItemsIsReady, "items ready");
-		mController.UpdateStyleItems(false, false, true);
+		mController.UpdateStyleItems(false, pUpdateAnimation, pAddBasic);
+	}
+
+	void Remove(string pName)
+	{
+		mController.PrepareRemoveStyleItem(pName, mController.CurrStyleItemData(pName));
+		mController.UpdateStyleItems(false, false, false);
 	}
 
 	[Fact]
@@ -102,4 +116,86 @@ public class DressTests
 			ResetScoreManager();
 		}
 	}
+
+	[Fact]
+	public void SkinSwitch_ReachesEveryMaterial_StaysWithTheCharacter_CleanedItIsForgotten()
+	{
+		PrepareBasicDress();
+		Transform tCharacter = GameObject.Find("character").transform;
+		string tBone = GameData.SharedData.CharacterRootBoneName;
+		string tSkin = mController.StyleItemIsSkinned("skin_tan") ? "skin_light" : "skin_tan";
+		TallenorDressModelItemInfo tBody = Item("body_01").linkedModelItemInfo;
+		TallenorDressMaterialInfo[] tInfos = tBody.materialInfos;
+		try
+		{
+			// a body of two skinned materials
+			Remove("body_01");
+			tBody.materialInfos = new[] { tInfos[0], tInfos[0] };
+			Add("body_01");
+			mController.PrepareSwitchSkin((TallenorDressSkinCategoryItemData)mAssets.SkinCategoryData.ItemDatas[tSkin]);
+			TestEngine.RunUntil(() => mController.AllWillSwitchSkinItemsIsReady, "skin ready");
+			mController.UpdateDressSkin();
+			Material[] tMaterials = Dress.mDressedSytleItemLinkedRenderers["body_01"].materials;
+			Assert.Equal(2, tMaterials.Length);
+			Assert.Equal(tSkin.Replace("skin", "body"), tMaterials[1].GetTexture("_MainTex").name);
+		}
+		finally
+		{
+			tBody.materialInfos = tInfos;
+		}
+
+		// another character dressed, then this one again
+		mController.SetDressCharacter(new GameObject("other", typeof(Animation)).transform, tBone);
+		mController.SetDressCharacter(tCharacter, tBone);
+		Assert.True(mController.StyleItemIsSkinned(tSkin));
+
+		// cleaned while it is the dress character, then dressed again: a new character to the controller
+		mController.CleanDressCharacter(tCharacter);
+		EngineHost.RunFrames(1);
+		mController.SetDressCharacter(tCharacter, tBone);
+		Assert.NotNull(tCharacter.GetComponent<TallenorRoleIdleAnimationPlayer>());
+		Assert.False(mController.StyleItemIsDressed("body_01"));
+	}
+
+	[Fact]
+	public void AdditionalItem_OfTwoFaceMaterialsIsDressed_WithoutTheFaceItIsNot()
+	{
+		PrepareBasicDress();
+		TallenorDressModelItemInfo tLipstick = Item("lipstick_01").linkedModelItemInfo;
+		TallenorDressMaterialInfo[] tInfos = tLipstick.materialInfos;
+		try
+		{
+			// a lipstick that glosses too: both its materials go on the face's
+			tLipstick.materialInfos = new[] { tInfos[0], Item("lip_gloss_01").linkedModelItemInfo.materialInfos[0] };
+			Add("lipstick_01");
+			Assert.True(mController.StyleItemIsDressed("lipstick_01"));
+			Remove("lipstick_01");
+		}
+		finally
+		{
+			tLipstick.materialInfos = tInfos;
+		}
+
+		// the face taken off and none put on
+		Remove("face_01");
+		Add(false, false, "lipstick_02");
+		Assert.False(mController.StyleItemIsDressed("lipstick_02"));
+	}
+
+	[Fact]
+	public void DressedStick_LeavesOnlyItsOwnSpecialIdles_NoneOfTheDressPose()
+	{
+		PrepareBasicDress();
+		Animation tAnimation = GameObject.Find("character").GetComponent<Animation>();
+		tAnimation.AddClip(new AnimationClip { name = "idle_dress", length = 0.1f }, "idle_dress");
+		tAnimation.AddClip(new AnimationClip { name = "idle_dress_01", length = 0.1f }, "idle_dress_01");
+
+		Add(true, true, "stick_01");
+		for (int i = 0; i < 90; i++)
+		{
+			EngineHost.RunFrames(1);
+			Assert.False(tAnimation.IsPlaying("idle_dress_01"));
+		}
+	}
+
 }

@@ -112,7 +112,7 @@ namespace RenreRia.DressOrganization
 				
 				case DressPrepareStatus.AllReady:
 				{
-					if (mCurrentScale != mCharacterTrans.lossyScale)
+					if (mCharacterTrans != null && mCurrentScale != mCharacterTrans.lossyScale)
 					{
 						mCurrentScale = mCharacterTrans.lossyScale;
 						foreach(KeyValuePair<string, TallenorDressStyleCategoryItemData> pair in mCurrStyleItemDatas)
@@ -147,6 +147,7 @@ namespace RenreRia.DressOrganization
 			{
 				DressCharacterData data1 = mDressCharacterDatas[mCharacterTrans];
 				data1.willSwitchedSkinItemData = mWillSwitchedSkinItemData;
+				data1.currSkinItemData = mCurrSkinItemData;
 				
 				mCharacterAnimPlayer = null;
 				mCharacterShadow = null;
@@ -221,7 +222,7 @@ namespace RenreRia.DressOrganization
 
 			mCharacterTrans = null;
 
-			SetDressCharacter(currTrans, null);
+			SetDressCharacter(currTrans != pCharacterTrans ? currTrans : null, null);
 		}
 		
 		public ParticleSystem MainCharacterSuitEffect
@@ -1007,7 +1008,7 @@ namespace RenreRia.DressOrganization
 						{
 							TallenorDressStyleCategoryItemData nextItemData = mCurrStyleItemDatas[containKey];
 							StyleItemUpdateMaterialInfo(material, materialInfo, skinName, nextItemData.linkedModelPackBundleData);
-							mDressedSytleItemLinkedRenderers.Add(containKey, smr);
+							mDressedSytleItemLinkedRenderers[containKey] = smr;
 						}
 					}
 					else if (!mCurrMainAdditionalItemMaps.ContainsKey(itemKey))
@@ -1036,10 +1037,10 @@ namespace RenreRia.DressOrganization
 					SkinnedMeshRenderer smr = mDressedSytleItemLinkedRenderers[itemMaps.OneContent];
 					
 					StyleItemUpdateMaterialInfo(smr.material, materialInfo, skinName, itemData.linkedModelPackBundleData);
-					mDressedSytleItemLinkedRenderers.Add(pair.Key, smr);
+					mDressedSytleItemLinkedRenderers[pair.Key] = smr;
 					itemMaps.AddNContent(pair.Key);
 					
-					mCurrStyleItemDatas.Add(pair.Key, itemData);
+					mCurrStyleItemDatas[pair.Key] = itemData;
 					
 					Debug.Log("[Style Update] add dress item (additional): [" + pair.Key + "] " + itemData.linkedModelItemInfo.name);
 				}
@@ -1065,12 +1066,11 @@ namespace RenreRia.DressOrganization
 			foreach (string key in pUnusedAdditionalItemMapKeys)
 			{
 				TallenorOneToNObjectHolder<string> itemMaps = mCurrMainAdditionalItemMaps[key];
+				mCurrMainAdditionalItemMaps.Remove(key);
 				foreach (string containKey in itemMaps.NContents)
 				{
 					TallenorDressStyleCategoryItemData itemData = mCurrStyleItemDatas[containKey];
 					pWillCleanedBundleDatas.Add(itemData.linkedModelPackBundleData);
-					
-					mCurrMainAdditionalItemMaps.Remove(key);
 					
 					if (itemData.linkedUiIconItem != null) itemData.linkedUiIconItem.Selected = false;
 					
@@ -1192,11 +1192,11 @@ namespace RenreRia.DressOrganization
 					SkinnedMeshRenderer smr = mDressedSytleItemLinkedRenderers[pair.Key];
 					StyleItemResumeMaterialInfo(smr.material, materialInfo, currSkinName, bundleData);
 					bundleData.UnuseMaterial(materialInfo.shaderName);
-					smr.material = null;
 					
 					willCleanedBundleDatas.Add(bundleData);
 					Debug.Log("[Skin Switch] remove old skin material (main): [" + pair.Key + "] " + itemData.linkedModelItemInfo.name + " -> " + currSkinName);
 				}
+				mDressedSytleItemLinkedRenderers[pair.Key].material = null;
 			}
 			
 			foreach (KeyValuePair<string, TallenorDressStyleCategoryItemData> pair in mWillSwitchedSkinStyleItemDatas)
@@ -1209,10 +1209,11 @@ namespace RenreRia.DressOrganization
 				
 				TallenorDressModelPackBundleRefData bundleData = itemData.linkedModelPackBundleData;
 				
+				List<Material> materialList = new List<Material>();
 				foreach (TallenorDressMaterialInfo materialInfo in itemData.linkedModelItemInfo.materialInfos)
 				{
 					Material material = StyleItemGenerateMaterial(materialInfo, willSwitchedSkinName, bundleData);
-					mDressedSytleItemLinkedRenderers[pair.Key].material = material;
+					materialList.Add(material);
 					
 					string itemKey = materialInfo.shaderName + "_" + itemData.linkedModelItemInfo.assetName;
 					if (unuseAdditionalMapKeys.Contains(itemKey))
@@ -1229,6 +1230,7 @@ namespace RenreRia.DressOrganization
 					
 					Debug.Log("[Skin Switch] add new skin material (main): [" + pair.Key + "] " + itemData.linkedModelItemInfo.name + " -> " + willSwitchedSkinName);
 				}
+				mDressedSytleItemLinkedRenderers[pair.Key].materials = materialList.ToArray();
 			}
 			
 			//add additional
@@ -1612,7 +1614,7 @@ namespace RenreRia.DressOrganization
 					availableAnimData.SwitchMode, 
 					availableAnimData.SwitchProbability, 
 					availableAnimData.BasicAnimData, 
-					availableAnimData.SpecialAnimDatas, 
+					availableSpecAnimDatas, 
 					availableAnimData.BasicToSpecialAnimData, 
 					availableAnimData.SpecialToBasicAnimData
 				);
