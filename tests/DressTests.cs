@@ -198,4 +198,29 @@ public class DressTests
 		}
 	}
 
+	[Fact]
+	public void PackData_SuitItemListedTwice_SlotMergedIntoOneWithoutLayerCodes()
+	{
+		PrepareBasicDress();
+		TallenorDressStylePackInfo tPack = (TallenorDressStylePackInfo)Item("hair_04").linkedIconPackBundleData.IconPackInfo;
+		TallenorDressStyleItemInfo[] tItems = tPack.items;
+		try
+		{
+			// hair_04 of the sweet suit listed twice: every relationship is built, the skins' last
+			tPack.items = new List<TallenorDressStyleItemInfo>(tItems) { Item("hair_04").StyleItemInfo }.ToArray();
+			mAssets.CreatePackDataRelationships();
+			Assert.Equal(2, mAssets.SkinCategoryData.ItemDatas.Count);
+		}
+		finally
+		{
+			tPack.items = tItems;
+		}
+
+		// the hair slot has no layer codes (every layer); merged with the lipstick's, it takes the lipstick's layer only
+		TallenorDressSlotItemInfo tDressed = new TallenorDressSlotItemInfo { slotMaskCode = Item("hair_01").linkedSlotItemInfo.slotMaskCode };
+		tDressed.AddSlotItemInfo(Item("lipstick_01").linkedSlotItemInfo);
+		Assert.False(tDressed.IsCompatible(Item("lipstick_02").linkedSlotItemInfo));
+		Assert.True(tDressed.IsCompatible(Item("lip_gloss_01").linkedSlotItemInfo));
+		Assert.False(tDressed.IsCompatible(Item("hair_02").linkedSlotItemInfo));
+	}
 }

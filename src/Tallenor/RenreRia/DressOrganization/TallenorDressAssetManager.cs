@@ -561,7 +561,7 @@ namespace RenreRia.DressOrganization {
 								Dictionary<string, TallenorDressIconCategoryItemData> suitDatas = new Dictionary<string, TallenorDressIconCategoryItemData>();
 								suitDatas.Add(itemData.itemInfo.name, itemData);
 								if(mSuitDatas.ContainsKey(suitName)) {
-									mSuitDatas[suitName].Add(itemData.itemInfo.name, itemData);
+									mSuitDatas[suitName][itemData.itemInfo.name] = itemData;
 								}
 								else {
 									mSuitDatas.Add(suitName, suitDatas);
@@ -604,7 +604,7 @@ namespace RenreRia.DressOrganization {
 					loadedTexturesCount ++;
 				}
 			}
-			progress += 0.6f * loadedTexturesCount / textureNames.Count;
+			progress += textureNames.Count > 0 ? 0.6f * loadedTexturesCount / textureNames.Count : 0.6f;
 			if(loadedTexturesCount < textureNames.Count) {
 				return progress;
 			}
@@ -806,7 +806,7 @@ namespace RenreRia.DressOrganization {
 			}
 			else if(pStylePackInfo.itemNewFlags.Length < bytesLength) {
 				//if it goes here, it means that there are items added in the latest icon pack
-				pStylePackInfo.itemNewFlags = new byte[bytesLength];
+				System.Array.Resize(ref pStylePackInfo.itemNewFlags, bytesLength);
 			}
 			//maybe there is more than one model pack to be unlocked? hope not, but resolve it at first
 			foreach(TallenorDressStyleItemInfo item in pStylePackInfo.items) {

@@ -21,6 +21,13 @@ namespace RenreRia.DressOrganization {
 			if (pOther == null) {
 				return;
 			}
+			if (slotLayerMaskCodes == null || slotLayerMaskCodes.Length < 32) {
+				byte[] tCodes = new byte[32];
+				for (int tSlotIndex = 0; tSlotIndex < 32; tSlotIndex ++) {
+					tCodes[tSlotIndex] = (slotMaskCode & (1 << tSlotIndex)) != 0 ? SlotLayerMaskCode(tSlotIndex) : (byte)0;
+				}
+				slotLayerMaskCodes = tCodes;
+			}
 			for (int tSlotIndex = 0; tSlotIndex < 32; tSlotIndex ++) {
 				if ((pOther.slotMaskCode & (1 << tSlotIndex)) != 0) {
 					slotLayerMaskCodes[tSlotIndex] |= pOther.SlotLayerMaskCode(tSlotIndex);
