@@ -105,6 +105,11 @@ public class RoleSceneTests
 		Assert.Null(GameObject.Find("SelectFacePopup(Clone)"));
 		Assert.False(GameMainController.SharedController.MainScreenMask.ColliderEnabled);
 		Assert.Equal((int)GameSelectFaceType.Face3, PlayerPrefs.GetInt("record_selected_face"));
+
+		// a mode given through the property is the one the face takes
+		GameFaceController.SharedController.SelectFaceMode = GameData.SharedData.SelectFaceModes(GameSelectFaceType.Face1);
+		Run("frames 30");
+		Assert.Equal(20f, FaceMorph.GetPercent(4), 3);
 		Assert.DoesNotContain("Error:", tOut.ToString());
 		Assert.DoesNotContain("Exception", tOut.ToString());
 	}

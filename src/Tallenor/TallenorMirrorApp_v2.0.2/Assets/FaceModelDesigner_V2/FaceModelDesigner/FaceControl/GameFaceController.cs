@@ -70,7 +70,9 @@ public class GameFaceController : MonoBehaviour
 		case PlayStatus.WaitUpDate:
 			mDressController = TallenorDressController.SharedController;
 			mData = GameData.SharedData;
-			mSelectFaceMode = mData.SelectFaceModes (mData.SelectedFaceType);
+			if (mSelectFaceMode == null) {
+				mSelectFaceMode = mData.SelectFaceModes (mData.SelectedFaceType);
+			}
 			mDressController.PrepareDesignStyleItems (mSelectFaceMode.designDresses);
 			
 			mPlayStatus = PlayStatus.WaitLoadAssets;
@@ -99,18 +101,22 @@ public class GameFaceController : MonoBehaviour
 		}
 		
 		mFaceSkinRenderer = FindCurDressedStyleMeshRenderer("face");
-		mFaceColor = mFaceSkinRenderer.material.color;
+		if (mFaceSkinRenderer != null) {
+			mFaceColor = mFaceSkinRenderer.material.color;
+		}
 		
-		mMegaMorph = mFaceSkinRenderer.gameObject.GetComponent<MegaMorph>();
+		mMegaMorph = mFaceSkinRenderer != null ? mFaceSkinRenderer.gameObject.GetComponent<MegaMorph>() : null;
 		
 		mBodySkinRenderer = FindCurDressedStyleMeshRenderer("body");
-		mBodyColor = mBodySkinRenderer.material.color;
+		if (mBodySkinRenderer != null) {
+			mBodyColor = mBodySkinRenderer.material.color;
+		}
 		
 		SkinnedMeshRenderer tSkinnedMeshRenderer = FindCurDressedStyleMeshRenderer("eyelash");
-		mEyelashMorph = tSkinnedMeshRenderer.gameObject.GetComponent<MegaMorph>();
+		mEyelashMorph = tSkinnedMeshRenderer != null ? tSkinnedMeshRenderer.gameObject.GetComponent<MegaMorph>() : null;
 		
 		SkinnedMeshRenderer tSkinnedMeshRendererTwo = FindCurDressedStyleMeshRenderer("eyecolor");
-		mEyecolorMorph = tSkinnedMeshRendererTwo.gameObject.GetComponent<MegaMorph>();
+		mEyecolorMorph = tSkinnedMeshRendererTwo != null ? tSkinnedMeshRendererTwo.gameObject.GetComponent<MegaMorph>() : null;
 		
 		if (mFaceSkinRenderer != null) {
 			mFaceColor.r = mSelectFaceMode.skinColor.colorValue.r / 255f;
@@ -137,34 +143,40 @@ public class GameFaceController : MonoBehaviour
 			}
 		}
 		
-		mMegaMorph.SetPercent (0, mSelectFaceMode.faceBig);
-		mMegaMorph.SetPercent (1, mSelectFaceMode.faceLitte);
-		mMegaMorph.SetPercent (2, mSelectFaceMode.eyeUp);
-		mMegaMorph.SetPercent (3, mSelectFaceMode.eyeDown);
-		mMegaMorph.SetPercent (4, mSelectFaceMode.eyeWidth);
-		mMegaMorph.SetPercent (5, mSelectFaceMode.eyeNarrow);
-		mMegaMorph.SetPercent (6, mSelectFaceMode.noseDown);
-		mMegaMorph.SetPercent (7, mSelectFaceMode.noseUp);
-		mMegaMorph.SetPercent (8, mSelectFaceMode.noseWidth);
-		mMegaMorph.SetPercent (9, mSelectFaceMode.noseNarrow);
-		mMegaMorph.SetPercent (10, mSelectFaceMode.noseHigh);
-		mMegaMorph.SetPercent (11, mSelectFaceMode.noseLow);
-		mMegaMorph.SetPercent (12, mSelectFaceMode.mouthThick);
-		mMegaMorph.SetPercent (13, mSelectFaceMode.mouthThin);
-		mMegaMorph.SetPercent (14, mSelectFaceMode.mouthWidth);
-		mMegaMorph.SetPercent (15, mSelectFaceMode.mouthNarrow);
-		mMegaMorph.SetPercent (16, mSelectFaceMode.chinLong);
-		mMegaMorph.SetPercent (17, mSelectFaceMode.chinShort);
+		if (mMegaMorph != null) {
+			mMegaMorph.SetPercent (0, mSelectFaceMode.faceBig);
+			mMegaMorph.SetPercent (1, mSelectFaceMode.faceLitte);
+			mMegaMorph.SetPercent (2, mSelectFaceMode.eyeUp);
+			mMegaMorph.SetPercent (3, mSelectFaceMode.eyeDown);
+			mMegaMorph.SetPercent (4, mSelectFaceMode.eyeWidth);
+			mMegaMorph.SetPercent (5, mSelectFaceMode.eyeNarrow);
+			mMegaMorph.SetPercent (6, mSelectFaceMode.noseDown);
+			mMegaMorph.SetPercent (7, mSelectFaceMode.noseUp);
+			mMegaMorph.SetPercent (8, mSelectFaceMode.noseWidth);
+			mMegaMorph.SetPercent (9, mSelectFaceMode.noseNarrow);
+			mMegaMorph.SetPercent (10, mSelectFaceMode.noseHigh);
+			mMegaMorph.SetPercent (11, mSelectFaceMode.noseLow);
+			mMegaMorph.SetPercent (12, mSelectFaceMode.mouthThick);
+			mMegaMorph.SetPercent (13, mSelectFaceMode.mouthThin);
+			mMegaMorph.SetPercent (14, mSelectFaceMode.mouthWidth);
+			mMegaMorph.SetPercent (15, mSelectFaceMode.mouthNarrow);
+			mMegaMorph.SetPercent (16, mSelectFaceMode.chinLong);
+			mMegaMorph.SetPercent (17, mSelectFaceMode.chinShort);
+		}
 		
-		mEyecolorMorph.SetPercent (0, mSelectFaceMode.eyeUp);
-		mEyecolorMorph.SetPercent (1, mSelectFaceMode.eyeDown);
-		mEyecolorMorph.SetPercent (2, mSelectFaceMode.eyeWidth);
-		mEyecolorMorph.SetPercent (3, mSelectFaceMode.eyeNarrow);
+		if (mEyecolorMorph != null) {
+			mEyecolorMorph.SetPercent (0, mSelectFaceMode.eyeUp);
+			mEyecolorMorph.SetPercent (1, mSelectFaceMode.eyeDown);
+			mEyecolorMorph.SetPercent (2, mSelectFaceMode.eyeWidth);
+			mEyecolorMorph.SetPercent (3, mSelectFaceMode.eyeNarrow);
+		}
 		
-		mEyelashMorph.SetPercent (0, mSelectFaceMode.eyeUp);
-		mEyelashMorph.SetPercent (1, mSelectFaceMode.eyeDown);
-		mEyelashMorph.SetPercent (2, mSelectFaceMode.eyeWidth);
-		mEyelashMorph.SetPercent (3, mSelectFaceMode.eyeNarrow);
+		if (mEyelashMorph != null) {
+			mEyelashMorph.SetPercent (0, mSelectFaceMode.eyeUp);
+			mEyelashMorph.SetPercent (1, mSelectFaceMode.eyeDown);
+			mEyelashMorph.SetPercent (2, mSelectFaceMode.eyeWidth);
+			mEyelashMorph.SetPercent (3, mSelectFaceMode.eyeNarrow);
+		}
 		
 		if (ChangeFaceEnd != null) {
 			ChangeFaceEnd ();
