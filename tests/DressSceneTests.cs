@@ -75,6 +75,23 @@ public class DressSceneTests
 	}
 
 	[Fact]
+	public void NewCategoryOfTwoRows_SlidesInFromTwoRowsBelow()
+	{
+		EnterDress();
+		Transform tPanel = GameObject.FindWithTag("UIPanel_DressIcon").transform;
+		float tRest = tPanel.localPosition.y;
+		float tHighest = tRest;
+		Run("click category_dress");
+		for (int i = 0; i < 60; i++)
+		{
+			EngineHost.RunFrames(1);
+			tHighest = Math.Max(tHighest, tPanel.localPosition.y);
+		}
+		// dress_01, dress_02 and dress_princess in rows of two, 110 high
+		Assert.Equal(tRest + 2 * 110f, tHighest);
+	}
+
+	[Fact]
 	public void LockedItem_AdReportsNoAd_StaysLocked()
 	{
 		EnterDress();

@@ -1360,7 +1360,7 @@ public class GameDressSceneManager : GameSceneManagerBase
 			if(pUICategoryData.IsNew)
 			{
 				Int32	tempLineCount = (tempItemDataList.Count + tempUIGrid.maxPerLine - 1) / tempUIGrid.maxPerLine;
-				Single	tempPanelPosOffsetY = tempLineCount * tempUIGrid.cellHeight * tempLineCount;
+				Single	tempPanelPosOffsetY = tempLineCount * tempUIGrid.cellHeight;
 				
 				pUIPanel.transform.localPosition += new Vector3(0.0f, tempPanelPosOffsetY, 0.0f);
 				pUIPanel.clipOffset -= new Vector2(0.0f, tempPanelPosOffsetY);
@@ -1449,6 +1449,10 @@ public class GameDressSceneManager : GameSceneManagerBase
 		else
 		{
 			mCurrDressUICategoryStepIndex --;
+			while(mCurrDressUICategoryStepIndex >= 0 && !mDressUICategoryStepDatas[mCurrDressUICategoryStepIndex].HasAvailableIconItemData)
+			{
+				mCurrDressUICategoryStepIndex --;
+			}
 			
 			if(mCurrDressUICategoryStepIndex < 0)
 			{
@@ -1551,6 +1555,11 @@ public class GameDressSceneManager : GameSceneManagerBase
 
 		for (int i = 0; i < mData.DressCategoryStepOrders.Length; i++)
 		{
+			if(mDressUICategoryStepDatas[i] == null)
+			{
+				continue;
+			}
+			
 			foreach (String iDressMainCategory in
 				mData.DressUISubCategoryInfos(mData.DressCategoryStepOrders[i]).Values)
 			{

@@ -1546,7 +1546,7 @@ public class GameMakeUpSceneManager : GameSceneManagerBase
             if (pUICategoryData.IsNew)
             {
                 int gridLines = (availableItemDatas.Count + uiGrid.maxPerLine - 1) / uiGrid.maxPerLine;
-                float offsetYForGridLines = gridLines * uiGrid.cellHeight * gridLines;
+                float offsetYForGridLines = gridLines * uiGrid.cellHeight;
                 pUIPanel.transform.localPosition  += new Vector3(0, offsetYForGridLines, 0);
                 pUIPanel.clipOffset               -= new Vector2(0, offsetYForGridLines);
             }
