@@ -166,6 +166,16 @@ public class GameDataTests
 		tPlayer.UpdateAnimationDatas(GameData.SharedData.CharacterDressPoseAnimPlayerData, true, false);
 		EngineHost.RunFrames(60);
 		Assert.False(tAnimation.isPlaying);
+
+		// a looped sound (loaded from a folder) stops when its animation ends
+		tAnimation.clips = new[] { Clip("idle", 1f, WrapMode.Loop), Clip("spa_steam", 0.5f, WrapMode.Once) };
+		tPlayer.UpdateAnimationDatas(new TallenorRoleIdleAnimPlayerData(TallenorRoleIdleAnimSwitchMode.Random, 1f, new TallenorRoleIdleAnimData("idle"),
+			new List<TallenorRoleIdleAnimData> { new TallenorRoleIdleAnimData("spa_steam", new TallenorRoleIdleAnimAudioData("Sound/spa_steam", true)) }, null, null), true, false);
+		EngineHost.RunFrames(32);
+		AudioSource tAudio = tRole.GetComponent<AudioSource>();
+		Assert.True(tAudio.isPlaying && tAudio.loop);
+		EngineHost.RunFrames(16);
+		Assert.False(tAudio.isPlaying);
 	}
 
 	static AnimationClip Clip(string pName, float pLength, WrapMode pMode)

@@ -436,4 +436,13 @@ public class StandAloneComponentTests
 		Assert.Equal(3, tEnds);
 	}
 
+	[Fact]
+	public void DragButton_ItemDataShowsItsIconOnTheIconChild()
+	{
+		TestEngine.Fresh();
+		GameObject tButton = new GameObject("tray_item");
+		UISprite tIcon = Child(tButton, "Icon", typeof(UISprite)).GetComponent<UISprite>();
+		tButton.AddComponent<GameUIDragButton>().ItemData = new SpaItemPropModel { textureUI = "cleanser_01_ui", textureProp = "cleanser_01" };
+		Assert.Equal("cleanser_01_ui", tIcon.spriteName);
+	}
 }

@@ -163,7 +163,7 @@ namespace RenreRia.GlobalCommon
 				return;
 
 			AudioSource tSource = GetComponent<AudioSource>();
-			if (tSource != null && tSource.clip != null && tSource.clip.name == mCurrAnimData.AnimAudioData.AudioResourceName)
+			if (tSource != null && tSource.clip != null && tSource.clip.name == System.IO.Path.GetFileName(mCurrAnimData.AnimAudioData.AudioResourceName))
 				tSource.Stop();
 		}
 	}

@@ -157,7 +157,7 @@ public class GameUIDragButton : MonoBehaviour
 			iconNormalSpriteName = mButtonData.textureUI;
 			iconSelectedSpriteName = mButtonData.textureProp;
 			
-			buttonAtlas.spriteName = iconNormalSpriteName;
+			IconSprite.spriteName = iconNormalSpriteName;
 			mIconOriginPosition = mButtonData.texturePos;
 			
 			if (pixelSnap) {			
