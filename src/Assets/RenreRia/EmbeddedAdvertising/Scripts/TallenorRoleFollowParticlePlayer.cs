@@ -57,6 +57,7 @@ namespace RenreRia.GlobalCommon
                 return;
             }
 
+            StopParticleEffect();
             var index = Random.Range(0, particleEffectPrefabObjects.Length);
             mCurrPlayingParticleEffectObject = TallenorGlobalDefs.AddChild(gameObject, particleEffectPrefabObjects[index]);
             if (mCurrPlayingParticleEffectObject == null)

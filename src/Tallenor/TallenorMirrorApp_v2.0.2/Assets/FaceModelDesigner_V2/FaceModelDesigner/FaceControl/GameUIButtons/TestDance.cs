@@ -61,13 +61,18 @@ public class TestDance : MonoBehaviour
 		StartCoroutine(DanceTimeShowButton());
 	}
 	
+	void OnDestroy()
+	{
+		DanceSceneButton.sendScore -= addScore;
+	}
+	
 	private void addScore(int pScore){
 		mTallenorScore += pScore;
 		
 		mTallenorScoreLabel.text = mTallenorScore.ToString();
-		mDancer1Score += (pScore+UnityEngine.Random.Range(-2f,2f))>0? (pScore+UnityEngine.Random.Range(-2f,2f)) : 0;
+		mDancer1Score += Mathf.Max(pScore+UnityEngine.Random.Range(-2f,2f), 0);
 		mDancer1ScoreLabel.text = mDancer1Score.ToString();
-		mDancer2Score += (pScore+UnityEngine.Random.Range(-2f,1f))>0? (pScore+UnityEngine.Random.Range(-2f,1f)) : 0;
+		mDancer2Score += Mathf.Max(pScore+UnityEngine.Random.Range(-2f,1f), 0);
 		mDancer2ScoreLabel.text = mDancer2Score.ToString();
 	}
 	
