@@ -1449,6 +1449,10 @@ public class GameDressSceneManager : GameSceneManagerBase
 		else
 		{
 			mCurrDressUICategoryStepIndex --;
+			while(mCurrDressUICategoryStepIndex >= 0 && !mDressUICategoryStepDatas[mCurrDressUICategoryStepIndex].HasAvailableIconItemData)
+			{
+				mCurrDressUICategoryStepIndex --;
+			}
 			
 			if(mCurrDressUICategoryStepIndex < 0)
 			{
@@ -1551,6 +1555,11 @@ public class GameDressSceneManager : GameSceneManagerBase
 
 		for (int i = 0; i < mData.DressCategoryStepOrders.Length; i++)
 		{
+			if(mDressUICategoryStepDatas[i] == null)
+			{
+				continue;
+			}
+			
 			foreach (String iDressMainCategory in
 				mData.DressUISubCategoryInfos(mData.DressCategoryStepOrders[i]).Values)
 			{
