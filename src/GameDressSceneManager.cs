@@ -988,7 +988,7 @@ public class GameDressSceneManager : GameSceneManagerBase
 					if(tempItemData is TallenorDressStyleCategoryItemData)
 					{
 						TallenorDressStyleCategoryItemData	tempStyleItemData = (TallenorDressStyleCategoryItemData)tempItemData;
-						TallenorDressStyleItemInfo			tempItemInfo = ((TallenorDressStyleCategoryItemData)tempItemData).StyleItemInfo;
+						TallenorDressStyleItemInfo			tempItemInfo = tempStyleItemData.StyleItemInfo;
 						
 						tempUIDressIconItem.Locked =	mDressAssetManager.DressModelPackIsLocked(tempItemInfo.modelPack) &&
 														! mDressController.DressItemIsRewardUnlocked(tempStyleItemData.StyleItemInfo.modelItem);
@@ -1248,7 +1248,7 @@ public class GameDressSceneManager : GameSceneManagerBase
 			if(iIconItem.ItemData != null && iIconItem.ItemData.linkedIconPackBundleData != null)
 			{
 				tempReleasedIconRefDatas.Add(
-					(TallenorAssetBundleRefData)iIconItem.ItemData.linkedIconPackBundleData);
+					iIconItem.ItemData.linkedIconPackBundleData);
 					
 				iIconItem.ItemData = null;
 			}
@@ -1317,7 +1317,7 @@ public class GameDressSceneManager : GameSceneManagerBase
 				if(iItemData is TallenorDressStyleCategoryItemData)
 				{
 					TallenorDressStyleCategoryItemData	tempStyleItemData = (TallenorDressStyleCategoryItemData)iItemData;
-					TallenorDressStyleItemInfo			tempItemInfo = ((TallenorDressStyleCategoryItemData)iItemData).StyleItemInfo;
+					TallenorDressStyleItemInfo			tempItemInfo = tempStyleItemData.StyleItemInfo;
 					
 					tempIconItem.Selected	=		mDressController.StyleItemIsDressed(iItemData.itemInfo.name);
 					tempIconItem.Locked	=			mDressAssetManager.DressModelPackIsLocked(tempItemInfo.modelPack) &&

@@ -141,7 +141,7 @@ public class GameRoleSceneManager : GameSceneManagerBase
 	/// </summary>
 	private UITexture mRightBgTexture;
 
-	private Rect uiRect = new Rect (Screen.width - 376f * ((float)Screen.height / (float)768), 0, 376f * ((float)Screen.height / (float)768), Screen.height);
+	private Rect uiRect = new Rect (Screen.width - 376f * ((float)Screen.height / 768), 0, 376f * ((float)Screen.height / 768), Screen.height);
 	#region implemented abstract members of TallenorSceneManagerBase
 
 	/// <summary>
@@ -321,7 +321,7 @@ public class GameRoleSceneManager : GameSceneManagerBase
 			mSliderDrags [i].gameObject.GetComponentInChildren<UIPlaySound> ().enabled = isPlaying;
 		}
 		// 衣服上有工作服时，sliderBar禁用
-        if ((bool)FindCurDressedStyleMeshRenderer(mData.GetCategoryName(GameDressSubCategory.Suit))) {
+        if (FindCurDressedStyleMeshRenderer(mData.GetCategoryName(GameDressSubCategory.Suit))) {
             StartCoroutine(SetColorProgressBarEnable(mUiSliders[0].gameObject, false));
         }
 	}
@@ -672,7 +672,7 @@ public class GameRoleSceneManager : GameSceneManagerBase
 	{
 		while (true) {
 			if (GameFaceController.SharedController.mPlayStatus == GameFaceController.PlayStatus.Playing) {
-                if ((bool)(FindCurDressedStyleMeshRenderer(mData.GetCategoryName(GameDressSubCategory.Suit)) && pStatus))
+                if (FindCurDressedStyleMeshRenderer(mData.GetCategoryName(GameDressSubCategory.Suit)) && pStatus)
                     break;
                 BoxCollider[] BoxCollider = pGo.GetComponentsInChildren<BoxCollider> ();
 				foreach (BoxCollider item in BoxCollider) {

@@ -58,7 +58,7 @@ public class GameUnlockItemController : MonoBehaviour
         }
 
         // 新解锁特效
-        GameObject unlockEffectObject = Instantiate (unlockEffectObjectPrefab) as GameObject;
+        GameObject unlockEffectObject = Instantiate (unlockEffectObjectPrefab);
         if (unlockEffectObject != null)
         {
             unlockEffectObject.transform.parent = transform;

@@ -144,7 +144,7 @@ namespace RenreRia.DressOrganization
                 // add the shadow plane with specified prefab.
                 if (pShadowObjectPrefab != null)
                 {
-                    GameObject shadowObj = (GameObject)GameObject.Instantiate(pShadowObjectPrefab);
+                    GameObject shadowObj = GameObject.Instantiate(pShadowObjectPrefab);
                     if (shadowObj != null)
                     {
                         shadowObj.transform.parent = pCharacterTrans.transform;

@@ -960,7 +960,7 @@ namespace RenreRia.DressOrganization
 				
 				TallenorDressModelHolder modelHolder = bundleData.UseModel(itemData.linkedAssetItemInfo.name);
 				
-				GameObject modelObject = GameObject.Instantiate(modelHolder.model) as GameObject;
+				GameObject modelObject = GameObject.Instantiate(modelHolder.model);
 				
 				modelObject.name = itemData.linkedAssetItemInfo.name;
 				
@@ -1373,7 +1373,7 @@ namespace RenreRia.DressOrganization
 			{
 				for (int j = 0; j < pPropertyInfo.colorePropertys.Length; j++)
 				{
-					pMaterial.SetColor(pPropertyInfo.colorePropertys[j], (Color)pPropertyInfo.coloreValues[j]);
+					pMaterial.SetColor(pPropertyInfo.colorePropertys[j], pPropertyInfo.coloreValues[j]);
 				}
 			}
 			
@@ -1466,7 +1466,7 @@ namespace RenreRia.DressOrganization
 				}
 			}
 			
-			GameObject effectObjeect = GameObject.Instantiate(DressLightEffectObjectPrefab) as GameObject;
+			GameObject effectObjeect = GameObject.Instantiate(DressLightEffectObjectPrefab);
 			
 			if (effectObjeect != null)
 			{

@@ -370,7 +370,7 @@ namespace RenreRia.GlobalCommon
                 {
                     pFollower.transform.LookAt(pLookTarget);
                     tHashtable.Add("looktarget", pLookTarget);
-                    tHashtable.Add("looktime", (float)0.0f);
+                    tHashtable.Add("looktime", 0.0f);
                 }
 
                 if (!string.IsNullOrEmpty(pOnEndCallback))
