@@ -1182,12 +1182,11 @@ public class GameDressSceneManager : GameSceneManagerBase
 		UIGrid	tempUIGrid = pUIPanel.GetComponentInChildren<UIGrid>();
 		
 		// destroy old objects
-		foreach(GameUIDressCategoryFrameSpriteButton androidMenuButton in 
+		foreach(GameUIDressCategoryFrameSpriteButton iCategoryButton in 
 			tempUIGrid.GetComponentsInChildren<GameUIDressCategoryFrameSpriteButton>())
 		{
-			Component	tempComponent = (Component)androidMenuButton;
-			tempComponent.gameObject.SetActive(false);
-			GameObject.Destroy(tempComponent.gameObject);
+			iCategoryButton.gameObject.SetActive(false);
+			GameObject.Destroy(iCategoryButton.gameObject);
 		}
 		
 		// creat new objects

@@ -573,9 +573,7 @@ public class GameRoleSceneManager : GameSceneManagerBase
 
 		for (int i = 0; i < mGameChangeFace.Length; i++) {
 
-			UISlider mUiSlider = mGameChangeFace [i].gameObject.GetComponent<UISlider> ();
-
-			ChangeProgressBarValue (mGameChangeFace [i].index, mUiSlider, GameFaceController.SharedController.SelectFaceMode);
+			ChangeProgressBarValue (mGameChangeFace [i].index, mGameChangeFace [i].gameObject.GetComponent<UISlider> (), GameFaceController.SharedController.SelectFaceMode);
 		}
 	}
 

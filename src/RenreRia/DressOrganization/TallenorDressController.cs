@@ -532,8 +532,7 @@ namespace RenreRia.DressOrganization
 					progress += mAssetManager.StyleItemProgress(itemData, skinName);
 				}
 
-				float result = progress / (mInitStyleItemDatas.Count + mWillAddedStyleItemDatas.Count);
-				return result;
+				return progress / (mInitStyleItemDatas.Count + mWillAddedStyleItemDatas.Count);
 			}
 		}
 		
@@ -1440,8 +1439,7 @@ namespace RenreRia.DressOrganization
 				
 				if (resultPack == null) return null;
 				
-				string[] resultNames = resultPack.prioBgs;
-				return resultNames;
+				return resultPack.prioBgs;
 			}
 		}
 		

@@ -28,7 +28,6 @@ namespace RenreRia.GlobalCommon
                 Vector3 newPos = followingRootTrans.localPosition + mShadowOffsetPos;
                 if (newPos.y != transform.localPosition.y)
                 {
-                    float diffHeight = transform.localPosition.y - followingRootTrans.localPosition.y;
                     newPos.y = transform.localPosition.y;
                 }
                 transform.localPosition = newPos;
