@@ -591,9 +591,9 @@ public class GameDressSceneManager : GameSceneManagerBase
 		
 		foreach(KeyValuePair<String, SkinnedMeshRenderer> iPair in mDressController.mDressedSytleItemLinkedRenderers)
 		{
-			String		tempSytleItemCategory = iPair.Key;
+			String		tempStyleItemName = iPair.Key;
 
-			TallenorDressStyleCategoryItemData	tempItemData = mDressController.CurrStyleItemData(tempSytleItemCategory);
+			TallenorDressStyleCategoryItemData	tempItemData = mDressController.CurrStyleItemData(tempStyleItemName);
 			if(tempItemData != null && mData.GetDressSupportChangeColor(tempItemData.StyleItemInfo.category))
 			{
 				SkinnedMeshRenderer	tempRenderer = iPair.Value;
@@ -1732,9 +1732,9 @@ public class GameDressSceneManager : GameSceneManagerBase
 	{
 		List<String>	tempStyleItemCategories = new List<String>();
 		
-		foreach(String iStyleItemCategory in mDressController.mDressedSytleItemLinkedRenderers.Keys)
+		foreach(String iStyleItemName in mDressController.mDressedSytleItemLinkedRenderers.Keys)
 		{
-			TallenorDressStyleCategoryItemData	tempItemData = mDressController.CurrStyleItemData(iStyleItemCategory);
+			TallenorDressStyleCategoryItemData	tempItemData = mDressController.CurrStyleItemData(iStyleItemName);
 			if(tempItemData != null)
 			{
 				tempStyleItemCategories.Add(tempItemData.StyleItemInfo.category);

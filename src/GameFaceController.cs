@@ -112,11 +112,11 @@ public class GameFaceController : MonoBehaviour
 			mBodyColor = mBodySkinRenderer.material.color;
 		}
 		
-		SkinnedMeshRenderer tSkinnedMeshRenderer = FindCurDressedStyleMeshRenderer("eyelash");
-		mEyelashMorph = tSkinnedMeshRenderer != null ? tSkinnedMeshRenderer.gameObject.GetComponent<MegaMorph>() : null;
+		SkinnedMeshRenderer tEyelashRenderer = FindCurDressedStyleMeshRenderer("eyelash");
+		mEyelashMorph = tEyelashRenderer != null ? tEyelashRenderer.gameObject.GetComponent<MegaMorph>() : null;
 		
-		SkinnedMeshRenderer tSkinnedMeshRendererTwo = FindCurDressedStyleMeshRenderer("eyecolor");
-		mEyecolorMorph = tSkinnedMeshRendererTwo != null ? tSkinnedMeshRendererTwo.gameObject.GetComponent<MegaMorph>() : null;
+		SkinnedMeshRenderer tEyecolorRenderer = FindCurDressedStyleMeshRenderer("eyecolor");
+		mEyecolorMorph = tEyecolorRenderer != null ? tEyecolorRenderer.gameObject.GetComponent<MegaMorph>() : null;
 		
 		if (mFaceSkinRenderer != null) {
 			mFaceColor.r = mSelectFaceMode.skinColor.colorValue.r / 255f;

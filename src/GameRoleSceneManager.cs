@@ -672,8 +672,8 @@ public class GameRoleSceneManager : GameSceneManagerBase
 			if (GameFaceController.SharedController.mPlayStatus == GameFaceController.PlayStatus.Playing) {
                 if (FindCurDressedStyleMeshRenderer(mData.GetCategoryName(GameDressSubCategory.Suit)) && pStatus)
                     break;
-                BoxCollider[] BoxCollider = pGo.GetComponentsInChildren<BoxCollider> ();
-				foreach (BoxCollider item in BoxCollider) {
+                BoxCollider[] boxColliders = pGo.GetComponentsInChildren<BoxCollider> ();
+				foreach (BoxCollider item in boxColliders) {
 					item.enabled = pStatus;
 				}
 				

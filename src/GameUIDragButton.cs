@@ -111,11 +111,11 @@ public class GameUIDragButton : MonoBehaviour
 	protected virtual void InitTarget() {
 		//find icon
 		UISprite[] tAllSprite = gameObject.GetComponentsInChildren<UISprite>();
-		foreach (UISprite li in tAllSprite) {
-			string tName = li.name.ToLower();
+		foreach (UISprite tSprite in tAllSprite) {
+			string tName = tSprite.name.ToLower();
 			
 			if (buttonAtlas == null && tName.Contains("icon")) {
-				buttonAtlas = li;
+				buttonAtlas = tSprite;
 			}
 		}
 		

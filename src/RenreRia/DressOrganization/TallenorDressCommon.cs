@@ -226,9 +226,9 @@ namespace RenreRia.DressOrganization
             if (Categories != null)
             {
                 result += ("categories: {");
-                foreach (string sStr in Categories)
+                foreach (string category in Categories)
                 {
-                    result += (sStr + ", ");
+                    result += (category + ", ");
                 }
                 result += ("}\n");
             }
@@ -260,10 +260,10 @@ namespace RenreRia.DressOrganization
                 TallenorDressAssetManager mgr = TallenorDressAssetManager.SharedManager;
                 foreach (string sCat in Categories)
                 {
-                    TallenorDressCategoryItemPackData dData = mgr.StyleCategoryData(sCat);
-                    if (dData != null)
+                    TallenorDressCategoryItemPackData packData = mgr.StyleCategoryData(sCat);
+                    if (packData != null)
                     {
-                        result.Add(dData);
+                        result.Add(packData);
                     }
                     else
                     {
@@ -291,10 +291,10 @@ namespace RenreRia.DressOrganization
             {
                 List<TallenorDressCategoryItemPackData> result = new List<TallenorDressCategoryItemPackData>(1);
 
-                TallenorDressCategoryItemPackData dData = TallenorDressAssetManager.SharedManager.SkinCategoryData;
-                if (dData != null)
+                TallenorDressCategoryItemPackData packData = TallenorDressAssetManager.SharedManager.SkinCategoryData;
+                if (packData != null)
                 {
-                    result.Add(dData);
+                    result.Add(packData);
                 }
                 else
                 {

@@ -145,9 +145,9 @@ namespace RenreRia.DressOrganization
 			
 			if (mCharacterTrans != null)
 			{
-				DressCharacterData data1 = mDressCharacterDatas[mCharacterTrans];
-				data1.willSwitchedSkinItemData = mWillSwitchedSkinItemData;
-				data1.currSkinItemData = mCurrSkinItemData;
+				DressCharacterData oldData = mDressCharacterDatas[mCharacterTrans];
+				oldData.willSwitchedSkinItemData = mWillSwitchedSkinItemData;
+				oldData.currSkinItemData = mCurrSkinItemData;
 				
 				mCharacterAnimPlayer = null;
 				mCharacterShadow = null;
@@ -1464,16 +1464,16 @@ namespace RenreRia.DressOrganization
 				}
 			}
 			
-			GameObject effectObjeect = GameObject.Instantiate(DressLightEffectObjectPrefab);
+			GameObject effectObject = GameObject.Instantiate(DressLightEffectObjectPrefab);
 			
-			if (effectObjeect != null)
+			if (effectObject != null)
 			{
-				effectObjeect.transform.parent = smr.transform;
-				effectObjeect.transform.localPosition = Vector3.zero;
-				effectObjeect.transform.localRotation = Quaternion.identity;
-				effectObjeect.transform.localScale = Vector3.one;
+				effectObject.transform.parent = smr.transform;
+				effectObject.transform.localPosition = Vector3.zero;
+				effectObject.transform.localRotation = Quaternion.identity;
+				effectObject.transform.localScale = Vector3.one;
 				
-				TallenorSkinnedMeshParticleEffect effectScript = effectObjeect.GetComponent<TallenorSkinnedMeshParticleEffect>();
+				TallenorSkinnedMeshParticleEffect effectScript = effectObject.GetComponent<TallenorSkinnedMeshParticleEffect>();
 				effectScript.isLooped = pIsLooped;
 				effectScript.emitCountRatioMin *= pFactor;
 				effectScript.emitCountRatioMax *= pFactor;
@@ -1663,11 +1663,11 @@ namespace RenreRia.DressOrganization
 			SkinnedMeshRenderer smr = pObj.GetComponent<SkinnedMeshRenderer>();
 			if (smr)
 			{
-				foreach (KeyValuePair<string, SkinnedMeshRenderer> dsi in mDressedSytleItemLinkedRenderers)
+				foreach (KeyValuePair<string, SkinnedMeshRenderer> pair in mDressedSytleItemLinkedRenderers)
 				{
-					if (dsi.Value == smr)
+					if (pair.Value == smr)
 					{
-						string itemName = dsi.Key;
+						string itemName = pair.Key;
 						if (mCurrStyleItemDatas.ContainsKey(itemName))
 						{
 							TallenorDressStyleCategoryItemData itemData = mCurrStyleItemDatas[itemName];
