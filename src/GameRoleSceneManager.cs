@@ -307,7 +307,7 @@ public class GameRoleSceneManager : GameSceneManagerBase
 			}
 		}
 		
-		for (int i = 0; i < 11; i++) {
+		for (int i = 0; i < mData.mUisliderValue.Length; i++) {
 			mUiSliders [i].value = mData.mUisliderValue [i];
 		}
 
