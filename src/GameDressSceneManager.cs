@@ -591,9 +591,9 @@ public class GameDressSceneManager : GameSceneManagerBase
 		
 		foreach(KeyValuePair<String, SkinnedMeshRenderer> iPair in mDressController.mDressedSytleItemLinkedRenderers)
 		{
-			String		tempSytleItemCategory = iPair.Key;
+			String		tempStyleItemName = iPair.Key;
 
-			TallenorDressStyleCategoryItemData	tempItemData = mDressController.CurrStyleItemData(tempSytleItemCategory);
+			TallenorDressStyleCategoryItemData	tempItemData = mDressController.CurrStyleItemData(tempStyleItemName);
 			if(tempItemData != null && mData.GetDressSupportChangeColor(tempItemData.StyleItemInfo.category))
 			{
 				SkinnedMeshRenderer	tempRenderer = iPair.Value;
@@ -988,7 +988,7 @@ public class GameDressSceneManager : GameSceneManagerBase
 					if(tempItemData is TallenorDressStyleCategoryItemData)
 					{
 						TallenorDressStyleCategoryItemData	tempStyleItemData = (TallenorDressStyleCategoryItemData)tempItemData;
-						TallenorDressStyleItemInfo			tempItemInfo = ((TallenorDressStyleCategoryItemData)tempItemData).StyleItemInfo;
+						TallenorDressStyleItemInfo			tempItemInfo = tempStyleItemData.StyleItemInfo;
 						
 						tempUIDressIconItem.Locked =	mDressAssetManager.DressModelPackIsLocked(tempItemInfo.modelPack) &&
 														! mDressController.DressItemIsRewardUnlocked(tempStyleItemData.StyleItemInfo.modelItem);
@@ -1182,12 +1182,11 @@ public class GameDressSceneManager : GameSceneManagerBase
 		UIGrid	tempUIGrid = pUIPanel.GetComponentInChildren<UIGrid>();
 		
 		// destroy old objects
-		foreach(GameUIDressCategoryFrameSpriteButton androidMenuButton in 
+		foreach(GameUIDressCategoryFrameSpriteButton iCategoryButton in 
 			tempUIGrid.GetComponentsInChildren<GameUIDressCategoryFrameSpriteButton>())
 		{
-			Component	tempComponent = (Component)androidMenuButton;
-			tempComponent.gameObject.SetActive(false);
-			GameObject.Destroy(tempComponent.gameObject);
+			iCategoryButton.gameObject.SetActive(false);
+			GameObject.Destroy(iCategoryButton.gameObject);
 		}
 		
 		// creat new objects
@@ -1248,7 +1247,7 @@ public class GameDressSceneManager : GameSceneManagerBase
 			if(iIconItem.ItemData != null && iIconItem.ItemData.linkedIconPackBundleData != null)
 			{
 				tempReleasedIconRefDatas.Add(
-					(TallenorAssetBundleRefData)iIconItem.ItemData.linkedIconPackBundleData);
+					iIconItem.ItemData.linkedIconPackBundleData);
 					
 				iIconItem.ItemData = null;
 			}
@@ -1317,7 +1316,7 @@ public class GameDressSceneManager : GameSceneManagerBase
 				if(iItemData is TallenorDressStyleCategoryItemData)
 				{
 					TallenorDressStyleCategoryItemData	tempStyleItemData = (TallenorDressStyleCategoryItemData)iItemData;
-					TallenorDressStyleItemInfo			tempItemInfo = ((TallenorDressStyleCategoryItemData)iItemData).StyleItemInfo;
+					TallenorDressStyleItemInfo			tempItemInfo = tempStyleItemData.StyleItemInfo;
 					
 					tempIconItem.Selected	=		mDressController.StyleItemIsDressed(iItemData.itemInfo.name);
 					tempIconItem.Locked	=			mDressAssetManager.DressModelPackIsLocked(tempItemInfo.modelPack) &&
@@ -1733,9 +1732,9 @@ public class GameDressSceneManager : GameSceneManagerBase
 	{
 		List<String>	tempStyleItemCategories = new List<String>();
 		
-		foreach(String iStyleItemCategory in mDressController.mDressedSytleItemLinkedRenderers.Keys)
+		foreach(String iStyleItemName in mDressController.mDressedSytleItemLinkedRenderers.Keys)
 		{
-			TallenorDressStyleCategoryItemData	tempItemData = mDressController.CurrStyleItemData(iStyleItemCategory);
+			TallenorDressStyleCategoryItemData	tempItemData = mDressController.CurrStyleItemData(iStyleItemName);
 			if(tempItemData != null)
 			{
 				tempStyleItemCategories.Add(tempItemData.StyleItemInfo.category);

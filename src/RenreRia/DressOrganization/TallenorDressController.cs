@@ -145,9 +145,9 @@ namespace RenreRia.DressOrganization
 			
 			if (mCharacterTrans != null)
 			{
-				DressCharacterData data1 = mDressCharacterDatas[mCharacterTrans];
-				data1.willSwitchedSkinItemData = mWillSwitchedSkinItemData;
-				data1.currSkinItemData = mCurrSkinItemData;
+				DressCharacterData oldData = mDressCharacterDatas[mCharacterTrans];
+				oldData.willSwitchedSkinItemData = mWillSwitchedSkinItemData;
+				oldData.currSkinItemData = mCurrSkinItemData;
 				
 				mCharacterAnimPlayer = null;
 				mCharacterShadow = null;
@@ -532,8 +532,7 @@ namespace RenreRia.DressOrganization
 					progress += mAssetManager.StyleItemProgress(itemData, skinName);
 				}
 
-				float result = progress / (mInitStyleItemDatas.Count + mWillAddedStyleItemDatas.Count);
-				return result;
+				return progress / (mInitStyleItemDatas.Count + mWillAddedStyleItemDatas.Count);
 			}
 		}
 		
@@ -960,7 +959,7 @@ namespace RenreRia.DressOrganization
 				
 				TallenorDressModelHolder modelHolder = bundleData.UseModel(itemData.linkedAssetItemInfo.name);
 				
-				GameObject modelObject = GameObject.Instantiate(modelHolder.model) as GameObject;
+				GameObject modelObject = GameObject.Instantiate(modelHolder.model);
 				
 				modelObject.name = itemData.linkedAssetItemInfo.name;
 				
@@ -1373,7 +1372,7 @@ namespace RenreRia.DressOrganization
 			{
 				for (int j = 0; j < pPropertyInfo.colorePropertys.Length; j++)
 				{
-					pMaterial.SetColor(pPropertyInfo.colorePropertys[j], (Color)pPropertyInfo.coloreValues[j]);
+					pMaterial.SetColor(pPropertyInfo.colorePropertys[j], pPropertyInfo.coloreValues[j]);
 				}
 			}
 			
@@ -1440,8 +1439,7 @@ namespace RenreRia.DressOrganization
 				
 				if (resultPack == null) return null;
 				
-				string[] resultNames = resultPack.prioBgs;
-				return resultNames;
+				return resultPack.prioBgs;
 			}
 		}
 		
@@ -1466,16 +1464,16 @@ namespace RenreRia.DressOrganization
 				}
 			}
 			
-			GameObject effectObjeect = GameObject.Instantiate(DressLightEffectObjectPrefab) as GameObject;
+			GameObject effectObject = GameObject.Instantiate(DressLightEffectObjectPrefab);
 			
-			if (effectObjeect != null)
+			if (effectObject != null)
 			{
-				effectObjeect.transform.parent = smr.transform;
-				effectObjeect.transform.localPosition = Vector3.zero;
-				effectObjeect.transform.localRotation = Quaternion.identity;
-				effectObjeect.transform.localScale = Vector3.one;
+				effectObject.transform.parent = smr.transform;
+				effectObject.transform.localPosition = Vector3.zero;
+				effectObject.transform.localRotation = Quaternion.identity;
+				effectObject.transform.localScale = Vector3.one;
 				
-				TallenorSkinnedMeshParticleEffect effectScript = effectObjeect.GetComponent<TallenorSkinnedMeshParticleEffect>();
+				TallenorSkinnedMeshParticleEffect effectScript = effectObject.GetComponent<TallenorSkinnedMeshParticleEffect>();
 				effectScript.isLooped = pIsLooped;
 				effectScript.emitCountRatioMin *= pFactor;
 				effectScript.emitCountRatioMax *= pFactor;
@@ -1665,11 +1663,11 @@ namespace RenreRia.DressOrganization
 			SkinnedMeshRenderer smr = pObj.GetComponent<SkinnedMeshRenderer>();
 			if (smr)
 			{
-				foreach (KeyValuePair<string, SkinnedMeshRenderer> dsi in mDressedSytleItemLinkedRenderers)
+				foreach (KeyValuePair<string, SkinnedMeshRenderer> pair in mDressedSytleItemLinkedRenderers)
 				{
-					if (dsi.Value == smr)
+					if (pair.Value == smr)
 					{
-						string itemName = dsi.Key;
+						string itemName = pair.Key;
 						if (mCurrStyleItemDatas.ContainsKey(itemName))
 						{
 							TallenorDressStyleCategoryItemData itemData = mCurrStyleItemDatas[itemName];
