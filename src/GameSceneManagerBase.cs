@@ -2,9 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using RenreRia.GlobalCommon;
 using RenreRia.SceneManagement;
-using GestureState = RenreRia.SceneManagement.TallenorGestureRecognitionState;
-using GestureType = RenreRia.SceneManagement.TallenorGestureType;
-using GestureActionStep = RenreRia.SceneManagement.TallenorGestureActionStep;
 using UnityEngine;
 
 public abstract class GameSceneManagerBase : TallenorSceneManagerBase

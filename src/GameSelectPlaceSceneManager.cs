@@ -1,8 +1,5 @@
 using RenreRia.GlobalCommon;
 using RenreRia.SceneManagement;
-using GestureState = RenreRia.SceneManagement.TallenorGestureRecognitionState;
-using GestureType = RenreRia.SceneManagement.TallenorGestureType;
-using GestureActionStep = RenreRia.SceneManagement.TallenorGestureActionStep;
 using UnityEngine;
 
 [AddComponentMenu("Game/Global/Scene Manager - Prince")]
@@ -138,7 +135,7 @@ public class GameSelectPlaceSceneManager : GameSceneManagerBase
     {
         base.InitSceneGestureTypes();
 
-        mValidGestureTypes |= GestureType.Tap | GestureType.Drag;
+        mValidGestureTypes |= TallenorGestureType.Tap | TallenorGestureType.Drag;
     }
 
     protected override bool AllowSceneTouch { get { return base.AllowSceneTouch;}}
