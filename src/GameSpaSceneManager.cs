@@ -1041,7 +1041,7 @@ public class GameSpaSceneManager : GameSceneManagerBase
 				{
 					isCollisionFinished = false;
 					mCukeFinished = false;
-					OnOperationFinlshed();
+					OnOperationFinished();
 				}
 				mNozzleResTweenScale.PlayForward();
 
@@ -1508,7 +1508,7 @@ public class GameSpaSceneManager : GameSceneManagerBase
 			|| pGameUIDragButton.ItemData.mSpaCategoryPropModel.category == mData.GetCategoryName(GameDressSubCategory.perfume))
 		{
 			mIsCurrentMaskFinished = false;
-			OnOperationFinlshed();
+			OnOperationFinished();
 		}
 
 	}
@@ -2287,7 +2287,7 @@ public class GameSpaSceneManager : GameSceneManagerBase
 
 
 
-	private void OnOperationFinlshed()
+	private void OnOperationFinished()
 	{
 
 		isAutoToNexting = true;
@@ -2678,20 +2678,20 @@ public class GameSpaSceneManager : GameSceneManagerBase
 			mRingProgressBar = TallenorGlobalDefs.AddChild(pGameUIDragButton.transform.gameObject, RingProgressBar);
 			var tRingProgressBar = mRingProgressBar.GetComponentInChildren<RingProgressBar>();
 			tRingProgressBar.Status = global::RingProgressBar.RingStatus.Stop;
-			tRingProgressBar.RingProgressBarFinlshed += OnRingProgressBarFinlshed;
+			tRingProgressBar.RingProgressBarFinished += OnRingProgressBarFinished;
 			tRingProgressBar.mType = global::RingProgressBar.CountType.TimeCount;
 			mRingProgressBar.transform.localPosition = new Vector3(60.0f, 130, 0);
 		}
 		if (tItemProp.mSpaCategoryPropModel.category == "perfume")
 		{
 			mRingProgressBar = TallenorGlobalDefs.AddChild(pGameUIDragButton.transform.gameObject, RingProgressBar);
-			mRingProgressBar.GetComponentInChildren<RingProgressBar>().RingProgressBarFinlshed += OnRingProgressBarFinlshed;
+			mRingProgressBar.GetComponentInChildren<RingProgressBar>().RingProgressBarFinished += OnRingProgressBarFinished;
 			mRingProgressBar.transform.localPosition = new Vector3(60.0f, 130, 0);
 			mRingProgressBar.GetComponentInChildren<RingProgressBar>().mType = global::RingProgressBar.CountType.NumCount;
 		}
 	}
 
-	void OnRingProgressBarFinlshed()
+	void OnRingProgressBarFinished()
 	{
 		mIsCurrentMaskFinished = true;
 		FaceEffectShow();

@@ -3,7 +3,7 @@ using UnityEngine;
 
 
 // Counts down a spa step, by time while working or by number (mStartNum up to mTotalNum), shows what
-// is left as the fill of its ring sprite and raises RingProgressBarFinlshed once at the end.
+// is left as the fill of its ring sprite and raises RingProgressBarFinished once at the end.
 public class RingProgressBar : MonoBehaviour
 {
 	public enum CountType
@@ -25,7 +25,7 @@ public class RingProgressBar : MonoBehaviour
 	public float		mTotalTime	= 3.0f;
 	public UISprite		mRingSprite;
 
-	public event Action	RingProgressBarFinlshed;
+	public event Action	RingProgressBarFinished;
 
 
 	public RingStatus Status
@@ -50,8 +50,8 @@ public class RingProgressBar : MonoBehaviour
 		{
 			mFinished	= true;
 			Status		= RingStatus.Stop;
-			if (RingProgressBarFinlshed != null)
-				RingProgressBarFinlshed();
+			if (RingProgressBarFinished != null)
+				RingProgressBarFinished();
 		}
 	}
 

@@ -153,7 +153,7 @@ public class MakeupTests
 		tRing.mRingSprite = tObj.AddComponent<UISprite>();
 		tRing.mTotalTime = 1f;
 		int tFinished = 0;
-		tRing.RingProgressBarFinlshed += () => tFinished++;
+		tRing.RingProgressBarFinished += () => tFinished++;
 
 		EngineHost.RunFrames(30);  // stopped: no time counts
 		Assert.Equal(1f, tRing.mRingSprite.fillAmount);
@@ -172,7 +172,7 @@ public class MakeupTests
 		// by number: the perfume step counts sprays up to the total
 		RingProgressBar tCount = new GameObject("count").AddComponent<RingProgressBar>();
 		tCount.mType = RingProgressBar.CountType.NumCount;
-		tCount.RingProgressBarFinlshed += () => tFinished++;
+		tCount.RingProgressBarFinished += () => tFinished++;
 		tCount.mStartNum = 2;
 		EngineHost.RunFrames(5);
 		Assert.Equal(1, tFinished);
