@@ -1311,7 +1311,7 @@ public class GameSpaSceneManager : GameSceneManagerBase
 				var tCpGameUIDragButton = trayItem.GetComponent<GameUIDragButton>();
 				tCpGameUIDragButton.ItemUiAtlas = UIAtlasPropUI;
 				tCpGameUIDragButton.ItemData = temp;
-				tCpGameUIDragButton.ItemData.InitPaintKitDates();
+				tCpGameUIDragButton.ItemData.InitPaintKitData();
 				tCpGameUIDragButton.ItemData.Instance = trayItem;
 				tSpaItemPropModels.Add(tCpGameUIDragButton.ItemData);
 

@@ -46,7 +46,7 @@ public class SpaItemPropModel {
     }
 
     private bool hasInitPaintKitData;
-    public void InitPaintKitDates()
+    public void InitPaintKitData()
     {
         if (paintMask == null) {
             return;

@@ -33,7 +33,7 @@ public class MakeupTests
 	static SpaItemPropModel Item(SpaPropManager pProps, string pCategory, int pIndex)
 	{
 		SpaItemPropModel tItem = pProps.SpaCategoryPropModels().Find(c => c.category == pCategory).mItems[pIndex];
-		tItem.InitPaintKitDates();
+		tItem.InitPaintKitData();
 		return tItem;
 	}
 
@@ -89,7 +89,7 @@ public class MakeupTests
 		tCleanser.InitPaintKit(tKit);
 		tCleanser.DestoryPaintKit();
 
-		tCleanser.InitPaintKitDates();
+		tCleanser.InitPaintKitData();
 		tCleanser.InitPaintKit(tKit);
 		tKit.Paint(new Vector2(0.5f, 0.5f));
 		tKit.PaintEnd();
