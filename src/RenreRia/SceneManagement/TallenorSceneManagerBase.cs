@@ -621,7 +621,7 @@ public class TallenorSceneManagerBase : MonoBehaviour
 		}
 
 		mActiveGestureTypes |= pGestureType;
-		CancelMappedInferiorityrGestures(pGestureType);
+		CancelMappedInferiorityGestures(pGestureType);
 
 		return true;
 	}
@@ -647,7 +647,7 @@ public class TallenorSceneManagerBase : MonoBehaviour
 		return !((tPriorityGestureTypes & mActiveGestureTypes) == 0);
 	}
 
-	private void CancelMappedInferiorityrGestures(TallenorGestureType pGestureType)
+	private void CancelMappedInferiorityGestures(TallenorGestureType pGestureType)
 	{
 		if (false == mInferiorityGestureMaps.ContainsKey(pGestureType))
 		{
@@ -665,7 +665,7 @@ public class TallenorSceneManagerBase : MonoBehaviour
 			if ((mActiveGestureTypes & tInferiorityGesture) == tInferiorityGesture)
 			{
 				mActiveGestureTypes &= ~tInferiorityGesture;
-				CancelMappedInferiorityrGestures(tInferiorityGesture);
+				CancelMappedInferiorityGestures(tInferiorityGesture);
 			}
 		}
 	}
