@@ -741,9 +741,9 @@ public class GameMakeUpSceneManager : GameSceneManagerBase
                 return false;
             }
             
-            Vector3 pZpriRes     = resTarget.transform.position;
-            Vector3 pZmousePos   = TallenorGlobalDefs.GetWorldPos(mMainCamera, pTapGesture.Position, pZpriRes.z);
-            resTarget.transform.position = pZmousePos;
+            Vector3 resTargetPos = resTarget.transform.position;
+            Vector3 mouseWorldPos = TallenorGlobalDefs.GetWorldPos(mMainCamera, pTapGesture.Position, resTargetPos.z);
+            resTarget.transform.position = mouseWorldPos;
         }
         
         return true;
@@ -1987,8 +1987,8 @@ public class GameMakeUpSceneManager : GameSceneManagerBase
     {
         Debug.LogWarning("PalyOperationAnimation");
         mCharacterTrans.GetComponent<Animation>().Play(pAnimationName);
-        var pAnimationClip = mCharacterTrans.GetComponent<Animation>().GetClip(pAnimationName);
-        yield return new WaitForSeconds(pAnimationClip.length);
+        var animationClip = mCharacterTrans.GetComponent<Animation>().GetClip(pAnimationName);
+        yield return new WaitForSeconds(animationClip.length);
         mCharacterAnimationPlayer.enabled = true;
         mCharacterAnimationPlayer.SwitchAnimation(true);
     }
@@ -2006,8 +2006,8 @@ public class GameMakeUpSceneManager : GameSceneManagerBase
         mCharacterAnimationPlayer.StopAnimation();
         mCharacterAnimationPlayer.enabled = false;
         mCharacterTrans.GetComponent<Animation>().Play(pAnimationName);
-        var pAnimationClip = mCharacterTrans.GetComponent<Animation>().GetClip(pAnimationName);
-        yield return new WaitForSeconds(pAnimationClip.length);
+        var animationClip = mCharacterTrans.GetComponent<Animation>().GetClip(pAnimationName);
+        yield return new WaitForSeconds(animationClip.length);
         mCharacterAnimationPlayer.enabled = true;
         mCharacterAnimationPlayer.SwitchAnimation(true);
     }
@@ -2109,11 +2109,11 @@ public class GameMakeUpSceneManager : GameSceneManagerBase
 						{
 							mIsMakeuping = true;
 
-							Vector3 pZpri       = resTarget.transform.position;
-							Vector3 pZmousePos  = TallenorGlobalDefs.GetWorldPos(mMainCamera, pDragGesture.Position, pZpri.z);
-							mResTargetOffestX   = pZmousePos.x - pZpri.x;
-							mResTargetOffestY   = pZmousePos.y - pZpri.y;
-							resTarget.transform.position = new Vector3(pZmousePos.x - mResTargetOffestX, pZmousePos.y - mResTargetOffestY, pZmousePos.z);
+							Vector3 resTargetPos = resTarget.transform.position;
+							Vector3 mouseWorldPos = TallenorGlobalDefs.GetWorldPos(mMainCamera, pDragGesture.Position, resTargetPos.z);
+							mResTargetOffestX   = mouseWorldPos.x - resTargetPos.x;
+							mResTargetOffestY   = mouseWorldPos.y - resTargetPos.y;
+							resTarget.transform.position = new Vector3(mouseWorldPos.x - mResTargetOffestX, mouseWorldPos.y - mResTargetOffestY, mouseWorldPos.z);
 							
 							Vector3 targetPosition = resPoint.transform.position;           
 							Vector3 screenTeargetPosition = mMainCamera.WorldToScreenPoint(targetPosition);
@@ -2178,9 +2178,9 @@ public class GameMakeUpSceneManager : GameSceneManagerBase
 			{
 				//口红移动
 				
-				Vector3 pZprinew      = resTarget.transform.position;
-				Vector3 pZmousePosnew = TallenorGlobalDefs.GetWorldPos(mMainCamera, pDragGesture.Position, pZprinew.z);
-				resTarget.transform.position = new Vector3(pZmousePosnew.x - mResTargetOffestX, pZmousePosnew.y - mResTargetOffestY, pZmousePosnew.z);
+				Vector3 resTargetPosnew = resTarget.transform.position;
+				Vector3 mouseWorldPosnew = TallenorGlobalDefs.GetWorldPos(mMainCamera, pDragGesture.Position, resTargetPosnew.z);
+				resTarget.transform.position = new Vector3(mouseWorldPosnew.x - mResTargetOffestX, mouseWorldPosnew.y - mResTargetOffestY, mouseWorldPosnew.z);
 				// makeup
 				Vector3 targetPositionnew = resPoint.transform.position;           
 				Vector3 screenTeargetPositionnew = mMainCamera.WorldToScreenPoint(targetPositionnew);
@@ -2392,26 +2392,26 @@ public class GameMakeUpSceneManager : GameSceneManagerBase
     {
         if (mFaceMegaMorphVal == null)
         {
-            GameObject filSourceObj = FindCurDressedStyleMeshRenderer("face").gameObject;
-            MegaMorph levInitMorphPram = filSourceObj.GetComponent<MegaMorph>();
+            GameObject faceObj = FindCurDressedStyleMeshRenderer("face").gameObject;
+            MegaMorph faceMorph = faceObj.GetComponent<MegaMorph>();
             mFaceMegaMorphVal = new float[4];
             for (int i = 0; i < mFaceMegaMorphVal.Length; i++)
             {
-                mFaceMegaMorphVal[i] = levInitMorphPram.GetPercent(i + 2);
+                mFaceMegaMorphVal[i] = faceMorph.GetPercent(i + 2);
             }
         }
         yield return new WaitForEndOfFrame();
         
-        GameObject filTargetObj1 = FindCurDressedStyleMeshRenderer(mData.GetCategoryName(GameDressSubCategory.eyecolor)).gameObject;
-        GameObject filTargetObj2 = FindCurDressedStyleMeshRenderer(mData.GetCategoryName(GameDressSubCategory.eyelash)).gameObject;
-        MegaMorph MorphPram1 = filTargetObj1.GetComponent<MegaMorph>();
-        MegaMorph MorphPram2 = filTargetObj2.GetComponent<MegaMorph>();
+        GameObject eyecolorObj = FindCurDressedStyleMeshRenderer(mData.GetCategoryName(GameDressSubCategory.eyecolor)).gameObject;
+        GameObject eyelashObj = FindCurDressedStyleMeshRenderer(mData.GetCategoryName(GameDressSubCategory.eyelash)).gameObject;
+        MegaMorph eyecolorMorph = eyecolorObj.GetComponent<MegaMorph>();
+        MegaMorph eyelashMorph = eyelashObj.GetComponent<MegaMorph>();
         
         for (int i = 0; i < mFaceMegaMorphVal.Length; i++)
         {
             Debug.LogWarning("mFaceMegaMorphVal[i] : " + mFaceMegaMorphVal[i]);
-            MorphPram1.SetPercent(i, mFaceMegaMorphVal[i]);
-            MorphPram2.SetPercent(i, mFaceMegaMorphVal[i]);
+            eyecolorMorph.SetPercent(i, mFaceMegaMorphVal[i]);
+            eyelashMorph.SetPercent(i, mFaceMegaMorphVal[i]);
         }
     }
 }
