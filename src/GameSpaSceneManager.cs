@@ -464,9 +464,9 @@ public class GameSpaSceneManager : GameSceneManagerBase
 			int whole = 0;
 			List<bool> tempResult = new List<bool>();
 			tempResult.AddRange(mOperationsResults.Values);
-			foreach (bool nameAndValue in tempResult)
+			foreach (bool tIsDone in tempResult)
 			{
-				if (nameAndValue)whole += 5;
+				if (tIsDone)whole += 5;
 			}
 			if (whole > 0)
 			{
@@ -1481,11 +1481,11 @@ public class GameSpaSceneManager : GameSceneManagerBase
 
 		if (mIsCurrentMaskFinished)
 		{
-			StartCoroutine(mCurrentDragFinishedSome(tGameUIDragButton));
+			StartCoroutine(OnCurrentDragFinished(tGameUIDragButton));
 		}
 	}
 
-	IEnumerator mCurrentDragFinishedSome(GameUIDragButton pGameUIDragButton)
+	IEnumerator OnCurrentDragFinished(GameUIDragButton pGameUIDragButton)
 	{
 		if (pGameUIDragButton.ItemData.mSpaCategoryPropModel.category == mData.GetCategoryName(GameDressSubCategory.pouch))
 		{
@@ -2260,14 +2260,14 @@ public class GameSpaSceneManager : GameSceneManagerBase
 	}
 
 	int mCurrentCukeNums = 0; // 黄瓜的数量
-	GameObject tNewCukeDesh = null;
+	GameObject mNewCukeDish = null;
 	void CleanCukes()
 	{
 
 		if (mCurrentCukeNums != 0)
 		{
 			mCurrentCukeNums = 0;
-			tNewCukeDesh = null;
+			mNewCukeDish = null;
 			foreach (var sCategory in mSpaCategoryPropModels)
 			{
 				if (sCategory.category == "mask")
@@ -2938,16 +2938,16 @@ public class GameSpaSceneManager : GameSceneManagerBase
 		new Vector3( 40.3f, -68.1f, 0.0f),
 		new Vector3( -18.2f, 48.64f, 0.0f),
 	};
-	public void ShowPimpleSign(MarksResult pMarksResult, MarksResult ppMarksResult = null)
+	public void ShowPimpleSign(MarksResult pMarksResult, MarksResult pOtherMarksResult = null)
 	{
 		var tResults = pMarksResult.marksResults;
 		for (int i = 0; i < tResults.Length; i++)
 		{
 			if (!tResults[i])
 			{
-				if (ppMarksResult != null)
+				if (pOtherMarksResult != null)
 				{
-					if (!ppMarksResult.marksResults[i])
+					if (!pOtherMarksResult.marksResults[i])
 					{
 						continue;
 					}
