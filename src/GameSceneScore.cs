@@ -45,7 +45,7 @@ public class GameSceneScore
 		}
 	}
 	//计算分数
-	public int GetSceneScore(Dictionary<String, GameCategoryModel> mCategorys, Dictionary<String, GameSuitModel> mSuits, Dictionary<String, GameSuitItemModel> mSuitItems)
+	public int GetSceneScore(Dictionary<String, GameCategoryModel> pCategorys, Dictionary<String, GameSuitModel> pSuits, Dictionary<String, GameSuitItemModel> pSuitItems)
 	{
 		if (mSceneCategory.Count == 0 && mSceneItem.Count == 0)
 		{//这个Scene没有分数
@@ -55,21 +55,21 @@ public class GameSceneScore
 						//先计算单个的分数
 		foreach (String tCateogry in mSceneCategory)
 		{
-			if (mCategorys.ContainsKey(tCateogry))
+			if (pCategorys.ContainsKey(tCateogry))
 			{
-				mSceneScore += mCategorys[tCateogry].Score;
+				mSceneScore += pCategorys[tCateogry].Score;
 			}
 		}
 		foreach (String tModelItem in mSceneItem)
 		{
 			//先要把成套装备拼起来，看是否达到限制装备个数，达到的话添加分数
 			//先归类
-			if (mSuitItems.ContainsKey(tModelItem))
+			if (pSuitItems.ContainsKey(tModelItem))
 			{
 				int tCountName = 0;
 				foreach (GameSuitNum tSuitNum in mSuitNum)
 				{
-					if (tSuitNum.name == mSuitItems[tModelItem].SuitName)
+					if (tSuitNum.name == pSuitItems[tModelItem].SuitName)
 					{//有，加一
 						tSuitNum.count += 1;
 						tCountName++;
@@ -77,7 +77,7 @@ public class GameSceneScore
 				}
 				if (tCountName == 0)
 				{
-					mSuitNum.Add(new GameSuitNum(mSuitItems[tModelItem].SuitName, mSuitItems[tModelItem]));
+					mSuitNum.Add(new GameSuitNum(pSuitItems[tModelItem].SuitName, pSuitItems[tModelItem]));
 				}
 				
 			}
