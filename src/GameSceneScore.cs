@@ -53,11 +53,11 @@ public class GameSceneScore
 		}
 		mSceneScore = 0;//有分数了，把计算好的减去
 						//先计算单个的分数
-		foreach (String tCateogry in mSceneCategory)
+		foreach (String tCategory in mSceneCategory)
 		{
-			if (pCategorys.ContainsKey(tCateogry))
+			if (pCategorys.ContainsKey(tCategory))
 			{
-				mSceneScore += pCategorys[tCateogry].Score;
+				mSceneScore += pCategorys[tCategory].Score;
 			}
 		}
 		foreach (String tModelItem in mSceneItem)
