@@ -892,7 +892,7 @@ public class GameMakeUpSceneManager : GameSceneManagerBase
                 
                 mCurStyleItemData.linkedUiIconItem.Selected = true;
                 
-                var itemName = ((UnityEngine.Object)iconItem).name;
+                var itemName = iconItem.name;
                 if (itemName.StartsWith("_"))
                 {
                     itemName = itemName.Remove(0, 1);
@@ -1473,7 +1473,7 @@ public class GameMakeUpSceneManager : GameSceneManagerBase
                 if (itemData is TallenorDressStyleCategoryItemData)
                 {
                     TallenorDressStyleCategoryItemData dressItemData = (TallenorDressStyleCategoryItemData)itemData;
-                    var dressItem = ((TallenorDressStyleCategoryItemData)itemData).StyleItemInfo;
+                    var dressItem = dressItemData.StyleItemInfo;
                     
                     // 设置所有按钮的选择状态ok
                     iconItemButton.Selected = mDressController.StyleItemIsDressed(itemData.itemInfo.name);

@@ -928,8 +928,7 @@ public class GameSpaSceneManager : GameSceneManagerBase
 				RaycastHit hit;
 				if (tCollider.Raycast(ray, out hit, 100)) {
 					var posInfo = mDressAssetManager.GetDressCategoryInfo(mCurrItemDataName);
-					var _posInfo = posInfo as TallenorDressGlobalCatetoryInfo;
-					StartCoroutine(FocusSceneContent(_posInfo.focusPos, Vector3.one * _posInfo.focusScale,_posInfo.focusAngle, 0.3f));
+					StartCoroutine(FocusSceneContent(posInfo.focusPos, Vector3.one * posInfo.focusScale,posInfo.focusAngle, 0.3f));
 					isNozzleResMoving = true;
 					StartCoroutine(PalyOperationAnimationThenPause(mData.mCharacterClosedEyes.AnimName));
 
@@ -1127,7 +1126,7 @@ public class GameSpaSceneManager : GameSceneManagerBase
 			return;
 		}
 
-		if ((GameUIDressCategoryFrameSpriteButton)pItem == mCurrSelectedCategoryButton)
+		if (pItem == mCurrSelectedCategoryButton)
 		{
 			return;
 		}
@@ -1367,8 +1366,7 @@ public class GameSpaSceneManager : GameSceneManagerBase
 			tGameUIDragButton.AllowDragItem = true;
 
 			var tPosInfo = mDressAssetManager.GetDressCategoryInfo(mCurrItemDataName);
-			var _PosInfo = tPosInfo as TallenorDressGlobalCatetoryInfo;
-			StartCoroutine(FocusSceneContent(_PosInfo.focusPos, Vector3.one * _PosInfo.focusScale, _PosInfo.focusAngle, 0.3f));
+			StartCoroutine(FocusSceneContent(tPosInfo.focusPos, Vector3.one * tPosInfo.focusScale, tPosInfo.focusAngle, 0.3f));
 			OnPressPropItemManager(tGameUIDragButton);
 		}
 		else
