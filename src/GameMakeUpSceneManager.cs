@@ -2267,8 +2267,7 @@ public class GameMakeUpSceneManager : GameSceneManagerBase
             return true;
         }
         
-        bool ret = true;
-        return ret;
+        return true;
     }
     
     

@@ -127,8 +127,7 @@ public class GameScoreManager
 
 		if (mSceneScores.ContainsKey(pGameScemeName))
 		{
-			int tScore = mSceneScores[pGameScemeName].GetSceneScore(mCategorys, mSuits, mSuitItems);
-			return tScore;
+			return mSceneScores[pGameScemeName].GetSceneScore(mCategorys, mSuits, mSuitItems);
 		}
 		else
 		{

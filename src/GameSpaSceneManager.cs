@@ -363,13 +363,11 @@ public class GameSpaSceneManager : GameSceneManagerBase
 		}
 
 		var tEyelashRenderer = FindCurDressedStyleMeshRenderer("eyelash");
-		var tEyelanshMegaMorph = tEyelashRenderer.gameObject.GetComponent<MegaMorph>();
 		for (int i=0; i < 4; i++) {
 			tEyelashRenderer.gameObject.GetComponent<MegaMorph>().SetPercent(i, mEyelashMegaMorphs[i]);
 		}
 
 		var tEyecolorRenderer = FindCurDressedStyleMeshRenderer("eyecolor");
-		var tEyecolorMegaMorph = tEyecolorRenderer.gameObject.GetComponent<MegaMorph>();
 		for (int i=0; i < 4; i++) {
 			tEyecolorRenderer.gameObject.GetComponent<MegaMorph>().SetPercent(i, mEyeColorMegaMorphs[i]);
 		}
