@@ -363,12 +363,12 @@ public class GameSpaSceneManager : GameSceneManagerBase
 		}
 
 		var tEyelashRenderer = FindCurDressedStyleMeshRenderer("eyelash");
-		for (int i=0; i < 4; i++) {
+		for (int i=0; i < mEyelashMegaMorphs.Length; i++) {
 			tEyelashRenderer.gameObject.GetComponent<MegaMorph>().SetPercent(i, mEyelashMegaMorphs[i]);
 		}
 
 		var tEyecolorRenderer = FindCurDressedStyleMeshRenderer("eyecolor");
-		for (int i=0; i < 4; i++) {
+		for (int i=0; i < mEyeColorMegaMorphs.Length; i++) {
 			tEyecolorRenderer.gameObject.GetComponent<MegaMorph>().SetPercent(i, mEyeColorMegaMorphs[i]);
 		}
 
@@ -394,17 +394,17 @@ public class GameSpaSceneManager : GameSceneManagerBase
 			mBodyColor = tBodyRenderer.material.color;
 		}
 		var tFaceMegaMorph = tFaceRenderer.gameObject.GetComponent<MegaMorph>();
-		for (int i=0; i < 18; i++) {
+		for (int i=0; i < mMegaMorphs.Length; i++) {
 			mMegaMorphs[i] = tFaceMegaMorph.GetPercent(i);
 		}
 		var tEyelashRenderer = FindCurDressedStyleMeshRenderer("eyelash");
 		var tEyelanshMegaMorph = tEyelashRenderer.gameObject.GetComponent<MegaMorph>();
-		for (int i=0; i < 4; i++) {
+		for (int i=0; i < mEyelashMegaMorphs.Length; i++) {
 			mEyelashMegaMorphs[i] = tEyelanshMegaMorph.GetPercent(i);
 		}
 		var tEyecolorRenderer = FindCurDressedStyleMeshRenderer("eyecolor");
 		var tEyecolorMegaMorph = tEyecolorRenderer.gameObject.GetComponent<MegaMorph>();
-		for (int i=0; i < 4; i++) {
+		for (int i=0; i < mEyeColorMegaMorphs.Length; i++) {
 			mEyeColorMegaMorphs[i] = tEyecolorMegaMorph.GetPercent(i);
 
 		}
