@@ -2111,15 +2111,15 @@ public class GameMakeUpSceneManager : GameSceneManagerBase
 
 							Vector3 resTargetPos = resTarget.transform.position;
 							Vector3 mouseWorldPos = TallenorGlobalDefs.GetWorldPos(mMainCamera, pDragGesture.Position, resTargetPos.z);
-							mResTargetOffestX   = mouseWorldPos.x - resTargetPos.x;
-							mResTargetOffestY   = mouseWorldPos.y - resTargetPos.y;
-							resTarget.transform.position = new Vector3(mouseWorldPos.x - mResTargetOffestX, mouseWorldPos.y - mResTargetOffestY, mouseWorldPos.z);
+							mResTargetOffsetX   = mouseWorldPos.x - resTargetPos.x;
+							mResTargetOffsetY   = mouseWorldPos.y - resTargetPos.y;
+							resTarget.transform.position = new Vector3(mouseWorldPos.x - mResTargetOffsetX, mouseWorldPos.y - mResTargetOffsetY, mouseWorldPos.z);
 							
 							Vector3 targetPosition = resPoint.transform.position;           
-							Vector3 screenTeargetPosition = mMainCamera.WorldToScreenPoint(targetPosition);
+							Vector3 screenTargetPosition = mMainCamera.WorldToScreenPoint(targetPosition);
 							
 							var cltMakeupTarget = makeupTarget.GetComponent<MeshCollider>();
-							Ray makeUpPointray = Camera.main.ScreenPointToRay(screenTeargetPosition);
+							Ray makeUpPointray = Camera.main.ScreenPointToRay(screenTargetPosition);
 							if (cltMakeupTarget.Raycast(makeUpPointray, out hit, float.PositiveInfinity))
 							{
 								MakeupKit.Paint(hit.textureCoord);
@@ -2180,13 +2180,13 @@ public class GameMakeUpSceneManager : GameSceneManagerBase
 				
 				Vector3 resTargetPosnew = resTarget.transform.position;
 				Vector3 mouseWorldPosnew = TallenorGlobalDefs.GetWorldPos(mMainCamera, pDragGesture.Position, resTargetPosnew.z);
-				resTarget.transform.position = new Vector3(mouseWorldPosnew.x - mResTargetOffestX, mouseWorldPosnew.y - mResTargetOffestY, mouseWorldPosnew.z);
+				resTarget.transform.position = new Vector3(mouseWorldPosnew.x - mResTargetOffsetX, mouseWorldPosnew.y - mResTargetOffsetY, mouseWorldPosnew.z);
 				// makeup
 				Vector3 targetPositionnew = resPoint.transform.position;           
-				Vector3 screenTeargetPositionnew = mMainCamera.WorldToScreenPoint(targetPositionnew);
+				Vector3 screenTargetPositionnew = mMainCamera.WorldToScreenPoint(targetPositionnew);
 				
 				var cltMakeupTarget2 = makeupTarget.GetComponent<MeshCollider>();
-				Ray makeUpPointray = Camera.main.ScreenPointToRay(screenTeargetPositionnew);
+				Ray makeUpPointray = Camera.main.ScreenPointToRay(screenTargetPositionnew);
 				
 				if (cltMakeupTarget2.Raycast(makeUpPointray, out hit, float.PositiveInfinity))
 				{
@@ -2356,8 +2356,8 @@ public class GameMakeUpSceneManager : GameSceneManagerBase
     private TallenorDressStyleCategoryItemData mCurStyleItemData;
     
     // 记录偏移量
-    private float mResTargetOffestX;
-    private float mResTargetOffestY;
+    private float mResTargetOffsetX;
+    private float mResTargetOffsetY;
     private SkinnedMeshRenderer mGlassesSkinRenderer; // 眼镜
     private SkinnedMeshRenderer mVmaskSkinRenderer; // 面具
     private SkinnedMeshRenderer mAccessoriesSkinRenderer; // 头饰

@@ -23,7 +23,7 @@ public class GameSceneScore
 		mSuitNum = new List<GameSuitNum>();
 	}
 	
-	public String AddSceneCategary
+	public String AddSceneCategory
 	{
 		set
 		{

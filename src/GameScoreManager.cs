@@ -77,9 +77,9 @@ public class GameScoreManager
 			int tSuitLimit = int.Parse(tSuitNode.Attributes["limit"].Value);
 			GameSuitModel tSuitModel = new GameSuitModel(tSceneName, tSuitName, tSuitScore, tSuitLimit);
 			mSuits.Add(tSuitName, tSuitModel);
-			XmlNodeList tListItemeNodes = null;
-			tListItemeNodes = tSuitNode.SelectNodes("item");
-			foreach (XmlNode tItemNode in tListItemeNodes)
+			XmlNodeList tListItemNodes = null;
+			tListItemNodes = tSuitNode.SelectNodes("item");
+			foreach (XmlNode tItemNode in tListItemNodes)
 			{
 				String tItemName = tItemNode.Attributes["model_item"].Value;
 				String tCategoryName = tItemNode.Attributes["category_name"].Value;
@@ -97,7 +97,7 @@ public class GameScoreManager
 		}
 	}
 
-	public int SceneScore(GameSceneNames pGameScemeName)
+	public int SceneScore(GameSceneNames pGameSceneName)
 	{
 		//先去除本地修改存储的GameSceneScore，然后遍历一次场景重新添加
 		List<GameSceneNames> tListSceneNamesNeedRemoveAll = new List<GameSceneNames>();
@@ -125,13 +125,13 @@ public class GameScoreManager
 			}
 		}
 
-		if (mSceneScores.ContainsKey(pGameScemeName))
+		if (mSceneScores.ContainsKey(pGameSceneName))
 		{
-			return mSceneScores[pGameScemeName].GetSceneScore(mCategorys, mSuits, mSuitItems);
+			return mSceneScores[pGameSceneName].GetSceneScore(mCategorys, mSuits, mSuitItems);
 		}
 		else
 		{
-			Debug.LogWarning("can't find " + pGameScemeName + " in ScoreManager");
+			Debug.LogWarning("can't find " + pGameSceneName + " in ScoreManager");
 		}
 		
 		return 0;
@@ -189,13 +189,13 @@ public class GameScoreManager
 		}
 		if (mSceneScores.ContainsKey(tSceneName))
 		{
-			mSceneScores[tSceneName].AddSceneCategary = tCategoryName;
+			mSceneScores[tSceneName].AddSceneCategory = tCategoryName;
 			mSceneScores[tSceneName].AddSceneItem = tItemModelName;
 		}
 		else
 		{
 			GameSceneScore tSceneScore = new GameSceneScore(tSceneName);
-			tSceneScore.AddSceneCategary = tCategoryName;
+			tSceneScore.AddSceneCategory = tCategoryName;
 			tSceneScore.AddSceneItem = tItemModelName;
 			mSceneScores.Add(tSceneName, tSceneScore);
 		}

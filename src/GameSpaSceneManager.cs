@@ -96,7 +96,7 @@ public class GameSpaSceneManager : GameSceneManagerBase
 	private bool mRightCuke;
 	private bool mCukeFinished;
 	private List<GameObject> mCukeObjs;
-	private TallenorMakeupBrush mNozzileCleanTallenorMakeupBrush;
+	private TallenorMakeupBrush mNozzleCleanTallenorMakeupBrush;
 	private int mCurrMakeupStepIndex = -1;
 	private string[] mCukes = new string[] { "party_spa_ui_tuopan_panzi_twohuanggua", "party_spa_ui_tuopan_panzi_onehuanggua", "party_spa_ui_tuopan_panzi" };
 	private float[] mMegaMorphs = new float[18];
@@ -398,9 +398,9 @@ public class GameSpaSceneManager : GameSceneManagerBase
 			mMegaMorphs[i] = tFaceMegaMorph.GetPercent(i);
 		}
 		var tEyelashRenderer = FindCurDressedStyleMeshRenderer("eyelash");
-		var tEyelanshMegaMorph = tEyelashRenderer.gameObject.GetComponent<MegaMorph>();
+		var tEyelashMegaMorph = tEyelashRenderer.gameObject.GetComponent<MegaMorph>();
 		for (int i=0; i < mEyelashMegaMorphs.Length; i++) {
-			mEyelashMegaMorphs[i] = tEyelanshMegaMorph.GetPercent(i);
+			mEyelashMegaMorphs[i] = tEyelashMegaMorph.GetPercent(i);
 		}
 		var tEyecolorRenderer = FindCurDressedStyleMeshRenderer("eyecolor");
 		var tEyecolorMegaMorph = tEyecolorRenderer.gameObject.GetComponent<MegaMorph>();
@@ -434,9 +434,9 @@ public class GameSpaSceneManager : GameSceneManagerBase
 		{
 			mWaterTallenorMakeupPattern = new TallenorMakeupPattern(Resources.Load("Spa/water_001") as Texture2D,TallenorMakeupPattern.FillMode.CanvasArea);
 		}
-		if (mNozzileCleanTallenorMakeupBrush == null)
+		if (mNozzleCleanTallenorMakeupBrush == null)
 		{
-			mNozzileCleanTallenorMakeupBrush = new TallenorMakeupBrush(Resources.Load("brush/brush_a10") as Texture2D);
+			mNozzleCleanTallenorMakeupBrush = new TallenorMakeupBrush(Resources.Load("brush/brush_a10") as Texture2D);
 		}
 
 		// 初始化身体上的灰尘
@@ -553,7 +553,7 @@ public class GameSpaSceneManager : GameSceneManagerBase
 		mWaterTallenorMakeupMask = null;
 		mWaterTallenorMakeupPattern = null;
 		mDustTallenorMakeupMask = null;
-		mNozzileCleanTallenorMakeupBrush = null;
+		mNozzleCleanTallenorMakeupBrush = null;
 		if (mDustTallenorMakeupPattern != null)
 		{
 			mDustTallenorMakeupPattern = null;
@@ -937,8 +937,8 @@ public class GameSpaSceneManager : GameSceneManagerBase
 
 					var tPosition = mNozzleRes.transform.position;
 					var tPos = TallenorGlobalDefs.GetWorldPos(mMainCamera, pDragGesture.Position, tPosition.z);
-					mNozzleTargetOffestX = tPos.x - tPosition.x;
-					mNozzleTargetOffestY = tPos.y - tPosition.y;
+					mNozzleTargetOffsetX = tPos.x - tPosition.x;
+					mNozzleTargetOffsetY = tPos.y - tPosition.y;
 
 
 					mNozzleParticle.Play();
@@ -988,7 +988,7 @@ public class GameSpaSceneManager : GameSceneManagerBase
 			{
 				var tPosition = mNozzleRes.transform.position;
 				var tPos = TallenorGlobalDefs.GetWorldPos(mMainCamera, LimitRange(pDragGesture.Position), tPosition.z);
-				mNozzleRes.transform.position = new Vector3(tPos.x - mNozzleTargetOffestX, tPos.y - mNozzleTargetOffestY, tPos.z);
+				mNozzleRes.transform.position = new Vector3(tPos.x - mNozzleTargetOffsetX, tPos.y - mNozzleTargetOffsetY, tPos.z);
 			}
 			else
 			{
@@ -1927,7 +1927,7 @@ public class GameSpaSceneManager : GameSceneManagerBase
 		{
 			mMakeupKit.IsEraseMode = true;
 			mMakeupKit.SetCurrentCanvasLayer(mSpaItemPropModel.mSpaCategoryPropModel.layer);
-			mMakeupKit.CurrentBrush = mNozzileCleanTallenorMakeupBrush;
+			mMakeupKit.CurrentBrush = mNozzleCleanTallenorMakeupBrush;
 			mMakeupKit.CurrentBrush.Size = mMakeupKit.CurrentBrush.MaskWidth * 1.8f;
 			mMakeupKit.CurrentPaintMask = mSpaItemPropModel.mTallenorMakeupMask;
 			mMakeupKit.CurrentPattern = mSpaItemPropModel.mTallenorMakeupPattern;
@@ -2144,8 +2144,8 @@ public class GameSpaSceneManager : GameSceneManagerBase
 	// nozzle
 	private GameObject mNozzleRes;
 	private TweenScale mNozzleResTweenScale;
-	private float mNozzleTargetOffestX;
-	private float mNozzleTargetOffestY;
+	private float mNozzleTargetOffsetX;
+	private float mNozzleTargetOffsetY;
 	private ParticleSystem mNozzleParticle;
 	private TallenorMakeupShowerhead showerhead;
 	private bool mWaterUsed;
@@ -2505,7 +2505,7 @@ public class GameSpaSceneManager : GameSceneManagerBase
 	private void OnPressPropItemManager(GameUIDragButton pGameUIDragButton)
 	{
 
-		PreparePanit(pGameUIDragButton);
+		PreparePaint(pGameUIDragButton);
 
 		pGameUIDragButton.ItemData.InitPaintKit(MakeupKit);
 		StartSteamAndPerfume(pGameUIDragButton);
@@ -2652,7 +2652,7 @@ public class GameSpaSceneManager : GameSceneManagerBase
 	}
 
 	// 准备画笔
-	void PreparePanit(GameUIDragButton pGameUIDragButton)
+	void PreparePaint(GameUIDragButton pGameUIDragButton)
 	{
 		var tItemProp = pGameUIDragButton.ItemData;
 		var tCategory = tItemProp.mSpaCategoryPropModel.category;

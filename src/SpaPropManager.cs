@@ -34,12 +34,12 @@ public class SpaPropManager {
 		return mSpaCategoryPropModels;
 	}
 
-	public int CategoryItemNum(string pCategoty)
+	public int CategoryItemNum(string pCategory)
 	{
 		int num=0;
 		foreach(SpaCategoryPropModel tCategory in  	mSpaCategoryPropModels)
 		{
-			if(tCategory.category == pCategoty)
+			if(tCategory.category == pCategory)
 			{
 				num= tCategory.mItems.Count;
 				return num;

@@ -70,9 +70,9 @@ public class TallenorMakeupShowerhead : MonoBehaviour
 		boundsSize.x		= Mathf.Abs(boundsSize.x);
 		boundsSize.y		= Mathf.Abs(boundsSize.y);
 		boundsSize.z		= Mathf.Abs(boundsSize.z);
-		Bounds		shoowerCollisionBounds	= new Bounds(boundsCenter, boundsSize);
+		Bounds		showerCollisionBounds	= new Bounds(boundsCenter, boundsSize);
 
 		if (OnShowerCollision != null)
-			OnShowerCollision(shoowerCollisionBounds);
+			OnShowerCollision(showerCollisionBounds);
 	}
 }
