@@ -96,7 +96,7 @@ public class GameSpaSceneManager : GameSceneManagerBase
 	private bool mRightCuke;
 	private bool mCukeFinished;
 	private List<GameObject> mCukeObjs;
-	private TallenorMakeupBrush mNozzileCleanTallenorMakeupBrush;
+	private TallenorMakeupBrush mNozzleCleanTallenorMakeupBrush;
 	private int mCurrMakeupStepIndex = -1;
 	private string[] mCukes = new string[] { "party_spa_ui_tuopan_panzi_twohuanggua", "party_spa_ui_tuopan_panzi_onehuanggua", "party_spa_ui_tuopan_panzi" };
 	private float[] mMegaMorphs = new float[18];
@@ -363,14 +363,12 @@ public class GameSpaSceneManager : GameSceneManagerBase
 		}
 
 		var tEyelashRenderer = FindCurDressedStyleMeshRenderer("eyelash");
-		var tEyelanshMegaMorph = tEyelashRenderer.gameObject.GetComponent<MegaMorph>();
-		for (int i=0; i < 4; i++) {
+		for (int i=0; i < mEyelashMegaMorphs.Length; i++) {
 			tEyelashRenderer.gameObject.GetComponent<MegaMorph>().SetPercent(i, mEyelashMegaMorphs[i]);
 		}
 
 		var tEyecolorRenderer = FindCurDressedStyleMeshRenderer("eyecolor");
-		var tEyecolorMegaMorph = tEyecolorRenderer.gameObject.GetComponent<MegaMorph>();
-		for (int i=0; i < 4; i++) {
+		for (int i=0; i < mEyeColorMegaMorphs.Length; i++) {
 			tEyecolorRenderer.gameObject.GetComponent<MegaMorph>().SetPercent(i, mEyeColorMegaMorphs[i]);
 		}
 
@@ -396,17 +394,17 @@ public class GameSpaSceneManager : GameSceneManagerBase
 			mBodyColor = tBodyRenderer.material.color;
 		}
 		var tFaceMegaMorph = tFaceRenderer.gameObject.GetComponent<MegaMorph>();
-		for (int i=0; i < 18; i++) {
+		for (int i=0; i < mMegaMorphs.Length; i++) {
 			mMegaMorphs[i] = tFaceMegaMorph.GetPercent(i);
 		}
 		var tEyelashRenderer = FindCurDressedStyleMeshRenderer("eyelash");
-		var tEyelanshMegaMorph = tEyelashRenderer.gameObject.GetComponent<MegaMorph>();
-		for (int i=0; i < 4; i++) {
-			mEyelashMegaMorphs[i] = tEyelanshMegaMorph.GetPercent(i);
+		var tEyelashMegaMorph = tEyelashRenderer.gameObject.GetComponent<MegaMorph>();
+		for (int i=0; i < mEyelashMegaMorphs.Length; i++) {
+			mEyelashMegaMorphs[i] = tEyelashMegaMorph.GetPercent(i);
 		}
 		var tEyecolorRenderer = FindCurDressedStyleMeshRenderer("eyecolor");
 		var tEyecolorMegaMorph = tEyecolorRenderer.gameObject.GetComponent<MegaMorph>();
-		for (int i=0; i < 4; i++) {
+		for (int i=0; i < mEyeColorMegaMorphs.Length; i++) {
 			mEyeColorMegaMorphs[i] = tEyecolorMegaMorph.GetPercent(i);
 
 		}
@@ -436,9 +434,9 @@ public class GameSpaSceneManager : GameSceneManagerBase
 		{
 			mWaterTallenorMakeupPattern = new TallenorMakeupPattern(Resources.Load("Spa/water_001") as Texture2D,TallenorMakeupPattern.FillMode.CanvasArea);
 		}
-		if (mNozzileCleanTallenorMakeupBrush == null)
+		if (mNozzleCleanTallenorMakeupBrush == null)
 		{
-			mNozzileCleanTallenorMakeupBrush = new TallenorMakeupBrush(Resources.Load("brush/brush_a10") as Texture2D);
+			mNozzleCleanTallenorMakeupBrush = new TallenorMakeupBrush(Resources.Load("brush/brush_a10") as Texture2D);
 		}
 
 		// 初始化身体上的灰尘
@@ -464,9 +462,9 @@ public class GameSpaSceneManager : GameSceneManagerBase
 			int whole = 0;
 			List<bool> tempResult = new List<bool>();
 			tempResult.AddRange(mOperationsResults.Values);
-			foreach (bool nameAndValue in tempResult)
+			foreach (bool tIsDone in tempResult)
 			{
-				if (nameAndValue)whole += 5;
+				if (tIsDone)whole += 5;
 			}
 			if (whole > 0)
 			{
@@ -555,7 +553,7 @@ public class GameSpaSceneManager : GameSceneManagerBase
 		mWaterTallenorMakeupMask = null;
 		mWaterTallenorMakeupPattern = null;
 		mDustTallenorMakeupMask = null;
-		mNozzileCleanTallenorMakeupBrush = null;
+		mNozzleCleanTallenorMakeupBrush = null;
 		if (mDustTallenorMakeupPattern != null)
 		{
 			mDustTallenorMakeupPattern = null;
@@ -928,8 +926,7 @@ public class GameSpaSceneManager : GameSceneManagerBase
 				RaycastHit hit;
 				if (tCollider.Raycast(ray, out hit, 100)) {
 					var posInfo = mDressAssetManager.GetDressCategoryInfo(mCurrItemDataName);
-					var _posInfo = posInfo as TallenorDressGlobalCatetoryInfo;
-					StartCoroutine(FocusSceneContent(_posInfo.focusPos, Vector3.one * _posInfo.focusScale,_posInfo.focusAngle, 0.3f));
+					StartCoroutine(FocusSceneContent(posInfo.focusPos, Vector3.one * posInfo.focusScale,posInfo.focusAngle, 0.3f));
 					isNozzleResMoving = true;
 					StartCoroutine(PalyOperationAnimationThenPause(mData.mCharacterClosedEyes.AnimName));
 
@@ -940,8 +937,8 @@ public class GameSpaSceneManager : GameSceneManagerBase
 
 					var tPosition = mNozzleRes.transform.position;
 					var tPos = TallenorGlobalDefs.GetWorldPos(mMainCamera, pDragGesture.Position, tPosition.z);
-					mNozzleTargetOffestX = tPos.x - tPosition.x;
-					mNozzleTargetOffestY = tPos.y - tPosition.y;
+					mNozzleTargetOffsetX = tPos.x - tPosition.x;
+					mNozzleTargetOffsetY = tPos.y - tPosition.y;
 
 
 					mNozzleParticle.Play();
@@ -991,7 +988,7 @@ public class GameSpaSceneManager : GameSceneManagerBase
 			{
 				var tPosition = mNozzleRes.transform.position;
 				var tPos = TallenorGlobalDefs.GetWorldPos(mMainCamera, LimitRange(pDragGesture.Position), tPosition.z);
-				mNozzleRes.transform.position = new Vector3(tPos.x - mNozzleTargetOffestX, tPos.y - mNozzleTargetOffestY, tPos.z);
+				mNozzleRes.transform.position = new Vector3(tPos.x - mNozzleTargetOffsetX, tPos.y - mNozzleTargetOffsetY, tPos.z);
 			}
 			else
 			{
@@ -1041,7 +1038,7 @@ public class GameSpaSceneManager : GameSceneManagerBase
 				{
 					isCollisionFinished = false;
 					mCukeFinished = false;
-					OnOperationFinlshed();
+					OnOperationFinished();
 				}
 				mNozzleResTweenScale.PlayForward();
 
@@ -1127,7 +1124,7 @@ public class GameSpaSceneManager : GameSceneManagerBase
 			return;
 		}
 
-		if ((GameUIDressCategoryFrameSpriteButton)pItem == mCurrSelectedCategoryButton)
+		if (pItem == mCurrSelectedCategoryButton)
 		{
 			return;
 		}
@@ -1311,7 +1308,7 @@ public class GameSpaSceneManager : GameSceneManagerBase
 				var tCpGameUIDragButton = trayItem.GetComponent<GameUIDragButton>();
 				tCpGameUIDragButton.ItemUiAtlas = UIAtlasPropUI;
 				tCpGameUIDragButton.ItemData = temp;
-				tCpGameUIDragButton.ItemData.InitPaintKitDates();
+				tCpGameUIDragButton.ItemData.InitPaintKitData();
 				tCpGameUIDragButton.ItemData.Instance = trayItem;
 				tSpaItemPropModels.Add(tCpGameUIDragButton.ItemData);
 
@@ -1367,8 +1364,7 @@ public class GameSpaSceneManager : GameSceneManagerBase
 			tGameUIDragButton.AllowDragItem = true;
 
 			var tPosInfo = mDressAssetManager.GetDressCategoryInfo(mCurrItemDataName);
-			var _PosInfo = tPosInfo as TallenorDressGlobalCatetoryInfo;
-			StartCoroutine(FocusSceneContent(_PosInfo.focusPos, Vector3.one * _PosInfo.focusScale, _PosInfo.focusAngle, 0.3f));
+			StartCoroutine(FocusSceneContent(tPosInfo.focusPos, Vector3.one * tPosInfo.focusScale, tPosInfo.focusAngle, 0.3f));
 			OnPressPropItemManager(tGameUIDragButton);
 		}
 		else
@@ -1481,11 +1477,11 @@ public class GameSpaSceneManager : GameSceneManagerBase
 
 		if (mIsCurrentMaskFinished)
 		{
-			StartCoroutine(mCurrentDragFinishedSome(tGameUIDragButton));
+			StartCoroutine(OnCurrentDragFinished(tGameUIDragButton));
 		}
 	}
 
-	IEnumerator mCurrentDragFinishedSome(GameUIDragButton pGameUIDragButton)
+	IEnumerator OnCurrentDragFinished(GameUIDragButton pGameUIDragButton)
 	{
 		if (pGameUIDragButton.ItemData.mSpaCategoryPropModel.category == mData.GetCategoryName(GameDressSubCategory.pouch))
 		{
@@ -1508,7 +1504,7 @@ public class GameSpaSceneManager : GameSceneManagerBase
 			|| pGameUIDragButton.ItemData.mSpaCategoryPropModel.category == mData.GetCategoryName(GameDressSubCategory.perfume))
 		{
 			mIsCurrentMaskFinished = false;
-			OnOperationFinlshed();
+			OnOperationFinished();
 		}
 
 	}
@@ -1931,7 +1927,7 @@ public class GameSpaSceneManager : GameSceneManagerBase
 		{
 			mMakeupKit.IsEraseMode = true;
 			mMakeupKit.SetCurrentCanvasLayer(mSpaItemPropModel.mSpaCategoryPropModel.layer);
-			mMakeupKit.CurrentBrush = mNozzileCleanTallenorMakeupBrush;
+			mMakeupKit.CurrentBrush = mNozzleCleanTallenorMakeupBrush;
 			mMakeupKit.CurrentBrush.Size = mMakeupKit.CurrentBrush.MaskWidth * 1.8f;
 			mMakeupKit.CurrentPaintMask = mSpaItemPropModel.mTallenorMakeupMask;
 			mMakeupKit.CurrentPattern = mSpaItemPropModel.mTallenorMakeupPattern;
@@ -2148,8 +2144,8 @@ public class GameSpaSceneManager : GameSceneManagerBase
 	// nozzle
 	private GameObject mNozzleRes;
 	private TweenScale mNozzleResTweenScale;
-	private float mNozzleTargetOffestX;
-	private float mNozzleTargetOffestY;
+	private float mNozzleTargetOffsetX;
+	private float mNozzleTargetOffsetY;
 	private ParticleSystem mNozzleParticle;
 	private TallenorMakeupShowerhead showerhead;
 	private bool mWaterUsed;
@@ -2260,14 +2256,14 @@ public class GameSpaSceneManager : GameSceneManagerBase
 	}
 
 	int mCurrentCukeNums = 0; // 黄瓜的数量
-	GameObject tNewCukeDesh = null;
+	GameObject mNewCukeDish = null;
 	void CleanCukes()
 	{
 
 		if (mCurrentCukeNums != 0)
 		{
 			mCurrentCukeNums = 0;
-			tNewCukeDesh = null;
+			mNewCukeDish = null;
 			foreach (var sCategory in mSpaCategoryPropModels)
 			{
 				if (sCategory.category == "mask")
@@ -2287,7 +2283,7 @@ public class GameSpaSceneManager : GameSceneManagerBase
 
 
 
-	private void OnOperationFinlshed()
+	private void OnOperationFinished()
 	{
 
 		isAutoToNexting = true;
@@ -2509,7 +2505,7 @@ public class GameSpaSceneManager : GameSceneManagerBase
 	private void OnPressPropItemManager(GameUIDragButton pGameUIDragButton)
 	{
 
-		PreparePanit(pGameUIDragButton);
+		PreparePaint(pGameUIDragButton);
 
 		pGameUIDragButton.ItemData.InitPaintKit(MakeupKit);
 		StartSteamAndPerfume(pGameUIDragButton);
@@ -2656,7 +2652,7 @@ public class GameSpaSceneManager : GameSceneManagerBase
 	}
 
 	// 准备画笔
-	void PreparePanit(GameUIDragButton pGameUIDragButton)
+	void PreparePaint(GameUIDragButton pGameUIDragButton)
 	{
 		var tItemProp = pGameUIDragButton.ItemData;
 		var tCategory = tItemProp.mSpaCategoryPropModel.category;
@@ -2678,20 +2674,20 @@ public class GameSpaSceneManager : GameSceneManagerBase
 			mRingProgressBar = TallenorGlobalDefs.AddChild(pGameUIDragButton.transform.gameObject, RingProgressBar);
 			var tRingProgressBar = mRingProgressBar.GetComponentInChildren<RingProgressBar>();
 			tRingProgressBar.Status = global::RingProgressBar.RingStatus.Stop;
-			tRingProgressBar.RingProgressBarFinlshed += OnRingProgressBarFinlshed;
+			tRingProgressBar.RingProgressBarFinished += OnRingProgressBarFinished;
 			tRingProgressBar.mType = global::RingProgressBar.CountType.TimeCount;
 			mRingProgressBar.transform.localPosition = new Vector3(60.0f, 130, 0);
 		}
 		if (tItemProp.mSpaCategoryPropModel.category == "perfume")
 		{
 			mRingProgressBar = TallenorGlobalDefs.AddChild(pGameUIDragButton.transform.gameObject, RingProgressBar);
-			mRingProgressBar.GetComponentInChildren<RingProgressBar>().RingProgressBarFinlshed += OnRingProgressBarFinlshed;
+			mRingProgressBar.GetComponentInChildren<RingProgressBar>().RingProgressBarFinished += OnRingProgressBarFinished;
 			mRingProgressBar.transform.localPosition = new Vector3(60.0f, 130, 0);
 			mRingProgressBar.GetComponentInChildren<RingProgressBar>().mType = global::RingProgressBar.CountType.NumCount;
 		}
 	}
 
-	void OnRingProgressBarFinlshed()
+	void OnRingProgressBarFinished()
 	{
 		mIsCurrentMaskFinished = true;
 		FaceEffectShow();
@@ -2938,16 +2934,16 @@ public class GameSpaSceneManager : GameSceneManagerBase
 		new Vector3( 40.3f, -68.1f, 0.0f),
 		new Vector3( -18.2f, 48.64f, 0.0f),
 	};
-	public void ShowPimpleSign(MarksResult pMarksResult, MarksResult ppMarksResult = null)
+	public void ShowPimpleSign(MarksResult pMarksResult, MarksResult pOtherMarksResult = null)
 	{
 		var tResults = pMarksResult.marksResults;
 		for (int i = 0; i < tResults.Length; i++)
 		{
 			if (!tResults[i])
 			{
-				if (ppMarksResult != null)
+				if (pOtherMarksResult != null)
 				{
-					if (!ppMarksResult.marksResults[i])
+					if (!pOtherMarksResult.marksResults[i])
 					{
 						continue;
 					}
