@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using RenreRia.GlobalCommon;
 using RenreRia.DressOrganization;
 using RenreRia.SceneManagement;
-using TallenorGestureEventPhase = ContinuousGesturePhase;
 
 
 [AddComponentMenu("Game/Global/Scene Manager - Main")]
@@ -2161,7 +2160,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
 			return true;
 		}
 		
-				TallenorGestureEventPhase tPhase = pDragGesture.Phase;
+				ContinuousGesturePhase tPhase = pDragGesture.Phase;
 		return true;
 	}
 	
