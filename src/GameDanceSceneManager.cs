@@ -429,7 +429,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
 		mDanceNames = new GameObject[mDancerNumber];
         mAnimFlowRoles[0] = new TallenorAnimationFlowRole(mCharacterTrans.gameObject, mData.CharacterRootBoneName);
 		
-		mDanceNames[0] = Instantiate(mDanceNamePrefab) as GameObject;
+		mDanceNames[0] = Instantiate(mDanceNamePrefab);
 		mDanceNames[0].transform.localPosition = new Vector3(mDanceNames[0].transform.localPosition.x, mDanceNames[0].transform.localPosition.y, 0.25f);
 		CreateDanceShadow(mCharacterTrans,mData.CharacterRootBoneName,mDanceNames[0]);
         for (int i = 1; i < mDancerNumber; i++)
@@ -440,7 +440,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
             roleTemp.name = "stooge " + i;
             mAnimFlowRoles[i] = new TallenorAnimationFlowRole(roleTemp, "stooge");
             mCharacterAnimPlayers[i] = roleTemp.AddComponent<TallenorRoleIdleAnimationPlayer>();
-			mDanceNames[i] = Instantiate(mDanceNamePrefab) as GameObject;
+			mDanceNames[i] = Instantiate(mDanceNamePrefab);
 			mDanceNames[i].GetComponentInChildren<UILabel>().text = mPlayerName[i];
 			mDanceNames[i].transform.localPosition = new Vector3(tInterval, mDanceNames[i].transform.localPosition.y, mDanceNames[i].transform.localPosition.z);
 			CreateDanceShadow(roleTemp.transform,mData.CharacterRootBoneName,mDanceNames[i]);
@@ -614,7 +614,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
         {
             mDanceNames[i].SetActive(false);
         }
-		mPartyQueen = Instantiate(mDancePartyQueenPrefab) as GameObject;
+		mPartyQueen = Instantiate(mDancePartyQueenPrefab);
 		mPartyQueen.transform.localPosition = new Vector3(mFirstScore.transform.localPosition.x, mPartyQueen.transform.localPosition.y, mPartyQueen.transform.localPosition.z);
 		CreateDanceShadow(mFirstScore.transform,mData.CharacterRootBoneName,mPartyQueen);
 
@@ -934,7 +934,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
                     "easetype", iTween.EaseType.easeOutCubic));
             yield return new WaitForSeconds(0.3f);
 
-            PlayerPrefs.SetInt("HighScore", (int)tSecondScore);
+            PlayerPrefs.SetInt("HighScore", tSecondScore);
             mData.SaveRecord();
         }
 
@@ -983,7 +983,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
                     "easetype", iTween.EaseType.easeOutCubic));
             yield return new WaitForSeconds(0.3f);
 
-            PlayerPrefs.SetInt("HighScore", (int)tThirdScore);
+            PlayerPrefs.SetInt("HighScore", tThirdScore);
             mData.SaveRecord();
         }
 
@@ -1354,7 +1354,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
 
             mDanceRanking.GetComponent<Animation>().Play("Dance_UI_Ranking_Appear");
             
-            shadowObj = Instantiate(mShadowObjectPrefab) as GameObject;
+            shadowObj = Instantiate(mShadowObjectPrefab);
             CreateDanceShadow(mCharacterTrans,mData.CharacterRootBoneName,shadowObj);
             mLHandTrail.SetActive(true);
             mRHandTrail.SetActive(true);

@@ -75,7 +75,7 @@ public class GameInvitationController : MonoBehaviour
             return;
         }
 
-        GameObject xDailyPresentObject = (GameObject)GameObject.Instantiate(this.dailyPresentObjectPrefab);
+        GameObject xDailyPresentObject = GameObject.Instantiate(this.dailyPresentObjectPrefab);
         if (xDailyPresentObject != null && this.mCardPositionTrans != null)
         {
 
@@ -192,7 +192,7 @@ public class GameInvitationController : MonoBehaviour
 
                 while (xRemainTimeSpan.TotalSeconds > 0)
                 {
-                    string xDisplayTime = string.Format("{0:D2}:{1:D2}:{2:D2}", (int)xRemainTimeSpan.Hours, (int)xRemainTimeSpan.Minutes, (int)xRemainTimeSpan.Seconds);
+                    string xDisplayTime = string.Format("{0:D2}:{1:D2}:{2:D2}", xRemainTimeSpan.Hours, xRemainTimeSpan.Minutes, xRemainTimeSpan.Seconds);
                     xTimeLabel.text = xDisplayTime;
 
                     yield return new WaitForSeconds(1.0f);

@@ -34,7 +34,7 @@ public class GameUIPopupPhotoContent : MonoBehaviour
                 textureHeight = Screen.height;
             }
 
-            float sourceRatio = (float)mUITexture.height / (float)mUITexture.width;
+            float sourceRatio = (float)mUITexture.height / mUITexture.width;
             float currentRatio = textureHeight / textureWidth;
             StretchPopup(sourceRatio / currentRatio);
         }
@@ -47,7 +47,7 @@ public class GameUIPopupPhotoContent : MonoBehaviour
             return ;
         }
 
-        mUITexture.width = (int)(pStretchRatio * (float)mUITexture.width);
+        mUITexture.width = (int)(pStretchRatio * mUITexture.width);
         if(photoBackground)
         {
             UIWidget widget = photoBackground.GetComponent<UIWidget>();
