@@ -1235,7 +1235,7 @@ public class GameMainController : MonoBehaviour, ITallenorSceneManagerController
 		else
 		{
 			StopCoroutine ("ShowAppShelfProgress");
-			iTween.MoveTo (mNewMoreAppObj,iTween.Hash("position", new Vector3(-62f, -100f, 0L), "islocal", true, "time", 0.5f, "easetype", iTween.EaseType.easeInBack));
+			iTween.MoveTo (mNewMoreAppObj,iTween.Hash("position", new Vector3(-62f, -100f, 0f), "islocal", true, "time", 0.5f, "easetype", iTween.EaseType.easeInBack));
 		}
 	}
 
