@@ -143,7 +143,7 @@ public class GameData
 		foreach (string tAnim in pSpecialAnims)
 			tSpecialAnimDatas.Add(new TallenorRoleIdleAnimData(tAnim));
 
-		return new TallenorRoleIdleAnimPlayerData(default(TallenorRoleIdleAnimSwitchMode), pSwitchProbability,
+		return new TallenorRoleIdleAnimPlayerData(TallenorRoleIdleAnimSwitchMode.Random, pSwitchProbability,
 		                                          new TallenorRoleIdleAnimData(pBasicAnim), tSpecialAnimDatas, null, null);
 	}
 
