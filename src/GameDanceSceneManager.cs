@@ -398,8 +398,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
 		if(GameObject.Find("spectrumMeterPrefab") != null)
 		{
 			spectrumMeter tSpectrumMeter = GameObject.Find("spectrumMeterPrefab").GetComponent<spectrumMeter>();
-			AudioSource tAudioSource = GameObject.FindWithTag("GameController").GetComponent<AudioSource>();
-			tSpectrumMeter.audioSource = tAudioSource;
+			tSpectrumMeter.audioSource = GameObject.FindWithTag("GameController").GetComponent<AudioSource>();
 		}
 		
 		mDanceScene = GameObject.FindWithTag("DanceScene");
@@ -665,8 +664,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
 		{
 			yield return StartCoroutine(mGameMainController.MainScreenMask.FadeMask(Color.white, 0.5f));
 			
-			Vector3 tTargetPosition = new Vector3(0.0f, mMainCamera.transform.localPosition.y, mMainCamera.transform.localPosition.z);
-			mMainCamera.transform.localPosition = tTargetPosition;
+			mMainCamera.transform.localPosition = new Vector3(0.0f, mMainCamera.transform.localPosition.y, mMainCamera.transform.localPosition.z);
 	        for (int i = 0; i < mDancerNumber; i++)
 	        {
 	            mCharacterAnimPlayers[i].enabled = true;
@@ -783,15 +781,10 @@ public class GameDanceSceneManager : GameSceneManagerBase
         int tSecondScore = 0;
         int tThirdScore = 0;
         
-        int tSpaHighScore = mSpaHighScore;
-		int tMakeupHighScore = mMakeupHighScore;
-        int tDressupHighScore = mDressupHighScore;
-        int tDanceHighScore = mDanceHighScore;
-
-        int tAllHighScore = tSpaHighScore +
-        tMakeupHighScore +
-        tDressupHighScore +
-        tDanceHighScore;
+        int tAllHighScore = mSpaHighScore +
+        mMakeupHighScore +
+        mDressupHighScore +
+        mDanceHighScore;
 
         int tHighScore = PlayerPrefs.GetInt("HighScore");
 
@@ -1392,8 +1385,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
                             }
                         }
 
-                        float tTime2 = mAnimFlowRoles[1].RoleObject.GetComponent<Animation>()[tPlayingAnim].normalizedTime;
-                        mAnimFlowRoles[0].RoleObject.GetComponent<Animation>()[tPlayingAnim].normalizedTime = tTime2;
+                        mAnimFlowRoles[0].RoleObject.GetComponent<Animation>()[tPlayingAnim].normalizedTime = mAnimFlowRoles[1].RoleObject.GetComponent<Animation>()[tPlayingAnim].normalizedTime;
                         
 
                         mAnimFlowRoles[0].RoleObject.GetComponent<Animation>().Play(tPlayingAnim);
@@ -1410,10 +1402,8 @@ public class GameDanceSceneManager : GameSceneManagerBase
                 }
 
 				{
-					Vector3 tTargetPosition = mCameraDancePosTrans.position;
-					iTween.MoveUpdate(mMainCamera.gameObject, tTargetPosition, 0.1f);
-					Vector3 tFocusPosition = mCameraDanceFocusTrans.position;
-					iTween.LookUpdate(mMainCamera.gameObject, tFocusPosition, 0.1f);
+					iTween.MoveUpdate(mMainCamera.gameObject, mCameraDancePosTrans.position, 0.1f);
+					iTween.LookUpdate(mMainCamera.gameObject, mCameraDanceFocusTrans.position, 0.1f);
 
                     while (mCurDanceBtnIndex < mDanceIndexData.AppDatas.Length &&
 						mDanceIndexData.AppDatas[mCurDanceBtnIndex].ShowTime - 1f <= Time.time - mStartDanceTime)

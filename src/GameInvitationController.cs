@@ -192,8 +192,7 @@ public class GameInvitationController : MonoBehaviour
 
                 while (xRemainTimeSpan.TotalSeconds > 0)
                 {
-                    string xDisplayTime = string.Format("{0:D2}:{1:D2}:{2:D2}", xRemainTimeSpan.Hours, xRemainTimeSpan.Minutes, xRemainTimeSpan.Seconds);
-                    xTimeLabel.text = xDisplayTime;
+                    xTimeLabel.text = string.Format("{0:D2}:{1:D2}:{2:D2}", xRemainTimeSpan.Hours, xRemainTimeSpan.Minutes, xRemainTimeSpan.Seconds);
 
                     yield return new WaitForSeconds(1.0f);
 

@@ -416,8 +416,7 @@ public class GameMapSceneManager : GameSceneManagerBase
 		// 动画
 		foreach(UISpriteAnimation tAnim in pButton.GetComponentsInChildren<UISpriteAnimation>())
 		{
-			UISprite tSpr = tAnim.GetComponent<UISprite>();
-			tSpr.enabled = !pShow;
+			tAnim.GetComponent<UISprite>().enabled = !pShow;
 		}
 	}
 	#endregion
@@ -697,8 +696,6 @@ public class GameMapSceneManager : GameSceneManagerBase
 	
 	void UpdateFingerGestureTransform(Vector3 pOffset,float pScale)
 	{
-		Vector3 offset = pOffset;
-		
 		Camera tCamera = NGUITools.FindCameraForLayer(mFingerGestureTrans.gameObject.layer);
 		
 		float tScale = Mathf.Max(new float[]{pScale,mClampScaleX,mClampScaleY});// 限制最小尺度
@@ -709,7 +706,7 @@ public class GameMapSceneManager : GameSceneManagerBase
 		// 限制范围
 		Vector3 newPositionMin = new Vector3(Screen.width/2 - (newLimitWidth - Screen.width)/2f, Screen.height/2 - (newLimitHeight - Screen.height)/2f, 0);
 		Vector3 newPositionMax = new Vector3(Screen.width/2 + (newLimitWidth - Screen.width)/2f, Screen.height/2 + (newLimitHeight - Screen.height)/2f, 0);
-		Vector3 newPositon = tCamera.WorldToScreenPoint(mFingerGestureTrans.position) + offset;
+		Vector3 newPositon = tCamera.WorldToScreenPoint(mFingerGestureTrans.position) + pOffset;
 		
 		newPositon.x = Mathf.Clamp(newPositon.x, newPositionMin.x, newPositionMax.x);
 		newPositon.y = Mathf.Clamp(newPositon.y, newPositionMin.y, newPositionMax.y);
