@@ -472,7 +472,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
 		
 		if(mAnimFlowRoles != null)
 		{
-			for(int i = 1; i < 3; ++i)
+			for(int i = 1; i < mDancerNumber; ++i)
 			{
 				if(TallenorDressController.SharedController != null)
 				{
@@ -1313,7 +1313,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
 			"time",0.2f,
 			"easetype", iTween.EaseType.easeInOutElastic));
 
-  		int[] tSrcCurDanceOrder = new int[3];
+  		int[] tSrcCurDanceOrder = new int[mDancerNumber];
         if (!mIsDancing)
         {
             mCurDanceOrder = mDanceOrder1;
