@@ -739,26 +739,26 @@ public class GameDanceSceneManager : GameSceneManagerBase
 
         yield return StartCoroutine(mGameMainController.MainScreenMask.FadeMask(Color.clear, 0.5f));
 
-        int[] mSpaScores = new int[mDancerScores.Length];
-        int[] mMakeupScores = new int[mDancerScores.Length];
-        int[] mDressScores = new int[mDancerScores.Length];
-        int[] mFinalScores = new int[mDancerScores.Length];
+        int[] tSpaScores = new int[mDancerScores.Length];
+        int[] tMakeupScores = new int[mDancerScores.Length];
+        int[] tDressScores = new int[mDancerScores.Length];
+        int[] tFinalScores = new int[mDancerScores.Length];
 
         for (int i = 0; i < mDancerScores.Length; i++)
         {
             if (i == 0)
             {
-                mSpaScores[i] = GameScoreManager.SharedScore.SceneScore(GameSceneNames.SPA);
-                mMakeupScores[i] = GameScoreManager.SharedScore.SceneScore(GameSceneNames.MakeUp);
-                mDressScores[i] = GameScoreManager.SharedScore.SceneScore(GameSceneNames.DressUp);
+                tSpaScores[i] = GameScoreManager.SharedScore.SceneScore(GameSceneNames.SPA);
+                tMakeupScores[i] = GameScoreManager.SharedScore.SceneScore(GameSceneNames.MakeUp);
+                tDressScores[i] = GameScoreManager.SharedScore.SceneScore(GameSceneNames.DressUp);
             }
             else
             {
-                mSpaScores[i] = UnityEngine.Random.Range(15, mSpaHighScore);
-                mMakeupScores[i] = UnityEngine.Random.Range(10, mMakeupHighScore);
-                mDressScores[i] = UnityEngine.Random.Range(25, mDressupHighScore);
+                tSpaScores[i] = UnityEngine.Random.Range(15, mSpaHighScore);
+                tMakeupScores[i] = UnityEngine.Random.Range(10, mMakeupHighScore);
+                tDressScores[i] = UnityEngine.Random.Range(25, mDressupHighScore);
             }
-            mFinalScores[i] = mSpaScores[i] + mMakeupScores[i] + mDressScores[i] + mDancerScores[i];
+            tFinalScores[i] = tSpaScores[i] + tMakeupScores[i] + tDressScores[i] + mDancerScores[i];
         }
 
         int tFirstFinalScore = 0;
@@ -788,46 +788,46 @@ public class GameDanceSceneManager : GameSceneManagerBase
 
         int tHighScore = PlayerPrefs.GetInt("HighScore");
 
-        for (int i = 0; i < mFinalScores.Length; i++)
+        for (int i = 0; i < tFinalScores.Length; i++)
         {
-            if ((mFinalScores[i % mFinalScores.Length] >= mFinalScores[(i + 1) % mFinalScores.Length]) && 
-			    (mFinalScores[i % mFinalScores.Length] >= mFinalScores[(i + 2) % mFinalScores.Length]))
+            if ((tFinalScores[i % tFinalScores.Length] >= tFinalScores[(i + 1) % tFinalScores.Length]) && 
+			    (tFinalScores[i % tFinalScores.Length] >= tFinalScores[(i + 2) % tFinalScores.Length]))
             {
-                mFirstScore = mAnimFlowRoles[i % mFinalScores.Length].RoleObject;
-                tFristSpaScore = mSpaScores[i % mFinalScores.Length];
-                tFristMakeupScore = mMakeupScores[i % mFinalScores.Length];
-                tFristDressScore = mDressScores[i % mFinalScores.Length];
-                tFirstFinalScore = mDancerScores[i % mFinalScores.Length];
-                tFirstScore = mFinalScores[i % mFinalScores.Length];
-                if (mFinalScores[(i + 1) % mFinalScores.Length] >= mFinalScores[(i + 2) % mFinalScores.Length])
+                mFirstScore = mAnimFlowRoles[i % tFinalScores.Length].RoleObject;
+                tFristSpaScore = tSpaScores[i % tFinalScores.Length];
+                tFristMakeupScore = tMakeupScores[i % tFinalScores.Length];
+                tFristDressScore = tDressScores[i % tFinalScores.Length];
+                tFirstFinalScore = mDancerScores[i % tFinalScores.Length];
+                tFirstScore = tFinalScores[i % tFinalScores.Length];
+                if (tFinalScores[(i + 1) % tFinalScores.Length] >= tFinalScores[(i + 2) % tFinalScores.Length])
                 {
-                    mScondScore = mAnimFlowRoles[(i + 1) % mFinalScores.Length].RoleObject;
-                    mThirdScore = mAnimFlowRoles[(i + 2) % mFinalScores.Length].RoleObject;
-                    tSecondSpaScore = mSpaScores[(i + 1) % mFinalScores.Length];
-                    tSecondMakeupScore = mMakeupScores[(i + 1) % mFinalScores.Length];
-                    tSecondDressScore = mDressScores[(i + 1) % mFinalScores.Length];
-                    tSecondFinalScore = mDancerScores[(i + 1) % mFinalScores.Length];
-                    tSecondScore = mFinalScores[(i + 1) % mFinalScores.Length];
-                    tThirdSpaScore = mSpaScores[(i + 2) % mFinalScores.Length];
-                    tThirdMakeupScore = mMakeupScores[(i + 2) % mFinalScores.Length];
-                    tThirdDressScore = mDressScores[(i + 2) % mFinalScores.Length];
-                    tThirdFinalScore = mDancerScores[(i + 2) % mFinalScores.Length];
-                    tThirdScore = mFinalScores[(i + 2) % mFinalScores.Length];
+                    mScondScore = mAnimFlowRoles[(i + 1) % tFinalScores.Length].RoleObject;
+                    mThirdScore = mAnimFlowRoles[(i + 2) % tFinalScores.Length].RoleObject;
+                    tSecondSpaScore = tSpaScores[(i + 1) % tFinalScores.Length];
+                    tSecondMakeupScore = tMakeupScores[(i + 1) % tFinalScores.Length];
+                    tSecondDressScore = tDressScores[(i + 1) % tFinalScores.Length];
+                    tSecondFinalScore = mDancerScores[(i + 1) % tFinalScores.Length];
+                    tSecondScore = tFinalScores[(i + 1) % tFinalScores.Length];
+                    tThirdSpaScore = tSpaScores[(i + 2) % tFinalScores.Length];
+                    tThirdMakeupScore = tMakeupScores[(i + 2) % tFinalScores.Length];
+                    tThirdDressScore = tDressScores[(i + 2) % tFinalScores.Length];
+                    tThirdFinalScore = mDancerScores[(i + 2) % tFinalScores.Length];
+                    tThirdScore = tFinalScores[(i + 2) % tFinalScores.Length];
                 }
                 else
                 {
-                    mScondScore = mAnimFlowRoles[(i + 2) % mFinalScores.Length].RoleObject;
-                    mThirdScore = mAnimFlowRoles[(i + 1) % mFinalScores.Length].RoleObject;
-                    tSecondSpaScore = mSpaScores[(i + 2) % mFinalScores.Length];
-                    tSecondMakeupScore = mMakeupScores[(i + 2) % mFinalScores.Length];
-                    tSecondDressScore = mDressScores[(i + 2) % mFinalScores.Length];
-                    tSecondFinalScore = mDancerScores[(i + 2) % mFinalScores.Length];
-                    tSecondScore = mFinalScores[(i + 2) % mFinalScores.Length];
-                    tThirdSpaScore = mSpaScores[(i + 1) % mFinalScores.Length];
-                    tThirdMakeupScore = mMakeupScores[(i + 1) % mFinalScores.Length];
-                    tThirdDressScore = mDressScores[(i + 1) % mFinalScores.Length];
-                    tThirdFinalScore = mDancerScores[(i + 1) % mFinalScores.Length];
-                    tThirdScore = mFinalScores[(i + 1) % mFinalScores.Length];
+                    mScondScore = mAnimFlowRoles[(i + 2) % tFinalScores.Length].RoleObject;
+                    mThirdScore = mAnimFlowRoles[(i + 1) % tFinalScores.Length].RoleObject;
+                    tSecondSpaScore = tSpaScores[(i + 2) % tFinalScores.Length];
+                    tSecondMakeupScore = tMakeupScores[(i + 2) % tFinalScores.Length];
+                    tSecondDressScore = tDressScores[(i + 2) % tFinalScores.Length];
+                    tSecondFinalScore = mDancerScores[(i + 2) % tFinalScores.Length];
+                    tSecondScore = tFinalScores[(i + 2) % tFinalScores.Length];
+                    tThirdSpaScore = tSpaScores[(i + 1) % tFinalScores.Length];
+                    tThirdMakeupScore = tMakeupScores[(i + 1) % tFinalScores.Length];
+                    tThirdDressScore = tDressScores[(i + 1) % tFinalScores.Length];
+                    tThirdFinalScore = mDancerScores[(i + 1) % tFinalScores.Length];
+                    tThirdScore = tFinalScores[(i + 1) % tFinalScores.Length];
                 }
             }
 
@@ -1247,8 +1247,8 @@ public class GameDanceSceneManager : GameSceneManagerBase
 		mPauseDance.onWidgetClicked += OnSwitchSpriteButtonClicked;
 		mPauseDance.onWidgetPressed += OnSwitchSpriteButtonPressed;
 		
-		GameUISpriteIDButton[] mButtons = mUiRootTrans.GetComponentsInChildren<GameUISpriteIDButton>();
-		foreach (GameUISpriteIDButton tGameUISpriteIDButton in mButtons)
+		GameUISpriteIDButton[] tButtons = mUiRootTrans.GetComponentsInChildren<GameUISpriteIDButton>();
+		foreach (GameUISpriteIDButton tGameUISpriteIDButton in tButtons)
 		{
 			tGameUISpriteIDButton.onWidgetClicked += OnSpriteButtonClicked;
 			tGameUISpriteIDButton.onWidgetPressed += OnSpriteButtonPressed;
@@ -1818,8 +1818,8 @@ public class GameDanceSceneManager : GameSceneManagerBase
 		iTween.ScaleFrom(mDanceTutorialObj, iTween.Hash("scale", Vector3.one*0.01f, "time", 1.0f, "easetype", iTween.EaseType.easeOutBack));
 		
 		
-		GameUISpriteIDButton[] mButtons = mDanceTutorialObj.GetComponentsInChildren<GameUISpriteIDButton>();
-		foreach (GameUISpriteIDButton tGameUISpriteIDButton in mButtons)
+		GameUISpriteIDButton[] tButtons = mDanceTutorialObj.GetComponentsInChildren<GameUISpriteIDButton>();
+		foreach (GameUISpriteIDButton tGameUISpriteIDButton in tButtons)
 		{
 			tGameUISpriteIDButton.onWidgetClicked += OnSpriteButtonClicked;
 			tGameUISpriteIDButton.onWidgetPressed += OnSpriteButtonPressed;
@@ -1858,8 +1858,8 @@ public class GameDanceSceneManager : GameSceneManagerBase
 		mDancePauseObj = TallenorGlobalDefs.AddChild(GameMainController.SharedController.ScreenRootTrans.gameObject,mPopupDancePause);
 		iTween.ScaleFrom(mDancePauseObj, iTween.Hash("scale", Vector3.one*0.01f, "time", 1.0f, "easetype", iTween.EaseType.easeOutBounce,"ignoretimescale",true));
 		
-		GameUISpriteIDButton[] mButtons = mDancePauseObj.GetComponentsInChildren<GameUISpriteIDButton>();
-		foreach (GameUISpriteIDButton tGameUISpriteIDButton in mButtons)
+		GameUISpriteIDButton[] tButtons = mDancePauseObj.GetComponentsInChildren<GameUISpriteIDButton>();
+		foreach (GameUISpriteIDButton tGameUISpriteIDButton in tButtons)
 		{
 			tGameUISpriteIDButton.onWidgetClicked += OnSpriteButtonClicked;
 			tGameUISpriteIDButton.onWidgetPressed += OnSpriteButtonPressed;
