@@ -179,9 +179,9 @@ public class GameDanceSceneManager : GameSceneManagerBase
 	public int mDanceHighScore = 240;
 	private String mDanceBtnStr = "dance.json";
     private int[] mDancerScores = new int[3];
-    private int tFristIndex = 0;
-    private int tScondIndex = 1;
-    private int tThirdIndex = 2;
+    private int mFirstPlaceIndex = 0;
+    private int mSecondPlaceIndex = 1;
+    private int mThirdPlaceIndex = 2;
     private GameObject mDance1ScoreTotalObj;
     private GameObject mTallenorScoreTotalObj;
     private GameObject mDance2ScoreTotalObj;
@@ -1140,16 +1140,16 @@ public class GameDanceSceneManager : GameSceneManagerBase
             if ((mDancerScores[i % mDancerScores.Length] >=  mDancerScores[(i + 1) % mDancerScores.Length]) && 
 			    (mDancerScores[i % mDancerScores.Length] >=  mDancerScores[(i + 2) % mDancerScores.Length]))
             {
-                if (tFristIndex != i % mDancerScores.Length)
+                if (mFirstPlaceIndex != i % mDancerScores.Length)
                 {
 					if(TallenorGlobalDefs.Settings_MusicIsOn)
 					{
-                    	mDanceScoreObj[tFristIndex].GetComponent<AudioSource> ().Play ();
+                    	mDanceScoreObj[mFirstPlaceIndex].GetComponent<AudioSource> ().Play ();
 					}
-                    tFristIndex = i % mDancerScores.Length;
+                    mFirstPlaceIndex = i % mDancerScores.Length;
 
                     iTween.MoveTo(
-                        mDanceScoreObj[tFristIndex],
+                        mDanceScoreObj[mFirstPlaceIndex],
                         iTween.Hash("position", new Vector3(-5f, 48f, 0f),
                             "islocal", true,
                             "time", 0.3f,
@@ -1158,32 +1158,32 @@ public class GameDanceSceneManager : GameSceneManagerBase
 
                 if (mDancerScores[(i + 1) % mDancerScores.Length] >=  mDancerScores[(i + 2) % mDancerScores.Length])
                 {
-                    if (tScondIndex != (i + 1) % mDancerScores.Length)
+                    if (mSecondPlaceIndex != (i + 1) % mDancerScores.Length)
                     {
 						if(TallenorGlobalDefs.Settings_MusicIsOn)
 						{
-                        	mDanceScoreObj[tFristIndex].GetComponent<AudioSource> ().Play ();
+                        	mDanceScoreObj[mFirstPlaceIndex].GetComponent<AudioSource> ().Play ();
 						}
-                        tScondIndex = (i + 1) % mDancerScores.Length;
+                        mSecondPlaceIndex = (i + 1) % mDancerScores.Length;
                         
                         iTween.MoveTo(
-                            mDanceScoreObj[tScondIndex],
+                            mDanceScoreObj[mSecondPlaceIndex],
                             iTween.Hash("position", new Vector3(-5f, -9f, 0f),
                                 "islocal", true,
                                 "time", 0.3f,
 								"easetype", iTween.EaseType.easeInOutElastic));
                     }
 
-                    if (tThirdIndex != (i + 2) % mDancerScores.Length)
+                    if (mThirdPlaceIndex != (i + 2) % mDancerScores.Length)
                     {
 						if(TallenorGlobalDefs.Settings_MusicIsOn)
 						{
-                        	mDanceScoreObj[tFristIndex].GetComponent<AudioSource> ().Play ();
+                        	mDanceScoreObj[mFirstPlaceIndex].GetComponent<AudioSource> ().Play ();
 						}
-                        tThirdIndex = (i + 2) % mDancerScores.Length;
+                        mThirdPlaceIndex = (i + 2) % mDancerScores.Length;
 
                         iTween.MoveTo(
-                            mDanceScoreObj[tThirdIndex],
+                            mDanceScoreObj[mThirdPlaceIndex],
                             iTween.Hash("position", new Vector3(-5f, -64f, 0f),
                                 "islocal", true,
                                 "time", 0.3f,
@@ -1192,32 +1192,32 @@ public class GameDanceSceneManager : GameSceneManagerBase
                 }
                 else
                 {
-                    if (tScondIndex != (i + 2) % mDancerScores.Length)
+                    if (mSecondPlaceIndex != (i + 2) % mDancerScores.Length)
                     {
 						if(TallenorGlobalDefs.Settings_MusicIsOn)
 						{
-                        	mDanceScoreObj[tFristIndex].GetComponent<AudioSource> ().Play ();
+                        	mDanceScoreObj[mFirstPlaceIndex].GetComponent<AudioSource> ().Play ();
 						}
-                        tScondIndex = (i + 2) % mDancerScores.Length;
+                        mSecondPlaceIndex = (i + 2) % mDancerScores.Length;
 
                         iTween.MoveTo(
-                            mDanceScoreObj[tScondIndex],
+                            mDanceScoreObj[mSecondPlaceIndex],
                             iTween.Hash("position", new Vector3(-5f, -9f, 0f),
                                 "islocal", true,
                                 "time", 0.3f,
 								"easetype", iTween.EaseType.easeInOutElastic));
                     }
 
-                    if (tThirdIndex != (i + 1) % mDancerScores.Length)
+                    if (mThirdPlaceIndex != (i + 1) % mDancerScores.Length)
                     {
 						if(TallenorGlobalDefs.Settings_MusicIsOn)
 						{
-                        	mDanceScoreObj[tFristIndex].GetComponent<AudioSource> ().Play ();
+                        	mDanceScoreObj[mFirstPlaceIndex].GetComponent<AudioSource> ().Play ();
 						}
-                        tThirdIndex = (i + 1) % mDancerScores.Length;
+                        mThirdPlaceIndex = (i + 1) % mDancerScores.Length;
 
                         iTween.MoveTo(
-                            mDanceScoreObj[tThirdIndex],
+                            mDanceScoreObj[mThirdPlaceIndex],
                             iTween.Hash("position", new Vector3(-5f, -64f, 0f),
                                 "islocal", true,
                                 "time", 0.3f,
