@@ -46,9 +46,9 @@ public class GameDanceSceneManager : GameSceneManagerBase
 
 	private GameObject mScorePositionObj;
 	
-	private GameObject mFirstScore;
-	private GameObject mScondScore;
-	private GameObject mThirdScore;
+	private GameObject mFirstPlaceDancer;
+	private GameObject mSecondPlaceDancer;
+	private GameObject mThirdPlaceDancer;
 
 	private UILabel mTallenorScoreLabel;
 	private UILabel mDancer1ScoreLabel;
@@ -614,8 +614,8 @@ public class GameDanceSceneManager : GameSceneManagerBase
             mDanceNames[i].SetActive(false);
         }
 		mPartyQueen = Instantiate(mDancePartyQueenPrefab);
-		mPartyQueen.transform.localPosition = new Vector3(mFirstScore.transform.localPosition.x, mPartyQueen.transform.localPosition.y, mPartyQueen.transform.localPosition.z);
-		CreateDanceShadow(mFirstScore.transform,mData.CharacterRootBoneName,mPartyQueen);
+		mPartyQueen.transform.localPosition = new Vector3(mFirstPlaceDancer.transform.localPosition.x, mPartyQueen.transform.localPosition.y, mPartyQueen.transform.localPosition.z);
+		CreateDanceShadow(mFirstPlaceDancer.transform,mData.CharacterRootBoneName,mPartyQueen);
 
 		yield return StartCoroutine(mGameMainController.MainScreenMask.FadeMask(Color.white, 0.5f));
 
@@ -624,14 +624,14 @@ public class GameDanceSceneManager : GameSceneManagerBase
             mCharacterAnimPlayers[i].StopAnimation();
             mCharacterAnimPlayers[i].enabled = false;
         }
-		tCameraCelebrateTrans.position = mFirstScore.transform.position;
-		mFirstScore.GetComponent<Animation>().Play ("qingzhu");
-		mScondScore.GetComponent<Animation>().Play ("angery");
-		mThirdScore.GetComponent<Animation>().Play ("angery");
+		tCameraCelebrateTrans.position = mFirstPlaceDancer.transform.position;
+		mFirstPlaceDancer.GetComponent<Animation>().Play ("qingzhu");
+		mSecondPlaceDancer.GetComponent<Animation>().Play ("angery");
+		mThirdPlaceDancer.GetComponent<Animation>().Play ("angery");
 		tCameraCelebrateTrans.GetComponent<Animation> ().Play ();
 		tPositionAwardTrans.GetComponent<Animation> ().Play ();
 		mAwardEffects.SetActive (true);
-		mAwardEffects.transform.localPosition = mFirstScore.transform.localPosition;
+		mAwardEffects.transform.localPosition = mFirstPlaceDancer.transform.localPosition;
 		yield return StartCoroutine(mGameMainController.MainScreenMask.FadeMask(Color.clear, 0.5f));
 		if(TallenorGlobalDefs.Settings_MusicIsOn)
 		{
@@ -640,13 +640,13 @@ public class GameDanceSceneManager : GameSceneManagerBase
 
 		while(tCameraCelebrateTrans.GetComponent<Animation> ().isPlaying)
 		{
-			mAwardEffects.transform.localPosition = mFirstScore.transform.localPosition + tPositionAwardTrans.localPosition;
+			mAwardEffects.transform.localPosition = mFirstPlaceDancer.transform.localPosition + tPositionAwardTrans.localPosition;
 			mMainCamera.transform.position = tCameraCelebratePosTrans.position;
 			mMainCamera.transform.LookAt(tCameraCelebrateFocusTrans);
 			yield return new WaitForEndOfFrame();
 		}
 		
-		if(mFirstScore == mAnimFlowRoles[0].RoleObject)
+		if(mFirstPlaceDancer == mAnimFlowRoles[0].RoleObject)
 		{
 			if(mGameScreenshotCapture != null)
 			{
@@ -793,7 +793,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
             if ((tFinalScores[i % tFinalScores.Length] >= tFinalScores[(i + 1) % tFinalScores.Length]) && 
 			    (tFinalScores[i % tFinalScores.Length] >= tFinalScores[(i + 2) % tFinalScores.Length]))
             {
-                mFirstScore = mAnimFlowRoles[i % tFinalScores.Length].RoleObject;
+                mFirstPlaceDancer = mAnimFlowRoles[i % tFinalScores.Length].RoleObject;
                 tFristSpaScore = tSpaScores[i % tFinalScores.Length];
                 tFristMakeupScore = tMakeupScores[i % tFinalScores.Length];
                 tFristDressScore = tDressScores[i % tFinalScores.Length];
@@ -801,8 +801,8 @@ public class GameDanceSceneManager : GameSceneManagerBase
                 tFirstScore = tFinalScores[i % tFinalScores.Length];
                 if (tFinalScores[(i + 1) % tFinalScores.Length] >= tFinalScores[(i + 2) % tFinalScores.Length])
                 {
-                    mScondScore = mAnimFlowRoles[(i + 1) % tFinalScores.Length].RoleObject;
-                    mThirdScore = mAnimFlowRoles[(i + 2) % tFinalScores.Length].RoleObject;
+                    mSecondPlaceDancer = mAnimFlowRoles[(i + 1) % tFinalScores.Length].RoleObject;
+                    mThirdPlaceDancer = mAnimFlowRoles[(i + 2) % tFinalScores.Length].RoleObject;
                     tSecondSpaScore = tSpaScores[(i + 1) % tFinalScores.Length];
                     tSecondMakeupScore = tMakeupScores[(i + 1) % tFinalScores.Length];
                     tSecondDressScore = tDressScores[(i + 1) % tFinalScores.Length];
@@ -816,8 +816,8 @@ public class GameDanceSceneManager : GameSceneManagerBase
                 }
                 else
                 {
-                    mScondScore = mAnimFlowRoles[(i + 2) % tFinalScores.Length].RoleObject;
-                    mThirdScore = mAnimFlowRoles[(i + 1) % tFinalScores.Length].RoleObject;
+                    mSecondPlaceDancer = mAnimFlowRoles[(i + 2) % tFinalScores.Length].RoleObject;
+                    mThirdPlaceDancer = mAnimFlowRoles[(i + 1) % tFinalScores.Length].RoleObject;
                     tSecondSpaScore = tSpaScores[(i + 2) % tFinalScores.Length];
                     tSecondMakeupScore = tMakeupScores[(i + 2) % tFinalScores.Length];
                     tSecondDressScore = tDressScores[(i + 2) % tFinalScores.Length];
@@ -835,7 +835,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
         mScorePositionObj = GameObject.FindWithTag("DanceScorePos");
 
         mTallenorScoreTotalObj = TallenorGlobalDefs.AddChild(mScorePositionObj, Resources.Load("UI - GameObject - ScoreTotal - NO1", typeof(GameObject)) as GameObject);
-        mTallenorScoreTotalObj.transform.position = MainCameraWordPosToUiCameraWordPos(mFirstScore.transform.position, -75f);
+        mTallenorScoreTotalObj.transform.position = MainCameraWordPosToUiCameraWordPos(mFirstPlaceDancer.transform.position, -75f);
         mTallenorScoreTotalObj.transform.localPosition = mTallenorScoreTotalObj.transform.localPosition + new Vector3(0, -75f, 0);
 
         mTallenorScoreTotalObj.transform.FindChild("UI - Label - ScoreSpa").GetComponent<UILabel>().text = tFristSpaScore.ToString();
@@ -868,7 +868,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
 			tStarAni.Play("Dance_UI_Star4");
 		}
         yield return new WaitForSeconds(1.5f);
-        if ((mFirstScore == mAnimFlowRoles[0].RoleObject) && (tFirstScore >= tHighScore))
+        if ((mFirstPlaceDancer == mAnimFlowRoles[0].RoleObject) && (tFirstScore >= tHighScore))
         {
             tTallenorScoreNewHighObj.SetActive(true);
             iTween.ScaleFrom(
@@ -883,7 +883,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
         }
 
         mDance1ScoreTotalObj = TallenorGlobalDefs.AddChild(mScorePositionObj, Resources.Load("UI - GameObject - ScoreTotal - NO2", typeof(GameObject)) as GameObject);
-        mDance1ScoreTotalObj.transform.position = MainCameraWordPosToUiCameraWordPos(mScondScore.transform.position, -135f);
+        mDance1ScoreTotalObj.transform.position = MainCameraWordPosToUiCameraWordPos(mSecondPlaceDancer.transform.position, -135f);
         mDance1ScoreTotalObj.transform.localPosition = mDance1ScoreTotalObj.transform.localPosition + new Vector3(0, -135f, 0);
 
         mDance1ScoreTotalObj.transform.FindChild("UI - Label - ScoreSpa").GetComponent<UILabel>().text = tSecondSpaScore.ToString();
@@ -917,7 +917,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
 			tStarAni1.Play("Dance_UI_Star2_5");
 		}
         yield return new WaitForSeconds(1.2f);
-        if ((mScondScore == mAnimFlowRoles[0].RoleObject) && (tSecondScore >= tHighScore))
+        if ((mSecondPlaceDancer == mAnimFlowRoles[0].RoleObject) && (tSecondScore >= tHighScore))
         {
             tDance1ScoreNewHighObj.SetActive(true);
             iTween.ScaleFrom(
@@ -932,7 +932,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
         }
 
         mDance2ScoreTotalObj = TallenorGlobalDefs.AddChild(mScorePositionObj, Resources.Load("UI - GameObject - ScoreTotal - NO3", typeof(GameObject)) as GameObject);
-        mDance2ScoreTotalObj.transform.position = MainCameraWordPosToUiCameraWordPos(mThirdScore.transform.position, -135f );
+        mDance2ScoreTotalObj.transform.position = MainCameraWordPosToUiCameraWordPos(mThirdPlaceDancer.transform.position, -135f );
         mDance2ScoreTotalObj.transform.localPosition = mDance2ScoreTotalObj.transform.localPosition + new Vector3(0, -135f, 0);
 
         mDance2ScoreTotalObj.transform.FindChild("UI - Label - ScoreSpa").GetComponent<UILabel>().text = tThirdSpaScore.ToString();
@@ -966,7 +966,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
 			tStarAni2.Play("Dance_UI_Star1");
 		}
         yield return new WaitForSeconds(0.6f);
-        if ((mThirdScore == mAnimFlowRoles[0].RoleObject) && (tThirdScore >= tHighScore))
+        if ((mThirdPlaceDancer == mAnimFlowRoles[0].RoleObject) && (tThirdScore >= tHighScore))
         {
             tDance2ScoreNewHighObj.SetActive(true);
             iTween.ScaleFrom(
