@@ -182,9 +182,9 @@ public class GameDanceSceneManager : GameSceneManagerBase
     private int mFirstPlaceIndex = 0;
     private int mSecondPlaceIndex = 1;
     private int mThirdPlaceIndex = 2;
-    private GameObject mDance1ScoreTotalObj;
-    private GameObject mTallenorScoreTotalObj;
-    private GameObject mDance2ScoreTotalObj;
+    private GameObject mSecondPlaceScoreTotalObj;
+    private GameObject mFirstPlaceScoreTotalObj;
+    private GameObject mThirdPlaceScoreTotalObj;
 
     private string PauseType = "";
 
@@ -834,27 +834,27 @@ public class GameDanceSceneManager : GameSceneManagerBase
         }
         mScorePositionObj = GameObject.FindWithTag("DanceScorePos");
 
-        mTallenorScoreTotalObj = TallenorGlobalDefs.AddChild(mScorePositionObj, Resources.Load("UI - GameObject - ScoreTotal - NO1", typeof(GameObject)) as GameObject);
-        mTallenorScoreTotalObj.transform.position = MainCameraWordPosToUiCameraWordPos(mFirstPlaceDancer.transform.position, -75f);
-        mTallenorScoreTotalObj.transform.localPosition = mTallenorScoreTotalObj.transform.localPosition + new Vector3(0, -75f, 0);
+        mFirstPlaceScoreTotalObj = TallenorGlobalDefs.AddChild(mScorePositionObj, Resources.Load("UI - GameObject - ScoreTotal - NO1", typeof(GameObject)) as GameObject);
+        mFirstPlaceScoreTotalObj.transform.position = MainCameraWordPosToUiCameraWordPos(mFirstPlaceDancer.transform.position, -75f);
+        mFirstPlaceScoreTotalObj.transform.localPosition = mFirstPlaceScoreTotalObj.transform.localPosition + new Vector3(0, -75f, 0);
 
-        mTallenorScoreTotalObj.transform.FindChild("UI - Label - ScoreSpa").GetComponent<UILabel>().text = tFristSpaScore.ToString();
-        mTallenorScoreTotalObj.transform.FindChild("UI - Label - ScoreMakeUp").GetComponent<UILabel>().text = tFristMakeupScore.ToString();
-        mTallenorScoreTotalObj.transform.FindChild("UI - Label - ScoreDressUp").GetComponent<UILabel>().text = tFristDressScore.ToString();
-        mTallenorScoreTotalObj.transform.FindChild("UI - Label - ScoreDance").GetComponent<UILabel>().text = tFirstFinalScore.ToString();
-        mTallenorScoreTotalObj.transform.FindChild("UI - Label - ScoreTotal").GetComponent<UILabel>().text = tFirstScore.ToString();
-        GameObject tTallenorScoreNewHighObj = mTallenorScoreTotalObj.transform.FindChild("UI - Sprite - NewHigh").gameObject;
-        tTallenorScoreNewHighObj.SetActive(false);
+        mFirstPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreSpa").GetComponent<UILabel>().text = tFristSpaScore.ToString();
+        mFirstPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreMakeUp").GetComponent<UILabel>().text = tFristMakeupScore.ToString();
+        mFirstPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreDressUp").GetComponent<UILabel>().text = tFristDressScore.ToString();
+        mFirstPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreDance").GetComponent<UILabel>().text = tFirstFinalScore.ToString();
+        mFirstPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreTotal").GetComponent<UILabel>().text = tFirstScore.ToString();
+        GameObject tFirstPlaceNewHighObj = mFirstPlaceScoreTotalObj.transform.FindChild("UI - Sprite - NewHigh").gameObject;
+        tFirstPlaceNewHighObj.SetActive(false);
         iTween.MoveFrom(
-            mTallenorScoreTotalObj,
-            iTween.Hash("position", new Vector3(-200.0f, mTallenorScoreTotalObj.transform.position.y, mTallenorScoreTotalObj.transform.position.z),
+            mFirstPlaceScoreTotalObj,
+            iTween.Hash("position", new Vector3(-200.0f, mFirstPlaceScoreTotalObj.transform.position.y, mFirstPlaceScoreTotalObj.transform.position.z),
                 "islocal", true,
                 "time", 1f,
                 "easetype", iTween.EaseType.easeInOutElastic));
 
         yield return new WaitForSeconds(1);
         float tStarNum = (float)tFirstScore / tAllHighScore;
-        Animation tStarAni = mTallenorScoreTotalObj.transform.FindChild("UI - Obj - Stars").GetComponent<Animation>();
+        Animation tStarAni = mFirstPlaceScoreTotalObj.transform.FindChild("UI - Obj - Stars").GetComponent<Animation>();
 		if(tStarNum >= 0.9)
 		{
 			tStarAni.Play("Dance_UI_Star5");
@@ -870,9 +870,9 @@ public class GameDanceSceneManager : GameSceneManagerBase
         yield return new WaitForSeconds(1.5f);
         if ((mFirstPlaceDancer == mAnimFlowRoles[0].RoleObject) && (tFirstScore >= tHighScore))
         {
-            tTallenorScoreNewHighObj.SetActive(true);
+            tFirstPlaceNewHighObj.SetActive(true);
             iTween.ScaleFrom(
-                tTallenorScoreNewHighObj,
+                tFirstPlaceNewHighObj,
                 iTween.Hash("scale", Vector3.one * 10,
                     "time", 0.3f,
                     "easetype", iTween.EaseType.easeOutCubic));
@@ -882,20 +882,20 @@ public class GameDanceSceneManager : GameSceneManagerBase
             mData.SaveRecord();
         }
 
-        mDance1ScoreTotalObj = TallenorGlobalDefs.AddChild(mScorePositionObj, Resources.Load("UI - GameObject - ScoreTotal - NO2", typeof(GameObject)) as GameObject);
-        mDance1ScoreTotalObj.transform.position = MainCameraWordPosToUiCameraWordPos(mSecondPlaceDancer.transform.position, -135f);
-        mDance1ScoreTotalObj.transform.localPosition = mDance1ScoreTotalObj.transform.localPosition + new Vector3(0, -135f, 0);
+        mSecondPlaceScoreTotalObj = TallenorGlobalDefs.AddChild(mScorePositionObj, Resources.Load("UI - GameObject - ScoreTotal - NO2", typeof(GameObject)) as GameObject);
+        mSecondPlaceScoreTotalObj.transform.position = MainCameraWordPosToUiCameraWordPos(mSecondPlaceDancer.transform.position, -135f);
+        mSecondPlaceScoreTotalObj.transform.localPosition = mSecondPlaceScoreTotalObj.transform.localPosition + new Vector3(0, -135f, 0);
 
-        mDance1ScoreTotalObj.transform.FindChild("UI - Label - ScoreSpa").GetComponent<UILabel>().text = tSecondSpaScore.ToString();
-        mDance1ScoreTotalObj.transform.FindChild("UI - Label - ScoreMakeUp").GetComponent<UILabel>().text = tSecondMakeupScore.ToString();
-        mDance1ScoreTotalObj.transform.FindChild("UI - Label - ScoreDressUp").GetComponent<UILabel>().text = tSecondDressScore.ToString();
-        mDance1ScoreTotalObj.transform.FindChild("UI - Label - ScoreDance").GetComponent<UILabel>().text = tSecondFinalScore.ToString();
-        mDance1ScoreTotalObj.transform.FindChild("UI - Label - ScoreTotal").GetComponent<UILabel>().text = tSecondScore.ToString();
-        GameObject tDance1ScoreNewHighObj = mDance1ScoreTotalObj.transform.FindChild("UI - Sprite - NewHigh").gameObject;
-        tDance1ScoreNewHighObj.SetActive(false);
+        mSecondPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreSpa").GetComponent<UILabel>().text = tSecondSpaScore.ToString();
+        mSecondPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreMakeUp").GetComponent<UILabel>().text = tSecondMakeupScore.ToString();
+        mSecondPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreDressUp").GetComponent<UILabel>().text = tSecondDressScore.ToString();
+        mSecondPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreDance").GetComponent<UILabel>().text = tSecondFinalScore.ToString();
+        mSecondPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreTotal").GetComponent<UILabel>().text = tSecondScore.ToString();
+        GameObject tSecondPlaceNewHighObj = mSecondPlaceScoreTotalObj.transform.FindChild("UI - Sprite - NewHigh").gameObject;
+        tSecondPlaceNewHighObj.SetActive(false);
         iTween.MoveFrom(
-            mDance1ScoreTotalObj,
-            iTween.Hash("position", new Vector3(-200.0f, mDance1ScoreTotalObj.transform.position.y, mDance1ScoreTotalObj.transform.position.z),
+            mSecondPlaceScoreTotalObj,
+            iTween.Hash("position", new Vector3(-200.0f, mSecondPlaceScoreTotalObj.transform.position.y, mSecondPlaceScoreTotalObj.transform.position.z),
                 "islocal", true,
                 "time", 1f,
                 "easetype", iTween.EaseType.easeInOutElastic));
@@ -903,7 +903,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
         yield return new WaitForSeconds(1f);
         
         float tStarNum1 = (float)tSecondScore / tAllHighScore;
-        Animation tStarAni1 = mDance1ScoreTotalObj.transform.FindChild("UI - Obj - Stars").GetComponent<Animation>();
+        Animation tStarAni1 = mSecondPlaceScoreTotalObj.transform.FindChild("UI - Obj - Stars").GetComponent<Animation>();
 		if(tStarNum1 >= 0.7)
 		{
 			tStarAni1.Play("Dance_UI_Star3_5");
@@ -919,9 +919,9 @@ public class GameDanceSceneManager : GameSceneManagerBase
         yield return new WaitForSeconds(1.2f);
         if ((mSecondPlaceDancer == mAnimFlowRoles[0].RoleObject) && (tSecondScore >= tHighScore))
         {
-            tDance1ScoreNewHighObj.SetActive(true);
+            tSecondPlaceNewHighObj.SetActive(true);
             iTween.ScaleFrom(
-                tDance1ScoreNewHighObj,
+                tSecondPlaceNewHighObj,
                 iTween.Hash("scale", Vector3.one * 10,
                     "time", 0.3f,
                     "easetype", iTween.EaseType.easeOutCubic));
@@ -931,20 +931,20 @@ public class GameDanceSceneManager : GameSceneManagerBase
             mData.SaveRecord();
         }
 
-        mDance2ScoreTotalObj = TallenorGlobalDefs.AddChild(mScorePositionObj, Resources.Load("UI - GameObject - ScoreTotal - NO3", typeof(GameObject)) as GameObject);
-        mDance2ScoreTotalObj.transform.position = MainCameraWordPosToUiCameraWordPos(mThirdPlaceDancer.transform.position, -135f );
-        mDance2ScoreTotalObj.transform.localPosition = mDance2ScoreTotalObj.transform.localPosition + new Vector3(0, -135f, 0);
+        mThirdPlaceScoreTotalObj = TallenorGlobalDefs.AddChild(mScorePositionObj, Resources.Load("UI - GameObject - ScoreTotal - NO3", typeof(GameObject)) as GameObject);
+        mThirdPlaceScoreTotalObj.transform.position = MainCameraWordPosToUiCameraWordPos(mThirdPlaceDancer.transform.position, -135f );
+        mThirdPlaceScoreTotalObj.transform.localPosition = mThirdPlaceScoreTotalObj.transform.localPosition + new Vector3(0, -135f, 0);
 
-        mDance2ScoreTotalObj.transform.FindChild("UI - Label - ScoreSpa").GetComponent<UILabel>().text = tThirdSpaScore.ToString();
-        mDance2ScoreTotalObj.transform.FindChild("UI - Label - ScoreMakeUp").GetComponent<UILabel>().text = tThirdMakeupScore.ToString();
-        mDance2ScoreTotalObj.transform.FindChild("UI - Label - ScoreDressUp").GetComponent<UILabel>().text = tThirdDressScore.ToString();
-        mDance2ScoreTotalObj.transform.FindChild("UI - Label - ScoreDance").GetComponent<UILabel>().text = tThirdFinalScore.ToString();
-        mDance2ScoreTotalObj.transform.FindChild("UI - Label - ScoreTotal").GetComponent<UILabel>().text = tThirdScore.ToString();
-        GameObject tDance2ScoreNewHighObj = mDance2ScoreTotalObj.transform.FindChild("UI - Sprite - NewHigh").gameObject;
-        tDance2ScoreNewHighObj.SetActive(false);
+        mThirdPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreSpa").GetComponent<UILabel>().text = tThirdSpaScore.ToString();
+        mThirdPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreMakeUp").GetComponent<UILabel>().text = tThirdMakeupScore.ToString();
+        mThirdPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreDressUp").GetComponent<UILabel>().text = tThirdDressScore.ToString();
+        mThirdPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreDance").GetComponent<UILabel>().text = tThirdFinalScore.ToString();
+        mThirdPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreTotal").GetComponent<UILabel>().text = tThirdScore.ToString();
+        GameObject tThirdPlaceNewHighObj = mThirdPlaceScoreTotalObj.transform.FindChild("UI - Sprite - NewHigh").gameObject;
+        tThirdPlaceNewHighObj.SetActive(false);
         iTween.MoveFrom(
-            mDance2ScoreTotalObj,
-            iTween.Hash("position", new Vector3(-200.0f, mDance2ScoreTotalObj.transform.position.y, mDance2ScoreTotalObj.transform.position.z),
+            mThirdPlaceScoreTotalObj,
+            iTween.Hash("position", new Vector3(-200.0f, mThirdPlaceScoreTotalObj.transform.position.y, mThirdPlaceScoreTotalObj.transform.position.z),
                 "islocal", true,
                 "time", 1f,
                 "easetype", iTween.EaseType.easeInOutElastic));
@@ -952,7 +952,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
         yield return new WaitForSeconds(1f);
         
         float tStarNum2 = (float)tThirdScore / tAllHighScore;
-        Animation tStarAni2 = mDance2ScoreTotalObj.transform.FindChild("UI - Obj - Stars").GetComponent<Animation>();
+        Animation tStarAni2 = mThirdPlaceScoreTotalObj.transform.FindChild("UI - Obj - Stars").GetComponent<Animation>();
 		if(tStarNum2 >= 0.7)
 		{
 			tStarAni2.Play("Dance_UI_Star2");
@@ -968,9 +968,9 @@ public class GameDanceSceneManager : GameSceneManagerBase
         yield return new WaitForSeconds(0.6f);
         if ((mThirdPlaceDancer == mAnimFlowRoles[0].RoleObject) && (tThirdScore >= tHighScore))
         {
-            tDance2ScoreNewHighObj.SetActive(true);
+            tThirdPlaceNewHighObj.SetActive(true);
             iTween.ScaleFrom(
-                tDance2ScoreNewHighObj,
+                tThirdPlaceNewHighObj,
                 iTween.Hash("scale", Vector3.one * 10,
                     "time", 0.3f,
                     "easetype", iTween.EaseType.easeOutCubic));
@@ -993,20 +993,20 @@ public class GameDanceSceneManager : GameSceneManagerBase
     {
         yield return new WaitForEndOfFrame();
 
-		if(mDance1ScoreTotalObj != null)
+		if(mSecondPlaceScoreTotalObj != null)
 		{
-			Destroy(mDance1ScoreTotalObj);
-			mDance1ScoreTotalObj = null;
+			Destroy(mSecondPlaceScoreTotalObj);
+			mSecondPlaceScoreTotalObj = null;
 		}
-        if (mTallenorScoreTotalObj != null)
+        if (mFirstPlaceScoreTotalObj != null)
         {
-            Destroy(mTallenorScoreTotalObj);
-            mTallenorScoreTotalObj = null;
+            Destroy(mFirstPlaceScoreTotalObj);
+            mFirstPlaceScoreTotalObj = null;
         }
-		if(mDance2ScoreTotalObj != null)
+		if(mThirdPlaceScoreTotalObj != null)
 		{
-			Destroy(mDance2ScoreTotalObj);
-			mDance2ScoreTotalObj = null;
+			Destroy(mThirdPlaceScoreTotalObj);
+			mThirdPlaceScoreTotalObj = null;
 		}
 
 	}
