@@ -761,9 +761,9 @@ public class GameDanceSceneManager : GameSceneManagerBase
             tFinalScores[i] = tSpaScores[i] + tMakeupScores[i] + tDressScores[i] + mDancerScores[i];
         }
 
-        int tFirstFinalScore = 0;
-        int tSecondFinalScore = 0;
-        int tThirdFinalScore = 0;
+        int tFirstDanceScore = 0;
+        int tSecondDanceScore = 0;
+        int tThirdDanceScore = 0;
 
         int tFristSpaScore = 0;
         int tFristMakeupScore = 0;
@@ -797,7 +797,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
                 tFristSpaScore = tSpaScores[i % tFinalScores.Length];
                 tFristMakeupScore = tMakeupScores[i % tFinalScores.Length];
                 tFristDressScore = tDressScores[i % tFinalScores.Length];
-                tFirstFinalScore = mDancerScores[i % tFinalScores.Length];
+                tFirstDanceScore = mDancerScores[i % tFinalScores.Length];
                 tFirstScore = tFinalScores[i % tFinalScores.Length];
                 if (tFinalScores[(i + 1) % tFinalScores.Length] >= tFinalScores[(i + 2) % tFinalScores.Length])
                 {
@@ -806,12 +806,12 @@ public class GameDanceSceneManager : GameSceneManagerBase
                     tSecondSpaScore = tSpaScores[(i + 1) % tFinalScores.Length];
                     tSecondMakeupScore = tMakeupScores[(i + 1) % tFinalScores.Length];
                     tSecondDressScore = tDressScores[(i + 1) % tFinalScores.Length];
-                    tSecondFinalScore = mDancerScores[(i + 1) % tFinalScores.Length];
+                    tSecondDanceScore = mDancerScores[(i + 1) % tFinalScores.Length];
                     tSecondScore = tFinalScores[(i + 1) % tFinalScores.Length];
                     tThirdSpaScore = tSpaScores[(i + 2) % tFinalScores.Length];
                     tThirdMakeupScore = tMakeupScores[(i + 2) % tFinalScores.Length];
                     tThirdDressScore = tDressScores[(i + 2) % tFinalScores.Length];
-                    tThirdFinalScore = mDancerScores[(i + 2) % tFinalScores.Length];
+                    tThirdDanceScore = mDancerScores[(i + 2) % tFinalScores.Length];
                     tThirdScore = tFinalScores[(i + 2) % tFinalScores.Length];
                 }
                 else
@@ -821,12 +821,12 @@ public class GameDanceSceneManager : GameSceneManagerBase
                     tSecondSpaScore = tSpaScores[(i + 2) % tFinalScores.Length];
                     tSecondMakeupScore = tMakeupScores[(i + 2) % tFinalScores.Length];
                     tSecondDressScore = tDressScores[(i + 2) % tFinalScores.Length];
-                    tSecondFinalScore = mDancerScores[(i + 2) % tFinalScores.Length];
+                    tSecondDanceScore = mDancerScores[(i + 2) % tFinalScores.Length];
                     tSecondScore = tFinalScores[(i + 2) % tFinalScores.Length];
                     tThirdSpaScore = tSpaScores[(i + 1) % tFinalScores.Length];
                     tThirdMakeupScore = tMakeupScores[(i + 1) % tFinalScores.Length];
                     tThirdDressScore = tDressScores[(i + 1) % tFinalScores.Length];
-                    tThirdFinalScore = mDancerScores[(i + 1) % tFinalScores.Length];
+                    tThirdDanceScore = mDancerScores[(i + 1) % tFinalScores.Length];
                     tThirdScore = tFinalScores[(i + 1) % tFinalScores.Length];
                 }
             }
@@ -841,7 +841,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
         mFirstPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreSpa").GetComponent<UILabel>().text = tFristSpaScore.ToString();
         mFirstPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreMakeUp").GetComponent<UILabel>().text = tFristMakeupScore.ToString();
         mFirstPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreDressUp").GetComponent<UILabel>().text = tFristDressScore.ToString();
-        mFirstPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreDance").GetComponent<UILabel>().text = tFirstFinalScore.ToString();
+        mFirstPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreDance").GetComponent<UILabel>().text = tFirstDanceScore.ToString();
         mFirstPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreTotal").GetComponent<UILabel>().text = tFirstScore.ToString();
         GameObject tFirstPlaceNewHighObj = mFirstPlaceScoreTotalObj.transform.FindChild("UI - Sprite - NewHigh").gameObject;
         tFirstPlaceNewHighObj.SetActive(false);
@@ -889,7 +889,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
         mSecondPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreSpa").GetComponent<UILabel>().text = tSecondSpaScore.ToString();
         mSecondPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreMakeUp").GetComponent<UILabel>().text = tSecondMakeupScore.ToString();
         mSecondPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreDressUp").GetComponent<UILabel>().text = tSecondDressScore.ToString();
-        mSecondPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreDance").GetComponent<UILabel>().text = tSecondFinalScore.ToString();
+        mSecondPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreDance").GetComponent<UILabel>().text = tSecondDanceScore.ToString();
         mSecondPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreTotal").GetComponent<UILabel>().text = tSecondScore.ToString();
         GameObject tSecondPlaceNewHighObj = mSecondPlaceScoreTotalObj.transform.FindChild("UI - Sprite - NewHigh").gameObject;
         tSecondPlaceNewHighObj.SetActive(false);
@@ -938,7 +938,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
         mThirdPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreSpa").GetComponent<UILabel>().text = tThirdSpaScore.ToString();
         mThirdPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreMakeUp").GetComponent<UILabel>().text = tThirdMakeupScore.ToString();
         mThirdPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreDressUp").GetComponent<UILabel>().text = tThirdDressScore.ToString();
-        mThirdPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreDance").GetComponent<UILabel>().text = tThirdFinalScore.ToString();
+        mThirdPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreDance").GetComponent<UILabel>().text = tThirdDanceScore.ToString();
         mThirdPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreTotal").GetComponent<UILabel>().text = tThirdScore.ToString();
         GameObject tThirdPlaceNewHighObj = mThirdPlaceScoreTotalObj.transform.FindChild("UI - Sprite - NewHigh").gameObject;
         tThirdPlaceNewHighObj.SetActive(false);
