@@ -835,7 +835,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
         mScorePositionObj = GameObject.FindWithTag("DanceScorePos");
 
         mFirstPlaceScoreTotalObj = TallenorGlobalDefs.AddChild(mScorePositionObj, Resources.Load("UI - GameObject - ScoreTotal - NO1", typeof(GameObject)) as GameObject);
-        mFirstPlaceScoreTotalObj.transform.position = MainCameraWordPosToUiCameraWordPos(mFirstPlaceDancer.transform.position, -75f);
+        mFirstPlaceScoreTotalObj.transform.position = MainCameraWorldPosToUiCameraWorldPos(mFirstPlaceDancer.transform.position, -75f);
         mFirstPlaceScoreTotalObj.transform.localPosition = mFirstPlaceScoreTotalObj.transform.localPosition + new Vector3(0, -75f, 0);
 
         mFirstPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreSpa").GetComponent<UILabel>().text = tFristSpaScore.ToString();
@@ -883,7 +883,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
         }
 
         mSecondPlaceScoreTotalObj = TallenorGlobalDefs.AddChild(mScorePositionObj, Resources.Load("UI - GameObject - ScoreTotal - NO2", typeof(GameObject)) as GameObject);
-        mSecondPlaceScoreTotalObj.transform.position = MainCameraWordPosToUiCameraWordPos(mSecondPlaceDancer.transform.position, -135f);
+        mSecondPlaceScoreTotalObj.transform.position = MainCameraWorldPosToUiCameraWorldPos(mSecondPlaceDancer.transform.position, -135f);
         mSecondPlaceScoreTotalObj.transform.localPosition = mSecondPlaceScoreTotalObj.transform.localPosition + new Vector3(0, -135f, 0);
 
         mSecondPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreSpa").GetComponent<UILabel>().text = tSecondSpaScore.ToString();
@@ -932,7 +932,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
         }
 
         mThirdPlaceScoreTotalObj = TallenorGlobalDefs.AddChild(mScorePositionObj, Resources.Load("UI - GameObject - ScoreTotal - NO3", typeof(GameObject)) as GameObject);
-        mThirdPlaceScoreTotalObj.transform.position = MainCameraWordPosToUiCameraWordPos(mThirdPlaceDancer.transform.position, -135f );
+        mThirdPlaceScoreTotalObj.transform.position = MainCameraWorldPosToUiCameraWorldPos(mThirdPlaceDancer.transform.position, -135f );
         mThirdPlaceScoreTotalObj.transform.localPosition = mThirdPlaceScoreTotalObj.transform.localPosition + new Vector3(0, -135f, 0);
 
         mThirdPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreSpa").GetComponent<UILabel>().text = tThirdSpaScore.ToString();
@@ -1011,7 +1011,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
 
 	}
 
-	private Vector3 MainCameraWordPosToUiCameraWordPos( Vector3 pPosition,float pPlus)
+	private Vector3 MainCameraWorldPosToUiCameraWorldPos( Vector3 pPosition,float pPlus)
 	{
 		Vector3 tScreenPoint = mMainCamera.WorldToScreenPoint (pPosition);
         tScreenPoint.y = 0;
