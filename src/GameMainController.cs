@@ -314,9 +314,9 @@ public class GameMainController : MonoBehaviour, ITallenorSceneManagerController
 
         if (IsLowEndDevice)
         {
-            AntialiasingAsPostEffect scp = mSceneMainCamera.GetComponent<AntialiasingAsPostEffect>();
-            if (scp != null)
-                Destroy(scp);
+            AntialiasingAsPostEffect tAntialiasing = mSceneMainCamera.GetComponent<AntialiasingAsPostEffect>();
+            if (tAntialiasing != null)
+                Destroy(tAntialiasing);
         }
     }
 
