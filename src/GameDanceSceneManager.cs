@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using RenreRia.GlobalCommon;
 using RenreRia.DressOrganization;
 using RenreRia.SceneManagement;
-using TallenorGestureEventPhase = ContinuousGesturePhase;
 
 
 [AddComponentMenu("Game/Global/Scene Manager - Main")]
@@ -47,9 +46,9 @@ public class GameDanceSceneManager : GameSceneManagerBase
 
 	private GameObject mScorePositionObj;
 	
-	private GameObject mFirstScore;
-	private GameObject mScondScore;
-	private GameObject mThirdScore;
+	private GameObject mFirstPlaceDancer;
+	private GameObject mSecondPlaceDancer;
+	private GameObject mThirdPlaceDancer;
 
 	private UILabel mTallenorScoreLabel;
 	private UILabel mDancer1ScoreLabel;
@@ -180,12 +179,12 @@ public class GameDanceSceneManager : GameSceneManagerBase
 	public int mDanceHighScore = 240;
 	private String mDanceBtnStr = "dance.json";
     private int[] mDancerScores = new int[3];
-    private int tFristIndex = 0;
-    private int tScondIndex = 1;
-    private int tThirdIndex = 2;
-    private GameObject mDance1ScoreTotalObj;
-    private GameObject mTallenorScoreTotalObj;
-    private GameObject mDance2ScoreTotalObj;
+    private int mFirstPlaceIndex = 0;
+    private int mSecondPlaceIndex = 1;
+    private int mThirdPlaceIndex = 2;
+    private GameObject mSecondPlaceScoreTotalObj;
+    private GameObject mFirstPlaceScoreTotalObj;
+    private GameObject mThirdPlaceScoreTotalObj;
 
     private string PauseType = "";
 
@@ -399,8 +398,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
 		if(GameObject.Find("spectrumMeterPrefab") != null)
 		{
 			spectrumMeter tSpectrumMeter = GameObject.Find("spectrumMeterPrefab").GetComponent<spectrumMeter>();
-			AudioSource tAudioSource = GameObject.FindWithTag("GameController").GetComponent<AudioSource>();
-			tSpectrumMeter.audioSource = tAudioSource;
+			tSpectrumMeter.audioSource = GameObject.FindWithTag("GameController").GetComponent<AudioSource>();
 		}
 		
 		mDanceScene = GameObject.FindWithTag("DanceScene");
@@ -430,7 +428,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
 		mDanceNames = new GameObject[mDancerNumber];
         mAnimFlowRoles[0] = new TallenorAnimationFlowRole(mCharacterTrans.gameObject, mData.CharacterRootBoneName);
 		
-		mDanceNames[0] = Instantiate(mDanceNamePrefab) as GameObject;
+		mDanceNames[0] = Instantiate(mDanceNamePrefab);
 		mDanceNames[0].transform.localPosition = new Vector3(mDanceNames[0].transform.localPosition.x, mDanceNames[0].transform.localPosition.y, 0.25f);
 		CreateDanceShadow(mCharacterTrans,mData.CharacterRootBoneName,mDanceNames[0]);
         for (int i = 1; i < mDancerNumber; i++)
@@ -441,7 +439,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
             roleTemp.name = "stooge " + i;
             mAnimFlowRoles[i] = new TallenorAnimationFlowRole(roleTemp, "stooge");
             mCharacterAnimPlayers[i] = roleTemp.AddComponent<TallenorRoleIdleAnimationPlayer>();
-			mDanceNames[i] = Instantiate(mDanceNamePrefab) as GameObject;
+			mDanceNames[i] = Instantiate(mDanceNamePrefab);
 			mDanceNames[i].GetComponentInChildren<UILabel>().text = mPlayerName[i];
 			mDanceNames[i].transform.localPosition = new Vector3(tInterval, mDanceNames[i].transform.localPosition.y, mDanceNames[i].transform.localPosition.z);
 			CreateDanceShadow(roleTemp.transform,mData.CharacterRootBoneName,mDanceNames[i]);
@@ -474,7 +472,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
 		
 		if(mAnimFlowRoles != null)
 		{
-			for(int i = 1; i < 3; ++i)
+			for(int i = 1; i < mDancerNumber; ++i)
 			{
 				if(TallenorDressController.SharedController != null)
 				{
@@ -615,9 +613,9 @@ public class GameDanceSceneManager : GameSceneManagerBase
         {
             mDanceNames[i].SetActive(false);
         }
-		mPartyQueen = Instantiate(mDancePartyQueenPrefab) as GameObject;
-		mPartyQueen.transform.localPosition = new Vector3(mFirstScore.transform.localPosition.x, mPartyQueen.transform.localPosition.y, mPartyQueen.transform.localPosition.z);
-		CreateDanceShadow(mFirstScore.transform,mData.CharacterRootBoneName,mPartyQueen);
+		mPartyQueen = Instantiate(mDancePartyQueenPrefab);
+		mPartyQueen.transform.localPosition = new Vector3(mFirstPlaceDancer.transform.localPosition.x, mPartyQueen.transform.localPosition.y, mPartyQueen.transform.localPosition.z);
+		CreateDanceShadow(mFirstPlaceDancer.transform,mData.CharacterRootBoneName,mPartyQueen);
 
 		yield return StartCoroutine(mGameMainController.MainScreenMask.FadeMask(Color.white, 0.5f));
 
@@ -626,14 +624,14 @@ public class GameDanceSceneManager : GameSceneManagerBase
             mCharacterAnimPlayers[i].StopAnimation();
             mCharacterAnimPlayers[i].enabled = false;
         }
-		tCameraCelebrateTrans.position = mFirstScore.transform.position;
-		mFirstScore.GetComponent<Animation>().Play ("qingzhu");
-		mScondScore.GetComponent<Animation>().Play ("angery");
-		mThirdScore.GetComponent<Animation>().Play ("angery");
+		tCameraCelebrateTrans.position = mFirstPlaceDancer.transform.position;
+		mFirstPlaceDancer.GetComponent<Animation>().Play ("qingzhu");
+		mSecondPlaceDancer.GetComponent<Animation>().Play ("angery");
+		mThirdPlaceDancer.GetComponent<Animation>().Play ("angery");
 		tCameraCelebrateTrans.GetComponent<Animation> ().Play ();
 		tPositionAwardTrans.GetComponent<Animation> ().Play ();
 		mAwardEffects.SetActive (true);
-		mAwardEffects.transform.localPosition = mFirstScore.transform.localPosition;
+		mAwardEffects.transform.localPosition = mFirstPlaceDancer.transform.localPosition;
 		yield return StartCoroutine(mGameMainController.MainScreenMask.FadeMask(Color.clear, 0.5f));
 		if(TallenorGlobalDefs.Settings_MusicIsOn)
 		{
@@ -642,13 +640,13 @@ public class GameDanceSceneManager : GameSceneManagerBase
 
 		while(tCameraCelebrateTrans.GetComponent<Animation> ().isPlaying)
 		{
-			mAwardEffects.transform.localPosition = mFirstScore.transform.localPosition + tPositionAwardTrans.localPosition;
+			mAwardEffects.transform.localPosition = mFirstPlaceDancer.transform.localPosition + tPositionAwardTrans.localPosition;
 			mMainCamera.transform.position = tCameraCelebratePosTrans.position;
 			mMainCamera.transform.LookAt(tCameraCelebrateFocusTrans);
 			yield return new WaitForEndOfFrame();
 		}
 		
-		if(mFirstScore == mAnimFlowRoles[0].RoleObject)
+		if(mFirstPlaceDancer == mAnimFlowRoles[0].RoleObject)
 		{
 			if(mGameScreenshotCapture != null)
 			{
@@ -666,8 +664,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
 		{
 			yield return StartCoroutine(mGameMainController.MainScreenMask.FadeMask(Color.white, 0.5f));
 			
-			Vector3 tTargetPosition = new Vector3(0.0f, mMainCamera.transform.localPosition.y, mMainCamera.transform.localPosition.z);
-			mMainCamera.transform.localPosition = tTargetPosition;
+			mMainCamera.transform.localPosition = new Vector3(0.0f, mMainCamera.transform.localPosition.y, mMainCamera.transform.localPosition.z);
 	        for (int i = 0; i < mDancerNumber; i++)
 	        {
 	            mCharacterAnimPlayers[i].enabled = true;
@@ -742,31 +739,31 @@ public class GameDanceSceneManager : GameSceneManagerBase
 
         yield return StartCoroutine(mGameMainController.MainScreenMask.FadeMask(Color.clear, 0.5f));
 
-        int[] mSpaScores = new int[mDancerScores.Length];
-        int[] mMakeupScores = new int[mDancerScores.Length];
-        int[] mDressScores = new int[mDancerScores.Length];
-        int[] mFinalScores = new int[mDancerScores.Length];
+        int[] tSpaScores = new int[mDancerScores.Length];
+        int[] tMakeupScores = new int[mDancerScores.Length];
+        int[] tDressScores = new int[mDancerScores.Length];
+        int[] tFinalScores = new int[mDancerScores.Length];
 
         for (int i = 0; i < mDancerScores.Length; i++)
         {
             if (i == 0)
             {
-                mSpaScores[i] = GameScoreManager.SharedScore.SceneScore(GameSceneNames.SPA);
-                mMakeupScores[i] = GameScoreManager.SharedScore.SceneScore(GameSceneNames.MakeUp);
-                mDressScores[i] = GameScoreManager.SharedScore.SceneScore(GameSceneNames.DressUp);
+                tSpaScores[i] = GameScoreManager.SharedScore.SceneScore(GameSceneNames.SPA);
+                tMakeupScores[i] = GameScoreManager.SharedScore.SceneScore(GameSceneNames.MakeUp);
+                tDressScores[i] = GameScoreManager.SharedScore.SceneScore(GameSceneNames.DressUp);
             }
             else
             {
-                mSpaScores[i] = UnityEngine.Random.Range(15, mSpaHighScore);
-                mMakeupScores[i] = UnityEngine.Random.Range(10, mMakeupHighScore);
-                mDressScores[i] = UnityEngine.Random.Range(25, mDressupHighScore);
+                tSpaScores[i] = UnityEngine.Random.Range(15, mSpaHighScore);
+                tMakeupScores[i] = UnityEngine.Random.Range(10, mMakeupHighScore);
+                tDressScores[i] = UnityEngine.Random.Range(25, mDressupHighScore);
             }
-            mFinalScores[i] = mSpaScores[i] + mMakeupScores[i] + mDressScores[i] + mDancerScores[i];
+            tFinalScores[i] = tSpaScores[i] + tMakeupScores[i] + tDressScores[i] + mDancerScores[i];
         }
 
-        int tFirstFinalScore = 0;
-        int tSecondFinalScore = 0;
-        int tThirdFinalScore = 0;
+        int tFirstDanceScore = 0;
+        int tSecondDanceScore = 0;
+        int tThirdDanceScore = 0;
 
         int tFristSpaScore = 0;
         int tFristMakeupScore = 0;
@@ -784,85 +781,80 @@ public class GameDanceSceneManager : GameSceneManagerBase
         int tSecondScore = 0;
         int tThirdScore = 0;
         
-        int tSpaHighScore = mSpaHighScore;
-		int tMakeupHighScore = mMakeupHighScore;
-        int tDressupHighScore = mDressupHighScore;
-        int tDanceHighScore = mDanceHighScore;
-
-        int tAllHighScore = tSpaHighScore +
-        tMakeupHighScore +
-        tDressupHighScore +
-        tDanceHighScore;
+        int tAllHighScore = mSpaHighScore +
+        mMakeupHighScore +
+        mDressupHighScore +
+        mDanceHighScore;
 
         int tHighScore = PlayerPrefs.GetInt("HighScore");
 
-        for (int i = 0; i < mFinalScores.Length; i++)
+        for (int i = 0; i < tFinalScores.Length; i++)
         {
-            if ((mFinalScores[i % mFinalScores.Length] >= mFinalScores[(i + 1) % mFinalScores.Length]) && 
-			    (mFinalScores[i % mFinalScores.Length] >= mFinalScores[(i + 2) % mFinalScores.Length]))
+            if ((tFinalScores[i % tFinalScores.Length] >= tFinalScores[(i + 1) % tFinalScores.Length]) && 
+			    (tFinalScores[i % tFinalScores.Length] >= tFinalScores[(i + 2) % tFinalScores.Length]))
             {
-                mFirstScore = mAnimFlowRoles[i % mFinalScores.Length].RoleObject;
-                tFristSpaScore = mSpaScores[i % mFinalScores.Length];
-                tFristMakeupScore = mMakeupScores[i % mFinalScores.Length];
-                tFristDressScore = mDressScores[i % mFinalScores.Length];
-                tFirstFinalScore = mDancerScores[i % mFinalScores.Length];
-                tFirstScore = mFinalScores[i % mFinalScores.Length];
-                if (mFinalScores[(i + 1) % mFinalScores.Length] >= mFinalScores[(i + 2) % mFinalScores.Length])
+                mFirstPlaceDancer = mAnimFlowRoles[i % tFinalScores.Length].RoleObject;
+                tFristSpaScore = tSpaScores[i % tFinalScores.Length];
+                tFristMakeupScore = tMakeupScores[i % tFinalScores.Length];
+                tFristDressScore = tDressScores[i % tFinalScores.Length];
+                tFirstDanceScore = mDancerScores[i % tFinalScores.Length];
+                tFirstScore = tFinalScores[i % tFinalScores.Length];
+                if (tFinalScores[(i + 1) % tFinalScores.Length] >= tFinalScores[(i + 2) % tFinalScores.Length])
                 {
-                    mScondScore = mAnimFlowRoles[(i + 1) % mFinalScores.Length].RoleObject;
-                    mThirdScore = mAnimFlowRoles[(i + 2) % mFinalScores.Length].RoleObject;
-                    tSecondSpaScore = mSpaScores[(i + 1) % mFinalScores.Length];
-                    tSecondMakeupScore = mMakeupScores[(i + 1) % mFinalScores.Length];
-                    tSecondDressScore = mDressScores[(i + 1) % mFinalScores.Length];
-                    tSecondFinalScore = mDancerScores[(i + 1) % mFinalScores.Length];
-                    tSecondScore = mFinalScores[(i + 1) % mFinalScores.Length];
-                    tThirdSpaScore = mSpaScores[(i + 2) % mFinalScores.Length];
-                    tThirdMakeupScore = mMakeupScores[(i + 2) % mFinalScores.Length];
-                    tThirdDressScore = mDressScores[(i + 2) % mFinalScores.Length];
-                    tThirdFinalScore = mDancerScores[(i + 2) % mFinalScores.Length];
-                    tThirdScore = mFinalScores[(i + 2) % mFinalScores.Length];
+                    mSecondPlaceDancer = mAnimFlowRoles[(i + 1) % tFinalScores.Length].RoleObject;
+                    mThirdPlaceDancer = mAnimFlowRoles[(i + 2) % tFinalScores.Length].RoleObject;
+                    tSecondSpaScore = tSpaScores[(i + 1) % tFinalScores.Length];
+                    tSecondMakeupScore = tMakeupScores[(i + 1) % tFinalScores.Length];
+                    tSecondDressScore = tDressScores[(i + 1) % tFinalScores.Length];
+                    tSecondDanceScore = mDancerScores[(i + 1) % tFinalScores.Length];
+                    tSecondScore = tFinalScores[(i + 1) % tFinalScores.Length];
+                    tThirdSpaScore = tSpaScores[(i + 2) % tFinalScores.Length];
+                    tThirdMakeupScore = tMakeupScores[(i + 2) % tFinalScores.Length];
+                    tThirdDressScore = tDressScores[(i + 2) % tFinalScores.Length];
+                    tThirdDanceScore = mDancerScores[(i + 2) % tFinalScores.Length];
+                    tThirdScore = tFinalScores[(i + 2) % tFinalScores.Length];
                 }
                 else
                 {
-                    mScondScore = mAnimFlowRoles[(i + 2) % mFinalScores.Length].RoleObject;
-                    mThirdScore = mAnimFlowRoles[(i + 1) % mFinalScores.Length].RoleObject;
-                    tSecondSpaScore = mSpaScores[(i + 2) % mFinalScores.Length];
-                    tSecondMakeupScore = mMakeupScores[(i + 2) % mFinalScores.Length];
-                    tSecondDressScore = mDressScores[(i + 2) % mFinalScores.Length];
-                    tSecondFinalScore = mDancerScores[(i + 2) % mFinalScores.Length];
-                    tSecondScore = mFinalScores[(i + 2) % mFinalScores.Length];
-                    tThirdSpaScore = mSpaScores[(i + 1) % mFinalScores.Length];
-                    tThirdMakeupScore = mMakeupScores[(i + 1) % mFinalScores.Length];
-                    tThirdDressScore = mDressScores[(i + 1) % mFinalScores.Length];
-                    tThirdFinalScore = mDancerScores[(i + 1) % mFinalScores.Length];
-                    tThirdScore = mFinalScores[(i + 1) % mFinalScores.Length];
+                    mSecondPlaceDancer = mAnimFlowRoles[(i + 2) % tFinalScores.Length].RoleObject;
+                    mThirdPlaceDancer = mAnimFlowRoles[(i + 1) % tFinalScores.Length].RoleObject;
+                    tSecondSpaScore = tSpaScores[(i + 2) % tFinalScores.Length];
+                    tSecondMakeupScore = tMakeupScores[(i + 2) % tFinalScores.Length];
+                    tSecondDressScore = tDressScores[(i + 2) % tFinalScores.Length];
+                    tSecondDanceScore = mDancerScores[(i + 2) % tFinalScores.Length];
+                    tSecondScore = tFinalScores[(i + 2) % tFinalScores.Length];
+                    tThirdSpaScore = tSpaScores[(i + 1) % tFinalScores.Length];
+                    tThirdMakeupScore = tMakeupScores[(i + 1) % tFinalScores.Length];
+                    tThirdDressScore = tDressScores[(i + 1) % tFinalScores.Length];
+                    tThirdDanceScore = mDancerScores[(i + 1) % tFinalScores.Length];
+                    tThirdScore = tFinalScores[(i + 1) % tFinalScores.Length];
                 }
             }
 
         }
         mScorePositionObj = GameObject.FindWithTag("DanceScorePos");
 
-        mTallenorScoreTotalObj = TallenorGlobalDefs.AddChild(mScorePositionObj, Resources.Load("UI - GameObject - ScoreTotal - NO1", typeof(GameObject)) as GameObject);
-        mTallenorScoreTotalObj.transform.position = MainCameraWordPosToUiCameraWordPos(mFirstScore.transform.position, -75f);
-        mTallenorScoreTotalObj.transform.localPosition = mTallenorScoreTotalObj.transform.localPosition + new Vector3(0, -75f, 0);
+        mFirstPlaceScoreTotalObj = TallenorGlobalDefs.AddChild(mScorePositionObj, Resources.Load("UI - GameObject - ScoreTotal - NO1", typeof(GameObject)) as GameObject);
+        mFirstPlaceScoreTotalObj.transform.position = MainCameraWorldPosToUiCameraWorldPos(mFirstPlaceDancer.transform.position, -75f);
+        mFirstPlaceScoreTotalObj.transform.localPosition = mFirstPlaceScoreTotalObj.transform.localPosition + new Vector3(0, -75f, 0);
 
-        mTallenorScoreTotalObj.transform.FindChild("UI - Label - ScoreSpa").GetComponent<UILabel>().text = tFristSpaScore.ToString();
-        mTallenorScoreTotalObj.transform.FindChild("UI - Label - ScoreMakeUp").GetComponent<UILabel>().text = tFristMakeupScore.ToString();
-        mTallenorScoreTotalObj.transform.FindChild("UI - Label - ScoreDressUp").GetComponent<UILabel>().text = tFristDressScore.ToString();
-        mTallenorScoreTotalObj.transform.FindChild("UI - Label - ScoreDance").GetComponent<UILabel>().text = tFirstFinalScore.ToString();
-        mTallenorScoreTotalObj.transform.FindChild("UI - Label - ScoreTotal").GetComponent<UILabel>().text = tFirstScore.ToString();
-        GameObject tTallenorScoreNewHighObj = mTallenorScoreTotalObj.transform.FindChild("UI - Sprite - NewHigh").gameObject;
-        tTallenorScoreNewHighObj.SetActive(false);
+        mFirstPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreSpa").GetComponent<UILabel>().text = tFristSpaScore.ToString();
+        mFirstPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreMakeUp").GetComponent<UILabel>().text = tFristMakeupScore.ToString();
+        mFirstPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreDressUp").GetComponent<UILabel>().text = tFristDressScore.ToString();
+        mFirstPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreDance").GetComponent<UILabel>().text = tFirstDanceScore.ToString();
+        mFirstPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreTotal").GetComponent<UILabel>().text = tFirstScore.ToString();
+        GameObject tFirstPlaceNewHighObj = mFirstPlaceScoreTotalObj.transform.FindChild("UI - Sprite - NewHigh").gameObject;
+        tFirstPlaceNewHighObj.SetActive(false);
         iTween.MoveFrom(
-            mTallenorScoreTotalObj,
-            iTween.Hash("position", new Vector3(-200.0f, mTallenorScoreTotalObj.transform.position.y, mTallenorScoreTotalObj.transform.position.z),
+            mFirstPlaceScoreTotalObj,
+            iTween.Hash("position", new Vector3(-200.0f, mFirstPlaceScoreTotalObj.transform.position.y, mFirstPlaceScoreTotalObj.transform.position.z),
                 "islocal", true,
                 "time", 1f,
                 "easetype", iTween.EaseType.easeInOutElastic));
 
         yield return new WaitForSeconds(1);
         float tStarNum = (float)tFirstScore / tAllHighScore;
-        Animation tStarAni = mTallenorScoreTotalObj.transform.FindChild("UI - Obj - Stars").GetComponent<Animation>();
+        Animation tStarAni = mFirstPlaceScoreTotalObj.transform.FindChild("UI - Obj - Stars").GetComponent<Animation>();
 		if(tStarNum >= 0.9)
 		{
 			tStarAni.Play("Dance_UI_Star5");
@@ -876,11 +868,11 @@ public class GameDanceSceneManager : GameSceneManagerBase
 			tStarAni.Play("Dance_UI_Star4");
 		}
         yield return new WaitForSeconds(1.5f);
-        if ((mFirstScore == mAnimFlowRoles[0].RoleObject) && (tFirstScore >= tHighScore))
+        if ((mFirstPlaceDancer == mAnimFlowRoles[0].RoleObject) && (tFirstScore >= tHighScore))
         {
-            tTallenorScoreNewHighObj.SetActive(true);
+            tFirstPlaceNewHighObj.SetActive(true);
             iTween.ScaleFrom(
-                tTallenorScoreNewHighObj,
+                tFirstPlaceNewHighObj,
                 iTween.Hash("scale", Vector3.one * 10,
                     "time", 0.3f,
                     "easetype", iTween.EaseType.easeOutCubic));
@@ -890,20 +882,20 @@ public class GameDanceSceneManager : GameSceneManagerBase
             mData.SaveRecord();
         }
 
-        mDance1ScoreTotalObj = TallenorGlobalDefs.AddChild(mScorePositionObj, Resources.Load("UI - GameObject - ScoreTotal - NO2", typeof(GameObject)) as GameObject);
-        mDance1ScoreTotalObj.transform.position = MainCameraWordPosToUiCameraWordPos(mScondScore.transform.position, -135f);
-        mDance1ScoreTotalObj.transform.localPosition = mDance1ScoreTotalObj.transform.localPosition + new Vector3(0, -135f, 0);
+        mSecondPlaceScoreTotalObj = TallenorGlobalDefs.AddChild(mScorePositionObj, Resources.Load("UI - GameObject - ScoreTotal - NO2", typeof(GameObject)) as GameObject);
+        mSecondPlaceScoreTotalObj.transform.position = MainCameraWorldPosToUiCameraWorldPos(mSecondPlaceDancer.transform.position, -135f);
+        mSecondPlaceScoreTotalObj.transform.localPosition = mSecondPlaceScoreTotalObj.transform.localPosition + new Vector3(0, -135f, 0);
 
-        mDance1ScoreTotalObj.transform.FindChild("UI - Label - ScoreSpa").GetComponent<UILabel>().text = tSecondSpaScore.ToString();
-        mDance1ScoreTotalObj.transform.FindChild("UI - Label - ScoreMakeUp").GetComponent<UILabel>().text = tSecondMakeupScore.ToString();
-        mDance1ScoreTotalObj.transform.FindChild("UI - Label - ScoreDressUp").GetComponent<UILabel>().text = tSecondDressScore.ToString();
-        mDance1ScoreTotalObj.transform.FindChild("UI - Label - ScoreDance").GetComponent<UILabel>().text = tSecondFinalScore.ToString();
-        mDance1ScoreTotalObj.transform.FindChild("UI - Label - ScoreTotal").GetComponent<UILabel>().text = tSecondScore.ToString();
-        GameObject tDance1ScoreNewHighObj = mDance1ScoreTotalObj.transform.FindChild("UI - Sprite - NewHigh").gameObject;
-        tDance1ScoreNewHighObj.SetActive(false);
+        mSecondPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreSpa").GetComponent<UILabel>().text = tSecondSpaScore.ToString();
+        mSecondPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreMakeUp").GetComponent<UILabel>().text = tSecondMakeupScore.ToString();
+        mSecondPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreDressUp").GetComponent<UILabel>().text = tSecondDressScore.ToString();
+        mSecondPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreDance").GetComponent<UILabel>().text = tSecondDanceScore.ToString();
+        mSecondPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreTotal").GetComponent<UILabel>().text = tSecondScore.ToString();
+        GameObject tSecondPlaceNewHighObj = mSecondPlaceScoreTotalObj.transform.FindChild("UI - Sprite - NewHigh").gameObject;
+        tSecondPlaceNewHighObj.SetActive(false);
         iTween.MoveFrom(
-            mDance1ScoreTotalObj,
-            iTween.Hash("position", new Vector3(-200.0f, mDance1ScoreTotalObj.transform.position.y, mDance1ScoreTotalObj.transform.position.z),
+            mSecondPlaceScoreTotalObj,
+            iTween.Hash("position", new Vector3(-200.0f, mSecondPlaceScoreTotalObj.transform.position.y, mSecondPlaceScoreTotalObj.transform.position.z),
                 "islocal", true,
                 "time", 1f,
                 "easetype", iTween.EaseType.easeInOutElastic));
@@ -911,7 +903,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
         yield return new WaitForSeconds(1f);
         
         float tStarNum1 = (float)tSecondScore / tAllHighScore;
-        Animation tStarAni1 = mDance1ScoreTotalObj.transform.FindChild("UI - Obj - Stars").GetComponent<Animation>();
+        Animation tStarAni1 = mSecondPlaceScoreTotalObj.transform.FindChild("UI - Obj - Stars").GetComponent<Animation>();
 		if(tStarNum1 >= 0.7)
 		{
 			tStarAni1.Play("Dance_UI_Star3_5");
@@ -925,34 +917,34 @@ public class GameDanceSceneManager : GameSceneManagerBase
 			tStarAni1.Play("Dance_UI_Star2_5");
 		}
         yield return new WaitForSeconds(1.2f);
-        if ((mScondScore == mAnimFlowRoles[0].RoleObject) && (tSecondScore >= tHighScore))
+        if ((mSecondPlaceDancer == mAnimFlowRoles[0].RoleObject) && (tSecondScore >= tHighScore))
         {
-            tDance1ScoreNewHighObj.SetActive(true);
+            tSecondPlaceNewHighObj.SetActive(true);
             iTween.ScaleFrom(
-                tDance1ScoreNewHighObj,
+                tSecondPlaceNewHighObj,
                 iTween.Hash("scale", Vector3.one * 10,
                     "time", 0.3f,
                     "easetype", iTween.EaseType.easeOutCubic));
             yield return new WaitForSeconds(0.3f);
 
-            PlayerPrefs.SetInt("HighScore", (int)tSecondScore);
+            PlayerPrefs.SetInt("HighScore", tSecondScore);
             mData.SaveRecord();
         }
 
-        mDance2ScoreTotalObj = TallenorGlobalDefs.AddChild(mScorePositionObj, Resources.Load("UI - GameObject - ScoreTotal - NO3", typeof(GameObject)) as GameObject);
-        mDance2ScoreTotalObj.transform.position = MainCameraWordPosToUiCameraWordPos(mThirdScore.transform.position, -135f );
-        mDance2ScoreTotalObj.transform.localPosition = mDance2ScoreTotalObj.transform.localPosition + new Vector3(0, -135f, 0);
+        mThirdPlaceScoreTotalObj = TallenorGlobalDefs.AddChild(mScorePositionObj, Resources.Load("UI - GameObject - ScoreTotal - NO3", typeof(GameObject)) as GameObject);
+        mThirdPlaceScoreTotalObj.transform.position = MainCameraWorldPosToUiCameraWorldPos(mThirdPlaceDancer.transform.position, -135f );
+        mThirdPlaceScoreTotalObj.transform.localPosition = mThirdPlaceScoreTotalObj.transform.localPosition + new Vector3(0, -135f, 0);
 
-        mDance2ScoreTotalObj.transform.FindChild("UI - Label - ScoreSpa").GetComponent<UILabel>().text = tThirdSpaScore.ToString();
-        mDance2ScoreTotalObj.transform.FindChild("UI - Label - ScoreMakeUp").GetComponent<UILabel>().text = tThirdMakeupScore.ToString();
-        mDance2ScoreTotalObj.transform.FindChild("UI - Label - ScoreDressUp").GetComponent<UILabel>().text = tThirdDressScore.ToString();
-        mDance2ScoreTotalObj.transform.FindChild("UI - Label - ScoreDance").GetComponent<UILabel>().text = tThirdFinalScore.ToString();
-        mDance2ScoreTotalObj.transform.FindChild("UI - Label - ScoreTotal").GetComponent<UILabel>().text = tThirdScore.ToString();
-        GameObject tDance2ScoreNewHighObj = mDance2ScoreTotalObj.transform.FindChild("UI - Sprite - NewHigh").gameObject;
-        tDance2ScoreNewHighObj.SetActive(false);
+        mThirdPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreSpa").GetComponent<UILabel>().text = tThirdSpaScore.ToString();
+        mThirdPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreMakeUp").GetComponent<UILabel>().text = tThirdMakeupScore.ToString();
+        mThirdPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreDressUp").GetComponent<UILabel>().text = tThirdDressScore.ToString();
+        mThirdPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreDance").GetComponent<UILabel>().text = tThirdDanceScore.ToString();
+        mThirdPlaceScoreTotalObj.transform.FindChild("UI - Label - ScoreTotal").GetComponent<UILabel>().text = tThirdScore.ToString();
+        GameObject tThirdPlaceNewHighObj = mThirdPlaceScoreTotalObj.transform.FindChild("UI - Sprite - NewHigh").gameObject;
+        tThirdPlaceNewHighObj.SetActive(false);
         iTween.MoveFrom(
-            mDance2ScoreTotalObj,
-            iTween.Hash("position", new Vector3(-200.0f, mDance2ScoreTotalObj.transform.position.y, mDance2ScoreTotalObj.transform.position.z),
+            mThirdPlaceScoreTotalObj,
+            iTween.Hash("position", new Vector3(-200.0f, mThirdPlaceScoreTotalObj.transform.position.y, mThirdPlaceScoreTotalObj.transform.position.z),
                 "islocal", true,
                 "time", 1f,
                 "easetype", iTween.EaseType.easeInOutElastic));
@@ -960,7 +952,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
         yield return new WaitForSeconds(1f);
         
         float tStarNum2 = (float)tThirdScore / tAllHighScore;
-        Animation tStarAni2 = mDance2ScoreTotalObj.transform.FindChild("UI - Obj - Stars").GetComponent<Animation>();
+        Animation tStarAni2 = mThirdPlaceScoreTotalObj.transform.FindChild("UI - Obj - Stars").GetComponent<Animation>();
 		if(tStarNum2 >= 0.7)
 		{
 			tStarAni2.Play("Dance_UI_Star2");
@@ -974,17 +966,17 @@ public class GameDanceSceneManager : GameSceneManagerBase
 			tStarAni2.Play("Dance_UI_Star1");
 		}
         yield return new WaitForSeconds(0.6f);
-        if ((mThirdScore == mAnimFlowRoles[0].RoleObject) && (tThirdScore >= tHighScore))
+        if ((mThirdPlaceDancer == mAnimFlowRoles[0].RoleObject) && (tThirdScore >= tHighScore))
         {
-            tDance2ScoreNewHighObj.SetActive(true);
+            tThirdPlaceNewHighObj.SetActive(true);
             iTween.ScaleFrom(
-                tDance2ScoreNewHighObj,
+                tThirdPlaceNewHighObj,
                 iTween.Hash("scale", Vector3.one * 10,
                     "time", 0.3f,
                     "easetype", iTween.EaseType.easeOutCubic));
             yield return new WaitForSeconds(0.3f);
 
-            PlayerPrefs.SetInt("HighScore", (int)tThirdScore);
+            PlayerPrefs.SetInt("HighScore", tThirdScore);
             mData.SaveRecord();
         }
 
@@ -1001,25 +993,25 @@ public class GameDanceSceneManager : GameSceneManagerBase
     {
         yield return new WaitForEndOfFrame();
 
-		if(mDance1ScoreTotalObj != null)
+		if(mSecondPlaceScoreTotalObj != null)
 		{
-			Destroy(mDance1ScoreTotalObj);
-			mDance1ScoreTotalObj = null;
+			Destroy(mSecondPlaceScoreTotalObj);
+			mSecondPlaceScoreTotalObj = null;
 		}
-        if (mTallenorScoreTotalObj != null)
+        if (mFirstPlaceScoreTotalObj != null)
         {
-            Destroy(mTallenorScoreTotalObj);
-            mTallenorScoreTotalObj = null;
+            Destroy(mFirstPlaceScoreTotalObj);
+            mFirstPlaceScoreTotalObj = null;
         }
-		if(mDance2ScoreTotalObj != null)
+		if(mThirdPlaceScoreTotalObj != null)
 		{
-			Destroy(mDance2ScoreTotalObj);
-			mDance2ScoreTotalObj = null;
+			Destroy(mThirdPlaceScoreTotalObj);
+			mThirdPlaceScoreTotalObj = null;
 		}
 
 	}
 
-	private Vector3 MainCameraWordPosToUiCameraWordPos( Vector3 pPosition,float pPlus)
+	private Vector3 MainCameraWorldPosToUiCameraWorldPos( Vector3 pPosition,float pPlus)
 	{
 		Vector3 tScreenPoint = mMainCamera.WorldToScreenPoint (pPosition);
         tScreenPoint.y = 0;
@@ -1148,16 +1140,16 @@ public class GameDanceSceneManager : GameSceneManagerBase
             if ((mDancerScores[i % mDancerScores.Length] >=  mDancerScores[(i + 1) % mDancerScores.Length]) && 
 			    (mDancerScores[i % mDancerScores.Length] >=  mDancerScores[(i + 2) % mDancerScores.Length]))
             {
-                if (tFristIndex != i % mDancerScores.Length)
+                if (mFirstPlaceIndex != i % mDancerScores.Length)
                 {
 					if(TallenorGlobalDefs.Settings_MusicIsOn)
 					{
-                    	mDanceScoreObj[tFristIndex].GetComponent<AudioSource> ().Play ();
+                    	mDanceScoreObj[mFirstPlaceIndex].GetComponent<AudioSource> ().Play ();
 					}
-                    tFristIndex = i % mDancerScores.Length;
+                    mFirstPlaceIndex = i % mDancerScores.Length;
 
                     iTween.MoveTo(
-                        mDanceScoreObj[tFristIndex],
+                        mDanceScoreObj[mFirstPlaceIndex],
                         iTween.Hash("position", new Vector3(-5f, 48f, 0f),
                             "islocal", true,
                             "time", 0.3f,
@@ -1166,32 +1158,32 @@ public class GameDanceSceneManager : GameSceneManagerBase
 
                 if (mDancerScores[(i + 1) % mDancerScores.Length] >=  mDancerScores[(i + 2) % mDancerScores.Length])
                 {
-                    if (tScondIndex != (i + 1) % mDancerScores.Length)
+                    if (mSecondPlaceIndex != (i + 1) % mDancerScores.Length)
                     {
 						if(TallenorGlobalDefs.Settings_MusicIsOn)
 						{
-                        	mDanceScoreObj[tFristIndex].GetComponent<AudioSource> ().Play ();
+                        	mDanceScoreObj[mFirstPlaceIndex].GetComponent<AudioSource> ().Play ();
 						}
-                        tScondIndex = (i + 1) % mDancerScores.Length;
+                        mSecondPlaceIndex = (i + 1) % mDancerScores.Length;
                         
                         iTween.MoveTo(
-                            mDanceScoreObj[tScondIndex],
+                            mDanceScoreObj[mSecondPlaceIndex],
                             iTween.Hash("position", new Vector3(-5f, -9f, 0f),
                                 "islocal", true,
                                 "time", 0.3f,
 								"easetype", iTween.EaseType.easeInOutElastic));
                     }
 
-                    if (tThirdIndex != (i + 2) % mDancerScores.Length)
+                    if (mThirdPlaceIndex != (i + 2) % mDancerScores.Length)
                     {
 						if(TallenorGlobalDefs.Settings_MusicIsOn)
 						{
-                        	mDanceScoreObj[tFristIndex].GetComponent<AudioSource> ().Play ();
+                        	mDanceScoreObj[mFirstPlaceIndex].GetComponent<AudioSource> ().Play ();
 						}
-                        tThirdIndex = (i + 2) % mDancerScores.Length;
+                        mThirdPlaceIndex = (i + 2) % mDancerScores.Length;
 
                         iTween.MoveTo(
-                            mDanceScoreObj[tThirdIndex],
+                            mDanceScoreObj[mThirdPlaceIndex],
                             iTween.Hash("position", new Vector3(-5f, -64f, 0f),
                                 "islocal", true,
                                 "time", 0.3f,
@@ -1200,32 +1192,32 @@ public class GameDanceSceneManager : GameSceneManagerBase
                 }
                 else
                 {
-                    if (tScondIndex != (i + 2) % mDancerScores.Length)
+                    if (mSecondPlaceIndex != (i + 2) % mDancerScores.Length)
                     {
 						if(TallenorGlobalDefs.Settings_MusicIsOn)
 						{
-                        	mDanceScoreObj[tFristIndex].GetComponent<AudioSource> ().Play ();
+                        	mDanceScoreObj[mFirstPlaceIndex].GetComponent<AudioSource> ().Play ();
 						}
-                        tScondIndex = (i + 2) % mDancerScores.Length;
+                        mSecondPlaceIndex = (i + 2) % mDancerScores.Length;
 
                         iTween.MoveTo(
-                            mDanceScoreObj[tScondIndex],
+                            mDanceScoreObj[mSecondPlaceIndex],
                             iTween.Hash("position", new Vector3(-5f, -9f, 0f),
                                 "islocal", true,
                                 "time", 0.3f,
 								"easetype", iTween.EaseType.easeInOutElastic));
                     }
 
-                    if (tThirdIndex != (i + 1) % mDancerScores.Length)
+                    if (mThirdPlaceIndex != (i + 1) % mDancerScores.Length)
                     {
 						if(TallenorGlobalDefs.Settings_MusicIsOn)
 						{
-                        	mDanceScoreObj[tFristIndex].GetComponent<AudioSource> ().Play ();
+                        	mDanceScoreObj[mFirstPlaceIndex].GetComponent<AudioSource> ().Play ();
 						}
-                        tThirdIndex = (i + 1) % mDancerScores.Length;
+                        mThirdPlaceIndex = (i + 1) % mDancerScores.Length;
 
                         iTween.MoveTo(
-                            mDanceScoreObj[tThirdIndex],
+                            mDanceScoreObj[mThirdPlaceIndex],
                             iTween.Hash("position", new Vector3(-5f, -64f, 0f),
                                 "islocal", true,
                                 "time", 0.3f,
@@ -1255,8 +1247,8 @@ public class GameDanceSceneManager : GameSceneManagerBase
 		mPauseDance.onWidgetClicked += OnSwitchSpriteButtonClicked;
 		mPauseDance.onWidgetPressed += OnSwitchSpriteButtonPressed;
 		
-		GameUISpriteIDButton[] mButtons = mUiRootTrans.GetComponentsInChildren<GameUISpriteIDButton>();
-		foreach (GameUISpriteIDButton tGameUISpriteIDButton in mButtons)
+		GameUISpriteIDButton[] tButtons = mUiRootTrans.GetComponentsInChildren<GameUISpriteIDButton>();
+		foreach (GameUISpriteIDButton tGameUISpriteIDButton in tButtons)
 		{
 			tGameUISpriteIDButton.onWidgetClicked += OnSpriteButtonClicked;
 			tGameUISpriteIDButton.onWidgetPressed += OnSpriteButtonPressed;
@@ -1321,7 +1313,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
 			"time",0.2f,
 			"easetype", iTween.EaseType.easeInOutElastic));
 
-  		int[] tSrcCurDanceOrder = new int[3];
+  		int[] tSrcCurDanceOrder = new int[mDancerNumber];
         if (!mIsDancing)
         {
             mCurDanceOrder = mDanceOrder1;
@@ -1355,7 +1347,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
 
             mDanceRanking.GetComponent<Animation>().Play("Dance_UI_Ranking_Appear");
             
-            shadowObj = Instantiate(mShadowObjectPrefab) as GameObject;
+            shadowObj = Instantiate(mShadowObjectPrefab);
             CreateDanceShadow(mCharacterTrans,mData.CharacterRootBoneName,shadowObj);
             mLHandTrail.SetActive(true);
             mRHandTrail.SetActive(true);
@@ -1393,8 +1385,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
                             }
                         }
 
-                        float tTime2 = mAnimFlowRoles[1].RoleObject.GetComponent<Animation>()[tPlayingAnim].normalizedTime;
-                        mAnimFlowRoles[0].RoleObject.GetComponent<Animation>()[tPlayingAnim].normalizedTime = tTime2;
+                        mAnimFlowRoles[0].RoleObject.GetComponent<Animation>()[tPlayingAnim].normalizedTime = mAnimFlowRoles[1].RoleObject.GetComponent<Animation>()[tPlayingAnim].normalizedTime;
                         
 
                         mAnimFlowRoles[0].RoleObject.GetComponent<Animation>().Play(tPlayingAnim);
@@ -1411,10 +1402,8 @@ public class GameDanceSceneManager : GameSceneManagerBase
                 }
 
 				{
-					Vector3 tTargetPosition = mCameraDancePosTrans.position;
-					iTween.MoveUpdate(mMainCamera.gameObject, tTargetPosition, 0.1f);
-					Vector3 tFocusPosition = mCameraDanceFocusTrans.position;
-					iTween.LookUpdate(mMainCamera.gameObject, tFocusPosition, 0.1f);
+					iTween.MoveUpdate(mMainCamera.gameObject, mCameraDancePosTrans.position, 0.1f);
+					iTween.LookUpdate(mMainCamera.gameObject, mCameraDanceFocusTrans.position, 0.1f);
 
                     while (mCurDanceBtnIndex < mDanceIndexData.AppDatas.Length &&
 						mDanceIndexData.AppDatas[mCurDanceBtnIndex].ShowTime - 1f <= Time.time - mStartDanceTime)
@@ -1829,8 +1818,8 @@ public class GameDanceSceneManager : GameSceneManagerBase
 		iTween.ScaleFrom(mDanceTutorialObj, iTween.Hash("scale", Vector3.one*0.01f, "time", 1.0f, "easetype", iTween.EaseType.easeOutBack));
 		
 		
-		GameUISpriteIDButton[] mButtons = mDanceTutorialObj.GetComponentsInChildren<GameUISpriteIDButton>();
-		foreach (GameUISpriteIDButton tGameUISpriteIDButton in mButtons)
+		GameUISpriteIDButton[] tButtons = mDanceTutorialObj.GetComponentsInChildren<GameUISpriteIDButton>();
+		foreach (GameUISpriteIDButton tGameUISpriteIDButton in tButtons)
 		{
 			tGameUISpriteIDButton.onWidgetClicked += OnSpriteButtonClicked;
 			tGameUISpriteIDButton.onWidgetPressed += OnSpriteButtonPressed;
@@ -1869,8 +1858,8 @@ public class GameDanceSceneManager : GameSceneManagerBase
 		mDancePauseObj = TallenorGlobalDefs.AddChild(GameMainController.SharedController.ScreenRootTrans.gameObject,mPopupDancePause);
 		iTween.ScaleFrom(mDancePauseObj, iTween.Hash("scale", Vector3.one*0.01f, "time", 1.0f, "easetype", iTween.EaseType.easeOutBounce,"ignoretimescale",true));
 		
-		GameUISpriteIDButton[] mButtons = mDancePauseObj.GetComponentsInChildren<GameUISpriteIDButton>();
-		foreach (GameUISpriteIDButton tGameUISpriteIDButton in mButtons)
+		GameUISpriteIDButton[] tButtons = mDancePauseObj.GetComponentsInChildren<GameUISpriteIDButton>();
+		foreach (GameUISpriteIDButton tGameUISpriteIDButton in tButtons)
 		{
 			tGameUISpriteIDButton.onWidgetClicked += OnSpriteButtonClicked;
 			tGameUISpriteIDButton.onWidgetPressed += OnSpriteButtonPressed;
@@ -2161,7 +2150,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
 			return true;
 		}
 		
-				TallenorGestureEventPhase tPhase = pDragGesture.Phase;
+				ContinuousGesturePhase tPhase = pDragGesture.Phase;
 		return true;
 	}
 	
