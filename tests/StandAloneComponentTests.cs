@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using static TestEngine;
 
-// The components that sit on objects and work by themselves through the engine's calls (issue 16).
+// The components that sit on objects and work by themselves through the engine's calls.
 public class StandAloneComponentTests
 {
 	static GameObject Child(GameObject pParent, string pName, params Type[] pComponents)
