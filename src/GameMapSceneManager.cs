@@ -67,7 +67,7 @@ public class GameMapSceneManager : GameSceneManagerBase
 	private bool mRetausIsProcessing = false;
 	
 	// RateUs实例
-	private GameRetaus mGameRetaus;
+	private GameRateUs mGameRetaus;
 	#endregion
 
 	// 手势触摸
@@ -867,8 +867,8 @@ public class GameMapSceneManager : GameSceneManagerBase
 		GameObject tRetaus = Object.Instantiate(Resources.Load("common_retaus")) as GameObject;
 		if(tRetaus!=null)
 		{
-			mGameRetaus = tRetaus.GetComponent<GameRetaus>();
-			mGameRetaus.onRetausProcessFinished += OnRetausProcessFinished;
+			mGameRetaus = tRetaus.GetComponent<GameRateUs>();
+			mGameRetaus.onRateUsProcessFinished += OnRetausProcessFinished;
 			mRetausIsProcessing = true;
 		}
 	}

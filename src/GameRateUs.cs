@@ -3,13 +3,13 @@ using System.Collections.Generic;
 using UnityEngine;
 using RenreRia.GlobalCommon;
 
-public class GameRetaus : MonoBehaviour {
+public class GameRateUs : MonoBehaviour {
 
 	void Start () {
 		
 		mMainController = GameMainController.SharedController;
 
-		#region Reset Ratus
+		#region Reset RateUs
 		GameData mGameData = GameData.SharedData;
 
 		string isShowPopupLaterValue = "isShowPopupLater";
@@ -22,10 +22,10 @@ public class GameRetaus : MonoBehaviour {
 		} 
 
 		if (mIsShowPopupLater) {
-			showRetausPopup ();
+			showRateUsPopup ();
 			
 		} else {
-			StartCoroutine (destroyRetaus ());
+			StartCoroutine (destroyRateUs ());
 			
 		}
 		#endregion
@@ -38,18 +38,18 @@ public class GameRetaus : MonoBehaviour {
 	}
     
 
-    IEnumerator destroyRetaus() {
-        while (mRetausPopupIsShowing || mFeedBackPopupIsShowing) {
+    IEnumerator destroyRateUs() {
+        while (mRateUsPopupIsShowing || mFeedBackPopupIsShowing) {
             yield return new WaitForEndOfFrame();
         }
         
-        if (onRetausProcessFinished != null) {
-            onRetausProcessFinished();
+        if (onRateUsProcessFinished != null) {
+            onRateUsProcessFinished();
         }
         Destroy(this.gameObject);
     }
     
-    void showRetausPopup()
+    void showRateUsPopup()
     {
         previewPopupObj = TallenorGlobalDefs.AddChild(mMainController.ScreenRootTrans.gameObject, previewPopupObjectPrefab);
         mPreviewPopup = previewPopupObj.GetComponent<TallenorUITransitionPlayer>();
@@ -83,7 +83,7 @@ public class GameRetaus : MonoBehaviour {
         }
     }
     
-    void HideRetausPopup()
+    void HideRateUsPopup()
     {
         mPreviewPopup.onUIAppeared -= OnPreviewPopupAppeared;
         mPreviewPopup.onUIDisappeared -= OnPreviewPopupDisappeared;
@@ -101,23 +101,23 @@ public class GameRetaus : MonoBehaviour {
     
     void OnPreviewPopupAppeared(TallenorUITransitionPlayer pPanel)
     {
-        mRetausPopupIsShowing = true;
+        mRateUsPopupIsShowing = true;
     }
     
     void OnPreviewPopupDisappeared(TallenorUITransitionPlayer pPanel)
     {
-        HideRetausPopup();
+        HideRateUsPopup();
         
         Debug.LogWarning("SetInt :"+mIsShowPopupLater);
         PlayerPrefs.SetInt("isShowPopupLater", (mIsShowPopupLater == true ? 0 : 1));
         PlayerPrefs.Save();
         
-        mRetausPopupIsShowing = false;
+        mRateUsPopupIsShowing = false;
     }
 
     void OnPreviewPopupSwitchButtonClicked(TallenorUIWidget<TallenorUISwitchSpriteButtonData> pItem)
     {
-        if (!mRetausPopupIsShowing) {
+        if (!mRateUsPopupIsShowing) {
             return;
         }
         
@@ -136,7 +136,7 @@ public class GameRetaus : MonoBehaviour {
 
     void OnPreviewPopupSwitchButtonPressed(TallenorUIWidget<TallenorUISwitchSpriteButtonData> pItem, bool pIsDown)
     {
-        if (!mRetausPopupIsShowing) {
+        if (!mRateUsPopupIsShowing) {
             return;
         }
         
@@ -145,7 +145,7 @@ public class GameRetaus : MonoBehaviour {
     
     void OnPreviewPopupButtonClicked(TallenorUIWidget<TallenorUISpriteButtonData> pItem)
     {
-        if (!mRetausPopupIsShowing) {
+        if (!mRateUsPopupIsShowing) {
             return;
         }
         
@@ -154,7 +154,7 @@ public class GameRetaus : MonoBehaviour {
             case GameButtonId.Gutaus_Close:
             {
                 mPreviewPopup.Disappear();
-                StartCoroutine(destroyRetaus());
+                StartCoroutine(destroyRateUs());
                 break;
             }
             case GameButtonId.Gutaus_FeedBack:
@@ -170,7 +170,7 @@ public class GameRetaus : MonoBehaviour {
                 mIsShowPopupLater = false;
                 mPreviewPopup.Disappear();
                 Application.OpenURL(GamePluginManager.ShareManager.appLinkUrl);
-                StartCoroutine(destroyRetaus ());
+                StartCoroutine(destroyRateUs ());
                 break;
             }
         }
@@ -178,7 +178,7 @@ public class GameRetaus : MonoBehaviour {
     
     void OnPreviewPopupButtonPressed(TallenorUIWidget<TallenorUISpriteButtonData> pItem, bool pIsDown)
     {
-        if (!mRetausPopupIsShowing) {
+        if (!mRateUsPopupIsShowing) {
             return;
         }
         
@@ -187,7 +187,7 @@ public class GameRetaus : MonoBehaviour {
 
     IEnumerator showFeedBackPopup()
     {
-        while (mRetausPopupIsShowing) {
+        while (mRateUsPopupIsShowing) {
             yield return new WaitForEndOfFrame();
         }
         feedbackPopupObj = TallenorGlobalDefs.AddChild(mMainController.ScreenRootTrans.gameObject, feedbackPopupObjectPrefab);
@@ -249,7 +249,7 @@ public class GameRetaus : MonoBehaviour {
         case GameButtonId.FeedBack_Close:
         {
                 mFeedBackPopup.Disappear();
-                StartCoroutine(destroyRetaus());
+                StartCoroutine(destroyRateUs());
                 break;
         }
         }
@@ -266,12 +266,12 @@ public class GameRetaus : MonoBehaviour {
     
 
 
-    public delegate void OnRetausProcessFinished();
-    public OnRetausProcessFinished onRetausProcessFinished; 
+    public delegate void OnRateUsProcessFinished();
+    public OnRateUsProcessFinished onRateUsProcessFinished; 
 
 	public GameObject previewPopupObjectPrefab;
 	public GameObject feedbackPopupObjectPrefab;
-	bool mRetausPopupIsShowing = false;
+	bool mRateUsPopupIsShowing = false;
 	bool mFeedBackPopupIsShowing = false;
 	bool mIsShowPopupLater = true;
     GameMainController mMainController;
@@ -282,12 +282,12 @@ public class GameRetaus : MonoBehaviour {
 
     public void ProcessBackEvent()
     {
-        if (mRetausPopupIsShowing) {
+        if (mRateUsPopupIsShowing) {
             mPreviewPopup.Disappear();
-            StartCoroutine(destroyRetaus());
+            StartCoroutine(destroyRateUs());
         } else if (mFeedBackPopupIsShowing) {
             mFeedBackPopup.Disappear();
-            StartCoroutine(destroyRetaus());
+            StartCoroutine(destroyRateUs());
         }
     }
 
