@@ -291,7 +291,7 @@ public class GamePhotoSceneManager : GameSceneManagerBase
     {
         yield return new WaitForEndOfFrame();
 
-        bool tMemoryWarning = mBackgroundController.CurrBackgroundMode == GamePhotoSceneBgController.BackgroundMode.CameraMode;
+        bool tFromCameraMode = mBackgroundController.CurrBackgroundMode == GamePhotoSceneBgController.BackgroundMode.CameraMode;
         
         Vector3 tEulerAngle = Vector3.zero;
         Vector3 tMiddleEulerAngle = Vector3.zero;
@@ -301,7 +301,7 @@ public class GamePhotoSceneManager : GameSceneManagerBase
         
         mCameraSwitchButton.gameObject.SetActive(false);
         
-        if (tMemoryWarning){
+        if (tFromCameraMode){
             yield return StartCoroutine(mBackgroundController.RotateBackground(mBackgroundController.CurrCameraBackgroundTrans, 1, tEulerAngle, tMiddleEulerAngle));
             
             mBackgroundController.CleanCameraBackground();
@@ -352,7 +352,7 @@ public class GamePhotoSceneManager : GameSceneManagerBase
         // switch from image to camera mode
         yield return new WaitForEndOfFrame();
         
-        bool tMemoryWarning = mBackgroundController.CurrBackgroundMode == GamePhotoSceneBgController.BackgroundMode.ImageMode;
+        bool tFromImageMode = mBackgroundController.CurrBackgroundMode == GamePhotoSceneBgController.BackgroundMode.ImageMode;
         
         Vector3 tEulerAngle = Vector3.zero;
         Vector3 tMiddleEulerAngle = Vector3.zero;
@@ -362,7 +362,7 @@ public class GamePhotoSceneManager : GameSceneManagerBase
         
         mImageAlbumButton.gameObject.SetActive(false);
         
-        if (tMemoryWarning){
+        if (tFromImageMode){
             yield return StartCoroutine(mBackgroundController.RotateBackground(mBackgroundController.CurrImageBackgroundTrans, 1, tEulerAngle, tMiddleEulerAngle));
             
             mBackgroundController.CleanPreloadedImageBackground();
