@@ -921,15 +921,15 @@ public class GamePhotoSceneManager : GameSceneManagerBase
     
     bool HasStick()
     {
-        Dictionary<GameDressSubCategory, string> mUiSubCategoryInfos = mData.DressUISubCategoryInfos(GameDressMainCategory.Dressup);
+        Dictionary<GameDressSubCategory, string> tUiSubCategoryInfos = mData.DressUISubCategoryInfos(GameDressMainCategory.Dressup);
         
-        foreach (var tSytle in mDressController.mDressedSytleItemLinkedRenderers){
-            string tCategoryName = tSytle.Key;
+        foreach (var tStyle in mDressController.mDressedSytleItemLinkedRenderers){
+            string tCategoryName = tStyle.Key;
             TallenorDressStyleCategoryItemData tStyleData = mDressController.CurrStyleItemData(tCategoryName);
             if (tStyleData == null) continue;
             
             string tCategory = tStyleData.StyleItemInfo.category;
-            if (tCategory == mUiSubCategoryInfos[GameDressSubCategory.Stick]){
+            if (tCategory == tUiSubCategoryInfos[GameDressSubCategory.Stick]){
                 return true;
             }
         }
