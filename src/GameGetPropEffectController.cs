@@ -68,7 +68,7 @@ public class GameGetPropEffectController : MonoBehaviour
 	IEnumerator ChangColor()
 	{		
 		float endTime = Time.time + ColorChangeDuration;
-		bool isTurnScorePanelOff = endTime > Time.time;
+		bool isChanging = endTime > Time.time;
 		float normalTime = 0f;
 		float colorValue = 1.0f / ColorChangeDuration;
 		string colorPropertyName = GetColorPropertyNameId();
@@ -76,13 +76,13 @@ public class GameGetPropEffectController : MonoBehaviour
 			Debug.LogError("You must select a Shader which has a color property !");
 			yield break;
 		}
-		while (isTurnScorePanelOff)
+		while (isChanging)
 		{
 			normalTime += Time.deltaTime * colorValue;
 			Color tempColor = Color.Lerp(fromColor, toColor, normalTime);
 			mTargetMaterial.SetColor(colorPropertyName, tempColor);
 			yield return new WaitForEndOfFrame();
-			isTurnScorePanelOff = endTime > Time.time;
+			isChanging = endTime > Time.time;
 		}
 	}
 
@@ -143,17 +143,17 @@ public class GameGetPropEffectController : MonoBehaviour
 	IEnumerator ChangeScale()
 	{
 		float endTime = Time.time + ScaleChangeDuration;
-		bool isTurnScorePanelOff = endTime > Time.time;
+		bool isChanging = endTime > Time.time;
 		float normalTime = 0f;
 		float colorValue = 1.0f / ScaleChangeDuration;
 
-		while (isTurnScorePanelOff)
+		while (isChanging)
 		{
 			normalTime += Time.deltaTime * colorValue;
 			Vector3 temScale = Vector3.Lerp(fromScale, toScale, normalTime);
 			mTargetTrans.localScale = temScale;
 			yield return new WaitForEndOfFrame();
-			isTurnScorePanelOff = endTime > Time.time;
+			isChanging = endTime > Time.time;
 		}
 	}
 	#endregion
@@ -162,17 +162,17 @@ public class GameGetPropEffectController : MonoBehaviour
 	IEnumerator ChangeRotate()
 	{
 		float endTime = Time.time + EularChangeDuration;
-		bool isTurnScorePanelOff = endTime > Time.time;
+		bool isChanging = endTime > Time.time;
 		float normalTime = 0f;
 		float colorValue = 1.0f / EularChangeDuration;
 
-		while (isTurnScorePanelOff)
+		while (isChanging)
 		{
 			normalTime += Time.deltaTime * colorValue;
 			Vector3 temEular = Vector3.Lerp(fromEurlarAngle, toEurlarAngle, normalTime);
 			mTargetTrans.localEulerAngles = temEular;
 			yield return new WaitForEndOfFrame();
-			isTurnScorePanelOff = endTime > Time.time;
+			isChanging = endTime > Time.time;
 		}
 	}
 	#endregion
