@@ -29,21 +29,21 @@ public class GamePhotoGrid : MonoBehaviour
 		mLineLeft.height = Screen.height * _uiRoot.manualHeight / Screen.height;
 		mLineRight.height = Screen.height * _uiRoot.manualHeight / Screen.height;
 
-		var _lineLeftPos = mLineLeft.transform.localPosition;
-		_lineLeftPos.x = - (Screen.width * _uiRoot.manualHeight / Screen.height) / 6;
-		mLineLeft.transform.localPosition = _lineLeftPos;
+		var _linePos = mLineLeft.transform.localPosition;
+		_linePos.x = - (Screen.width * _uiRoot.manualHeight / Screen.height) / 6;
+		mLineLeft.transform.localPosition = _linePos;
 
-		_lineLeftPos = mLineRight.transform.localPosition;
-		_lineLeftPos.x = Screen.width * _uiRoot.manualHeight / Screen.height / 6;
-		mLineRight.transform.localPosition = _lineLeftPos;
+		_linePos = mLineRight.transform.localPosition;
+		_linePos.x = Screen.width * _uiRoot.manualHeight / Screen.height / 6;
+		mLineRight.transform.localPosition = _linePos;
 
-		_lineLeftPos = mLineTop.transform.localPosition;
-		_lineLeftPos.y = - (Screen.height * _uiRoot.manualHeight / Screen.height) / 6;
-		mLineTop.transform.localPosition = _lineLeftPos;
+		_linePos = mLineTop.transform.localPosition;
+		_linePos.y = - (Screen.height * _uiRoot.manualHeight / Screen.height) / 6;
+		mLineTop.transform.localPosition = _linePos;
 
-		_lineLeftPos = mLineBottom.transform.localPosition;
-		_lineLeftPos.y = Screen.height * _uiRoot.manualHeight / Screen.height / 6;
-		mLineBottom.transform.localPosition = _lineLeftPos;
+		_linePos = mLineBottom.transform.localPosition;
+		_linePos.y = Screen.height * _uiRoot.manualHeight / Screen.height / 6;
+		mLineBottom.transform.localPosition = _linePos;
 	}
 	
 	// Update is called once per frame
