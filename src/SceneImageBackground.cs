@@ -85,9 +85,9 @@ internal class SceneImageBackground {
     IEnumerator LoadBackgroundTexture()
     {
         if (mLinkedAssetDataNode != null) {
-            TallenorAssetRefData mTallenorAssetRefData = mLinkedAssetDataNode.Value;
-            if (mTallenorAssetRefData != null) {
-                while(!mTallenorAssetRefData.IsDownloaded) {
+            TallenorAssetRefData lTallenorAssetRefData = mLinkedAssetDataNode.Value;
+            if (lTallenorAssetRefData != null) {
+                while(!lTallenorAssetRefData.IsDownloaded) {
                     yield return new WaitForEndOfFrame();
                 }
 
@@ -102,20 +102,20 @@ internal class SceneImageBackground {
 
     void UpdateBackgroundTexture()
     {
-        Texture2D mBackgroundTexture = null;
+        Texture2D lBackgroundTexture = null;
         if (mLinkedAssetDataNode.Value is TallenorAssetBundleAssetRefData<Texture2D>) {
             TallenorAssetBundleAssetRefData<Texture2D> lTallenorAssetBundleAssetRefData = (TallenorAssetBundleAssetRefData<Texture2D>)mLinkedAssetDataNode.Value;
-            mBackgroundTexture = lTallenorAssetBundleAssetRefData.UseAsset();
+            lBackgroundTexture = lTallenorAssetBundleAssetRefData.UseAsset();
 
         } else if (mLinkedAssetDataNode.Value is TallenorTextureRefData) {
             TallenorTextureRefData lTallenorTextureRefData = (TallenorTextureRefData)mLinkedAssetDataNode.Value;
-            mBackgroundTexture = lTallenorTextureRefData.UseTexture();
+            lBackgroundTexture = lTallenorTextureRefData.UseTexture();
         }
             
 
-        if ((mBackgroundTexture != null) && (mUiBackground != null)) {
-            mUiBackground.mainTexture = mBackgroundTexture;
-            mUiBackground.name = mBackgroundTexture.name;
+        if ((lBackgroundTexture != null) && (mUiBackground != null)) {
+            mUiBackground.mainTexture = lBackgroundTexture;
+            mUiBackground.name = lBackgroundTexture.name;
             TallenorGlobalDefs.NormalizeUITextureUVRect(mUiBackground, false);
         }
     }
