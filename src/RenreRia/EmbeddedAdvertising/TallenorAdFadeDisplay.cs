@@ -76,13 +76,13 @@ namespace RenreRia.EmbeddedAdvertising
                 adMaterial.SetFloat("_MixRatio", from);
                 adMaterial.SetTexture(toTexKey, pNewTexture);
 
-                var mFactor = 0.0f;
-                var mDuration = 1f;
-                while (mFactor < mDuration)
+                var factor = 0.0f;
+                var duration = 1f;
+                while (factor < duration)
                 {
                     yield return new WaitForEndOfFrame();
-                    mFactor += Time.deltaTime;
-                    var next = Mathf.SmoothStep(from, to, mFactor / mDuration);
+                    factor += Time.deltaTime;
+                    var next = Mathf.SmoothStep(from, to, factor / duration);
                     adMaterial.SetFloat("_MixRatio", next);
                 }
 
