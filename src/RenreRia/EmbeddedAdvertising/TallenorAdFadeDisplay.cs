@@ -18,8 +18,7 @@ namespace RenreRia.EmbeddedAdvertising
                 }
                 else
                 {
-                    UIWidget temp = GetComponent<UIWidget>();
-                    adMaterial = temp.material;
+                    adMaterial = GetComponent<UIWidget>().material;
                 }
             }
 
