@@ -12,7 +12,7 @@ namespace RenreRia.EmbeddedAdvertising
 
         private int _lastShownIconIndex = 0;
 
-        private Texture2D _pNewTexture = null;
+        private Texture2D _newTexture = null;
 
         void Start()
         {
@@ -72,7 +72,7 @@ namespace RenreRia.EmbeddedAdvertising
 
         private IEnumerator DisplayGameImage()
         {
-            _pNewTexture = GameIcons[_lastShownIconIndex];
+            _newTexture = GameIcons[_lastShownIconIndex];
             _lastShownIconIndex++;
             if (_lastShownIconIndex >= GameIcons.Length)
             {
@@ -81,7 +81,7 @@ namespace RenreRia.EmbeddedAdvertising
 
             if (mIconUITexture != null)
             {
-                if (mIconUITexture.mainTexture != null && mIconUITexture.mainTexture == _pNewTexture)
+                if (mIconUITexture.mainTexture != null && mIconUITexture.mainTexture == _newTexture)
                 {
                     yield break;
                 }
@@ -89,7 +89,7 @@ namespace RenreRia.EmbeddedAdvertising
                 var mTime = Random.Range(1.0f, 3.0f);
                 yield return new WaitForSeconds(mTime);
                 yield return StartCoroutine(ChangColor(true));
-                this.mIconUITexture.mainTexture = _pNewTexture;
+                this.mIconUITexture.mainTexture = _newTexture;
                 yield return StartCoroutine(ChangColor(false));
 
                 var mTime2 = Random.Range(1.0f, 3.0f);
