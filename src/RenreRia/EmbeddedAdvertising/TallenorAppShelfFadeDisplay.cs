@@ -60,13 +60,11 @@ namespace RenreRia.EmbeddedAdvertising
                     yield break;
                 }
 
-                var mTime = Random.Range(1.0f, 3.0f);
-                yield return new WaitForSeconds(mTime);
+                yield return new WaitForSeconds(Random.Range(1.0f, 3.0f));
                 yield return StartCoroutine(ChangColor(true));
                 this.mIconUITexture.mainTexture = pNewTexture;
                 yield return StartCoroutine(ChangColor(false));
-                var mTime2 = Random.Range(1.0f, 3.0f);
-                yield return new WaitForSeconds(mTime2);
+                yield return new WaitForSeconds(Random.Range(1.0f, 3.0f));
             }
         }
 
@@ -86,14 +84,12 @@ namespace RenreRia.EmbeddedAdvertising
                     yield break;
                 }
 
-                var mTime = Random.Range(1.0f, 3.0f);
-                yield return new WaitForSeconds(mTime);
+                yield return new WaitForSeconds(Random.Range(1.0f, 3.0f));
                 yield return StartCoroutine(ChangColor(true));
                 this.mIconUITexture.mainTexture = _newTexture;
                 yield return StartCoroutine(ChangColor(false));
 
-                var mTime2 = Random.Range(1.0f, 3.0f);
-                yield return new WaitForSeconds(mTime2);
+                yield return new WaitForSeconds(Random.Range(1.0f, 3.0f));
 
                 StartCoroutine(DisplayGameImage());
             }
