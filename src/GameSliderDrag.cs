@@ -30,8 +30,7 @@ public class GameSliderDrag : MonoBehaviour
         {
             mDragDisValue += pPos.x;
             mDragDisValue = Mathf.Clamp(mDragDisValue, 12, 292);
-            float tValueY = (mDragDisValue - 12) / 280;
-            mSlider.value = tValueY;
+            mSlider.value = (mDragDisValue - 12) / 280;
             transform.localPosition = new Vector3(mDragDisValue, transform.localPosition.y, transform.localPosition.z);
         }
     }
