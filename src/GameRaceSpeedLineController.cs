@@ -61,8 +61,7 @@ public class GameRaceSpeedLineController : MonoBehaviour
 
 		offsetValue = new Vector2(offsetX, 0);
 		this.GetComponent<Renderer>().material.mainTextureOffset = offsetValue;
-		Color tempColor = Color.Lerp(GetMaterialColor(), mCurShowColor, (Time.deltaTime * 10));
-		SetMaterialColor(tempColor);
+		SetMaterialColor(Color.Lerp(GetMaterialColor(), mCurShowColor, (Time.deltaTime * 10)));
 	}
 
 	private void ClearUvAlpha()
@@ -73,8 +72,7 @@ public class GameRaceSpeedLineController : MonoBehaviour
 		offsetX = Mathf.Lerp(offsetX, 0, Time.deltaTime * mUvChangeSpeed);
 		offsetValue = new Vector2(offsetX, 0);
 		this.GetComponent<Renderer>().material.mainTextureOffset = offsetValue;
-		Color tempColor = Color.Lerp(GetMaterialColor(), mSpeedLineHideColor, (Time.deltaTime * mUvChangeSpeed * 10));
-		SetMaterialColor(tempColor);
+		SetMaterialColor(Color.Lerp(GetMaterialColor(), mSpeedLineHideColor, (Time.deltaTime * mUvChangeSpeed * 10)));
 	}
 	#endregion
 
@@ -89,8 +87,7 @@ public class GameRaceSpeedLineController : MonoBehaviour
 
 	private Color GetMaterialColor()
 	{
-		Color tempColor = this.GetComponent<Renderer>().material.GetColor(mColorPropertyName);
-		return tempColor;
+		return this.GetComponent<Renderer>().material.GetColor(mColorPropertyName);
 	}
 
 	private string GetColorPropertyNameId()
