@@ -198,9 +198,7 @@ class GamePhotoSceneBgController : MonoBehaviour {
 	
 	private SceneImageBackground GenerateImageBackground(GameObject pPrefab, LinkedListNode<TallenorAssetRefData> pAssetDataNode, int pDepth, bool pNormalizeScale) {
 		UITexture newUITex = GenerateBackgroundUITexture(pPrefab, pDepth);
-		SceneImageBackground newImageBG = new SceneImageBackground(this, newUITex, pAssetDataNode);
-		
-		return newImageBG;
+		return new SceneImageBackground(this, newUITex, pAssetDataNode);
 	}
 	
 	private void MoveImagBackground(Vector3 pDeltaPos) {
