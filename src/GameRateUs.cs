@@ -12,8 +12,7 @@ public class GameRateUs : MonoBehaviour {
 		#region Reset RateUs
 		GameData mGameData = GameData.SharedData;
 
-		string isShowPopupLaterValue = "isShowPopupLater";
-		mIsShowPopupLater = (PlayerPrefs.GetInt (isShowPopupLaterValue) == 0);
+		mIsShowPopupLater = (PlayerPrefs.GetInt ("isShowPopupLater") == 0);
 		Debug.LogWarning("mIsShowPopupLater :" + mIsShowPopupLater);
 		
 		if (mGameData.IsFristCheckNewVersion) {
