@@ -79,8 +79,7 @@ public class GameGetPropEffectController : MonoBehaviour
 		while (isChanging)
 		{
 			normalTime += Time.deltaTime * colorValue;
-			Color tempColor = Color.Lerp(fromColor, toColor, normalTime);
-			mTargetMaterial.SetColor(colorPropertyName, tempColor);
+			mTargetMaterial.SetColor(colorPropertyName, Color.Lerp(fromColor, toColor, normalTime));
 			yield return new WaitForEndOfFrame();
 			isChanging = endTime > Time.time;
 		}
@@ -130,8 +129,7 @@ public class GameGetPropEffectController : MonoBehaviour
 				}
 			}
 
-			Color tempColor = Color.Lerp(fromColor, toColor, normalTime);
-			mTargetMaterial.SetColor(colorPropertyName, tempColor);
+			mTargetMaterial.SetColor(colorPropertyName, Color.Lerp(fromColor, toColor, normalTime));
 
 			yield return new WaitForEndOfFrame();
 		}
@@ -150,8 +148,7 @@ public class GameGetPropEffectController : MonoBehaviour
 		while (isChanging)
 		{
 			normalTime += Time.deltaTime * colorValue;
-			Vector3 temScale = Vector3.Lerp(fromScale, toScale, normalTime);
-			mTargetTrans.localScale = temScale;
+			mTargetTrans.localScale = Vector3.Lerp(fromScale, toScale, normalTime);
 			yield return new WaitForEndOfFrame();
 			isChanging = endTime > Time.time;
 		}
@@ -169,8 +166,7 @@ public class GameGetPropEffectController : MonoBehaviour
 		while (isChanging)
 		{
 			normalTime += Time.deltaTime * colorValue;
-			Vector3 temEular = Vector3.Lerp(fromEurlarAngle, toEurlarAngle, normalTime);
-			mTargetTrans.localEulerAngles = temEular;
+			mTargetTrans.localEulerAngles = Vector3.Lerp(fromEurlarAngle, toEurlarAngle, normalTime);
 			yield return new WaitForEndOfFrame();
 			isChanging = endTime > Time.time;
 		}
