@@ -190,7 +190,7 @@ public class GameScreenshotCapture : UnityEngine.MonoBehaviour
         if (tGrid != null)
         {
             UnityEngine.Vector3 tPosition = tGrid.transform.localPosition;
-            tPosition.x = (float)(-(showButtonCount - 1)) * tGrid.cellWidth / 2.0f;
+            tPosition.x = -(showButtonCount - 1) * tGrid.cellWidth / 2.0f;
             tGrid.transform.localPosition = tPosition;
         }
 

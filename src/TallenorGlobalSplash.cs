@@ -63,7 +63,7 @@ public class TallenorGlobalSplash : MonoBehaviour
         }
         mBgUiTexture.mainTexture = resTexture;
 
-        var nativeRatio = Mathf.Abs((float)mBgUiTexture.width / (float)mBgUiTexture.height);
+        var nativeRatio = Mathf.Abs((float)mBgUiTexture.width / mBgUiTexture.height);
         var resRatio = (float)resTexture.width / resTexture.height;
         if (nativeRatio > resRatio)
         {

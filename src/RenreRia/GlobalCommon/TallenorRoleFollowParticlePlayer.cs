@@ -39,7 +39,7 @@ namespace RenreRia.GlobalCommon
                 sumPos += item.position;
             }
 
-            sumPos /= (float)rolePivotTranses.Length;
+            sumPos /= rolePivotTranses.Length;
             sumPos.y = emittPosY;
 
             transform.position = sumPos;
