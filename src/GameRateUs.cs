@@ -10,14 +10,14 @@ public class GameRateUs : MonoBehaviour {
 		mMainController = GameMainController.SharedController;
 
 		#region Reset RateUs
-		GameData mGameData = GameData.SharedData;
+		GameData lGameData = GameData.SharedData;
 
 		mIsShowPopupLater = (PlayerPrefs.GetInt ("isShowPopupLater") == 0);
 		Debug.LogWarning("mIsShowPopupLater :" + mIsShowPopupLater);
 		
-		if (mGameData.IsFristCheckNewVersion) {
+		if (lGameData.IsFristCheckNewVersion) {
 			mIsShowPopupLater = true;
-			mGameData.IsFristCheckNewVersion = false;
+			lGameData.IsFristCheckNewVersion = false;
 		} 
 
 		if (mIsShowPopupLater) {
