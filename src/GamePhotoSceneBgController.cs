@@ -298,19 +298,19 @@ class GamePhotoSceneBgController : MonoBehaviour {
 				yield return new WaitForEndOfFrame();
 			}
 			
-			SceneImageBackground refAssetData = null;
+			SceneImageBackground imagebg = null;
 			LinkedListNode<SceneImageBackground> imagebgNode = mShowedImageBackgrounds.First;
 			while (imagebgNode != mCurrImageBackgroundNode) {
-				refAssetData = imagebgNode.Value;
-				refAssetData.SwitchLinkedAssetDataNode(GetNextImageAssetDataNode(refAssetData.LinkedAssetDataNode));
+				imagebg = imagebgNode.Value;
+				imagebg.SwitchLinkedAssetDataNode(GetNextImageAssetDataNode(imagebg.LinkedAssetDataNode));
 				
 				imagebgNode = imagebgNode.Next;
 			}
 			
-			refAssetData = mCurrImageBackgroundNode.Value;
+			imagebg = mCurrImageBackgroundNode.Value;
 			LinkedListNode<TallenorAssetRefData> newLinkedAssetDataNode = new LinkedListNode<TallenorAssetRefData>(mAlbumTextureData);
-			mImageBackgroundAssetDatas.AddAfter(refAssetData.LinkedAssetDataNode, newLinkedAssetDataNode);
-			refAssetData.SwitchLinkedAssetDataNode(newLinkedAssetDataNode);
+			mImageBackgroundAssetDatas.AddAfter(imagebg.LinkedAssetDataNode, newLinkedAssetDataNode);
+			imagebg.SwitchLinkedAssetDataNode(newLinkedAssetDataNode);
 			
 			mAlbumTextureData = null;
 			mIsSwitchingAlbumTexture = false;
