@@ -9,7 +9,7 @@ public class ChangeTextures : MonoBehaviour
 	public float mPauseTime;//every pause time , change a textures
 	public float mDelayTime;
 	public string mTextureName;//what texture name to be change
-	private int i;
+	private int mTextureIndex;
 	private bool mTexturePaused;
 	
 	void Start ()
@@ -29,12 +29,12 @@ public class ChangeTextures : MonoBehaviour
 	IEnumerator ChangeTexture()
 	{
 		yield return new WaitForSeconds(mPauseTime);
-		i++;
-		if(i >= mTextures.Length)
+		mTextureIndex++;
+		if(mTextureIndex >= mTextures.Length)
 		{
-			i = 0;
+			mTextureIndex = 0;
 		}
-		this.GetComponent<Renderer>().material.SetTexture(mTextureName, mTextures[i]);
+		this.GetComponent<Renderer>().material.SetTexture(mTextureName, mTextures[mTextureIndex]);
 		if(mTexturePaused)
 		{
 			yield return new WaitForSeconds(mDelayTime);
