@@ -50,8 +50,7 @@ public class GameSceneContentAutoEvade : MonoBehaviour {
             }
 
         } else {
-            Vector3 lEvadedRootPos = evadedRootTrans.position;
-            lNewPos.x = lEvadedRootPos.x;
+            lNewPos.x = evadedRootTrans.position.x;
         }
 
         if (evadedVertically) {
