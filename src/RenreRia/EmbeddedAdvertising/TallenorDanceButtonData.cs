@@ -50,8 +50,7 @@ namespace RenreRia.EmbeddedAdvertising
 					{
 						continue;
 					}
-					var oneButtonClickDjo = value.Obj;
-					var oneButtonClickData = TallenorDanceOneButtonClickData.PhaseData(oneButtonClickDjo);
+					var oneButtonClickData = TallenorDanceOneButtonClickData.PhaseData(value.Obj);
 					if (oneButtonClickData != null)
 					{
 						data.oneButtonClickDatas.Add(oneButtonClickData);
@@ -69,8 +68,7 @@ namespace RenreRia.EmbeddedAdvertising
 					{
 						continue;
 					}
-					var twoButtonClickDjo = value.Obj;
-					var twoButtonClickData = TallenorDanceTwoButtonClickData.PhaseData(twoButtonClickDjo);
+					var twoButtonClickData = TallenorDanceTwoButtonClickData.PhaseData(value.Obj);
 					if (twoButtonClickData != null)
 					{
 						data.twoButtonClickDatas.Add(twoButtonClickData);
