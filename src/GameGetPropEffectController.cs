@@ -68,7 +68,7 @@ public class GameGetPropEffectController : MonoBehaviour
 	IEnumerator ChangColor()
 	{		
 		float endTime = Time.time + ColorChangeDuration;
-		bool isTurnScorePanelOff = endTime > Time.time;
+		bool isChanging = endTime > Time.time;
 		float normalTime = 0f;
 		float colorValue = 1.0f / ColorChangeDuration;
 		string colorPropertyName = GetColorPropertyNameId();
@@ -76,13 +76,12 @@ public class GameGetPropEffectController : MonoBehaviour
 			Debug.LogError("You must select a Shader which has a color property !");
 			yield break;
 		}
-		while (isTurnScorePanelOff)
+		while (isChanging)
 		{
 			normalTime += Time.deltaTime * colorValue;
-			Color tempColor = Color.Lerp(fromColor, toColor, normalTime);
-			mTargetMaterial.SetColor(colorPropertyName, tempColor);
+			mTargetMaterial.SetColor(colorPropertyName, Color.Lerp(fromColor, toColor, normalTime));
 			yield return new WaitForEndOfFrame();
-			isTurnScorePanelOff = endTime > Time.time;
+			isChanging = endTime > Time.time;
 		}
 	}
 
@@ -130,8 +129,7 @@ public class GameGetPropEffectController : MonoBehaviour
 				}
 			}
 
-			Color tempColor = Color.Lerp(fromColor, toColor, normalTime);
-			mTargetMaterial.SetColor(colorPropertyName, tempColor);
+			mTargetMaterial.SetColor(colorPropertyName, Color.Lerp(fromColor, toColor, normalTime));
 
 			yield return new WaitForEndOfFrame();
 		}
@@ -143,17 +141,16 @@ public class GameGetPropEffectController : MonoBehaviour
 	IEnumerator ChangeScale()
 	{
 		float endTime = Time.time + ScaleChangeDuration;
-		bool isTurnScorePanelOff = endTime > Time.time;
+		bool isChanging = endTime > Time.time;
 		float normalTime = 0f;
 		float colorValue = 1.0f / ScaleChangeDuration;
 
-		while (isTurnScorePanelOff)
+		while (isChanging)
 		{
 			normalTime += Time.deltaTime * colorValue;
-			Vector3 temScale = Vector3.Lerp(fromScale, toScale, normalTime);
-			mTargetTrans.localScale = temScale;
+			mTargetTrans.localScale = Vector3.Lerp(fromScale, toScale, normalTime);
 			yield return new WaitForEndOfFrame();
-			isTurnScorePanelOff = endTime > Time.time;
+			isChanging = endTime > Time.time;
 		}
 	}
 	#endregion
@@ -162,17 +159,16 @@ public class GameGetPropEffectController : MonoBehaviour
 	IEnumerator ChangeRotate()
 	{
 		float endTime = Time.time + EularChangeDuration;
-		bool isTurnScorePanelOff = endTime > Time.time;
+		bool isChanging = endTime > Time.time;
 		float normalTime = 0f;
 		float colorValue = 1.0f / EularChangeDuration;
 
-		while (isTurnScorePanelOff)
+		while (isChanging)
 		{
 			normalTime += Time.deltaTime * colorValue;
-			Vector3 temEular = Vector3.Lerp(fromEurlarAngle, toEurlarAngle, normalTime);
-			mTargetTrans.localEulerAngles = temEular;
+			mTargetTrans.localEulerAngles = Vector3.Lerp(fromEurlarAngle, toEurlarAngle, normalTime);
 			yield return new WaitForEndOfFrame();
-			isTurnScorePanelOff = endTime > Time.time;
+			isChanging = endTime > Time.time;
 		}
 	}
 	#endregion
