@@ -1589,7 +1589,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
                 "time", 0.2f,
                    "easetype", iTween.EaseType.easeInOutElastic));
             ChangePlayStatus(PlayStatus.ShowScore);
-			mData.CanShowRetausPopup = true;
+			mData.CanShowRateUsPopup = true;
         }catch(System.Exception e){
             Debug.Log("注 Exception=" + e);
         }

@@ -161,7 +161,7 @@ public class GameData
 	public float[,] mRandPouchMarkPos;
 	public float[,] mRandconcealerMarkPos;
 
-	public bool CanShowRetausPopup { get; set; }
+	public bool CanShowRateUsPopup { get; set; }
 
 	public bool IsFristCheckNewVersion { get; set; }
 
@@ -207,7 +207,7 @@ public class GameData
 	{
 		mRecordVersionIsChanged = PlayerPrefs.GetInt(cKeyRecordVersion) != cRecordVersion;
 		IsFristCheckNewVersion = mRecordVersionIsChanged;
-		CanShowRetausPopup = false;
+		CanShowRateUsPopup = false;
 
 		isFristOpenGame = PlayerPrefs.GetInt(cKeyFirstOpenGame);
 		mFristTutorialShowed = PlayerPrefs.GetInt(cKeyFirstTutorialShowed) == 1;

@@ -64,10 +64,10 @@ public class GameMapSceneManager : GameSceneManagerBase
 	
 	#region RateUs
 	// RateUs是否正在显示
-	private bool mRetausIsProcessing = false;
+	private bool mRateUsIsProcessing = false;
 	
 	// RateUs实例
-	private GameRateUs mGameRetaus;
+	private GameRateUs mGameRateUs;
 	#endregion
 
 	// 手势触摸
@@ -259,13 +259,13 @@ public class GameMapSceneManager : GameSceneManagerBase
 		else
 		{
 			mPopupFinished = true;
-			Debug.LogWarning("mData.CanShowRetausPopup :" + mData.CanShowRetausPopup.ToString());
+			Debug.LogWarning("mData.CanShowRetausPopup :" + mData.CanShowRateUsPopup.ToString());
 			Debug.Log("注 去掉RateUs");
-			mData.CanShowRetausPopup = false;
-			if(mData.CanShowRetausPopup)
+			mData.CanShowRateUsPopup = false;
+			if(mData.CanShowRateUsPopup)
 			{
-				mData.CanShowRetausPopup = false;
-				showRetaus();
+				mData.CanShowRateUsPopup = false;
+				showRateUs();
 			}
 		}
 	}
@@ -314,11 +314,11 @@ public class GameMapSceneManager : GameSceneManagerBase
 		if(mPlayStatus != PlayStatus.Play)
 			return false;
 		
-		if(mRetausIsProcessing && mGameRetaus != null)
+		if(mRateUsIsProcessing && mGameRateUs != null)
 		{
 			// RateUs弹窗
 			Debug.Log("注 返回键->RateUs");
-			mGameRetaus.ProcessBackEvent();
+			mGameRateUs.ProcessBackEvent();
 		}
 		else if(mSelectFaceButton!= null && mSelectFaceButton.ProcessBackEvent())
 		{
@@ -859,18 +859,18 @@ public class GameMapSceneManager : GameSceneManagerBase
 		OnStoreProcessEvent(GameStoreController.EventState.BuySuccessful);
 	}
 	
-	void showRetaus()
+	void showRateUs()
 	{
-		GameObject tRetaus = Object.Instantiate(Resources.Load("common_retaus")) as GameObject;
-		if(tRetaus!=null)
+		GameObject tRateUs = Object.Instantiate(Resources.Load("common_retaus")) as GameObject;
+		if(tRateUs!=null)
 		{
-			mGameRetaus = tRetaus.GetComponent<GameRateUs>();
-			mGameRetaus.onRateUsProcessFinished += OnRetausProcessFinished;
-			mRetausIsProcessing = true;
+			mGameRateUs = tRateUs.GetComponent<GameRateUs>();
+			mGameRateUs.onRateUsProcessFinished += OnRateUsProcessFinished;
+			mRateUsIsProcessing = true;
 		}
 	}
-	void OnRetausProcessFinished()
+	void OnRateUsProcessFinished()
 	{
-		mRetausIsProcessing = false;
+		mRateUsIsProcessing = false;
 	}
 }

@@ -300,28 +300,28 @@ public class MapSceneTests
 	}
 
 	[Fact]
-	public void Retaus_PointSwitchKeepsTheLaterFlag()
+	public void RateUs_PointSwitchKeepsTheLaterFlag()
 	{
-		// the map clears GameData.CanShowRetausPopup before it asks, so play never shows it: the map's own call is made here
+		// the map clears GameData.CanShowRateUsPopup before it asks, so play never shows it: the map's own call is made here
 		StartToMap(false);
-		MethodInfo tShow = typeof(GameMapSceneManager).GetMethod("showRetaus", BindingFlags.NonPublic | BindingFlags.Instance);
+		MethodInfo tShow = typeof(GameMapSceneManager).GetMethod("showRateUs", BindingFlags.NonPublic | BindingFlags.Instance);
 		tShow.Invoke(Map, null);
 		Run("frames 2");
 		Assert.True(Active("Popup_Retaus(Clone)"));
-		Assert.True(Field<bool>(Map, "mRetausIsProcessing"));
+		Assert.True(Field<bool>(Map, "mRateUsIsProcessing"));
 
 		Run("click Gutaus_Point");
 		Assert.Equal("btn_retaus_point_off", GameObject.Find("Gutaus_Point").GetComponent<UISprite>().spriteName);
 		Run("back", "frames 5");
 		Assert.False(Active("Popup_Retaus(Clone)"));
-		Assert.False(Field<bool>(Map, "mRetausIsProcessing"));
+		Assert.False(Field<bool>(Map, "mRateUsIsProcessing"));
 		Assert.Equal(1, PlayerPrefs.GetInt("isShowPopupLater"));
 
 		// "later" switched off: no popup again
 		tShow.Invoke(Map, null);
 		Run("frames 5");
 		Assert.False(Active("Popup_Retaus(Clone)"));
-		Assert.False(Field<bool>(Map, "mRetausIsProcessing"));
+		Assert.False(Field<bool>(Map, "mRateUsIsProcessing"));
 
 		// feedback leads to its own popup, whose close ends the process
 		PlayerPrefs.SetInt("isShowPopupLater", 0);
@@ -330,7 +330,7 @@ public class MapSceneTests
 		Assert.True(Active("Popup_FeedBack(Clone)"));
 		Run("click FeedBack_Close", "frames 5");
 		Assert.False(Active("Popup_FeedBack(Clone)"));
-		Assert.False(Field<bool>(Map, "mRetausIsProcessing"));
+		Assert.False(Field<bool>(Map, "mRateUsIsProcessing"));
 		Assert.Equal(1, PlayerPrefs.GetInt("isShowPopupLater"));
 	}
 
