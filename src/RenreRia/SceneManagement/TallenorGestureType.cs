@@ -12,21 +12,4 @@ public enum TallenorGestureType : int
 	Down			= (1 << 5),
 	Up				= (1 << 6),
 }
-
-public enum TallenorGestureActionStep
-{
-	None,
-	Began,
-	Updated,
-	Ended,
-}
-
-public enum TallenorGestureRecognitionState
-{
-	Ready,
-	Started,
-	InProgress,
-	Failed,
-	Ended,
-}
 }
